@@ -1,0 +1,9 @@
+namespace SylaRa.Forms
+{
+    internal class UserPanelForm
+    {
+        public UserPanelForm()
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+using RusLib;
+using System.IO.Ports;
+
+namespace SylaRa
+{
+    class RfMainForm
+    {
+        static int a1;
+    }
+}

@@ -1,0 +1,16 @@
+namespace Zenvofen.SelvaTec
+{
+    internal class DataSerial
+    {
+  
+        public DataSerial()
+        {
+        }
+     
+
+
+
+
+     
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zenvofen.SelvaTec
+{
+    class FormGCtrlLang
+    {
+        public FormGCtrlLang()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zenvofen.SelvaTec 
+{
+	class G2setLang
+	{
+        public G2setLang()
+        {
+        }
+	}
+}

@@ -1,0 +1,6 @@
+namespace TorneVo.rf
+{
+    class RfFormHandles
+    {
+    }
+}
