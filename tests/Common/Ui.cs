@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace Tests.Common
@@ -36,10 +37,14 @@ namespace Tests.Common
             }
         }
 
-        // Весь текст окна: заголовок и надписи его элементов.
+        // Весь текст окна: заголовок и надписи его элементов (текст MessageBox в Mono
+        // рисуется самим окном и лежит в его поле msgbox_text).
         public static string Text(Control c)
         {
             string s = c.Text;
+            FieldInfo msg = c.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (msg != null)
+                s += "\n" + msg.GetValue(c);
             foreach (Control x in c.Controls)
                 s += "\n" + Text(x);
             return s;
