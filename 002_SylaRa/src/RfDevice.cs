@@ -9,6 +9,13 @@ namespace SylaRa
 {
     class RfDevice
     {
+        // типы с двумя записями на один канал (вторая - с номером 1)
+        public enum DeviceType
+        {
+            BUTTON_4_TYPE = 12852,  // ПУВ
+            SENSOR_TYPE = 16688,    // Комфорт: температура и влажность
+        }
+
         private int stat_b1; // байт состояния1 устройства
         private int stat_b2;
         private int stat_b3;

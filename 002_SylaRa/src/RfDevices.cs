@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RusLib;
 using System.Collections.ObjectModel;
 
 namespace SylaRa

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using RusLib;
 using System.IO.Ports;
 
 namespace SylaRa

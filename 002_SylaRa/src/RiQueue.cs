@@ -72,6 +72,10 @@ namespace SylaRa
 			lqa.Add(q);
 			lqa_temp.Add(q);
 		}
+		public static void AddQueue(CmdRi cmd, Int32 ri, Int32 cla, Int32 chan, Int32 mes, bool post_info)
+		{
+			AddQueue((Int32)cmd, ri, cla, chan, mes, post_info);
+		}
 		//== Индекс в очереди, Команда, Ри, Класс, Канал, Буфер с данными, Количество данных
 		public static void AddQueue(Int32 cmd, Int32 ri, Int32 cla, Int32 chan, Byte[] buf, Int32 len_buf, bool post_info)
 		{
