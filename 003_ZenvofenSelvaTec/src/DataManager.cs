@@ -15,6 +15,7 @@ namespace Zenvofen.SelvaTec
         public static ProgResult progResult = ProgResult.Error;
         public static DumpState dumpState = DumpState.None;
         public static List<TemplateFileInfo> fullTemplatesList = new List<TemplateFileInfo>();
+        public static List<TemplateFileInfo> FullTemplatesList { get { return fullTemplatesList; } }
         public static List<TemplateFileInfo> avTemplateList = new List<TemplateFileInfo>();
         public	static List<TemplateFileInfo> AvailableTemplatesList = new List<TemplateFileInfo>();
         public static TemplateFileInfo CurrentTemplateInfo = null;

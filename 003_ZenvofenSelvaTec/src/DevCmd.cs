@@ -331,6 +331,20 @@ namespace Zenvofen.SelvaTec
 
 
         /// <summary>
+        /// Read Code, short dump: as ReadProC, with the size of the short dump after the code
+        /// </summary>
+        public static int ReadProC1(string nobj, int block, int size, ref byte[] dst)
+        {
+            string dblock = block.ToString();
+            int res = 5 + System.Text.Encoding.Default.GetByteCount(dblock);
+            byte[] net = System.Text.Encoding.Default.GetBytes("26NV" + nobj + ":" + res.ToString() + ",u4r=" + Sha.sha8(DataManager.GetSrvCode()) + "," + size.ToString() + ",");
+            byte[] head = System.Text.Encoding.Default.GetBytes(procmd + Sha.GetH() + "," + nobj + "," + net.Length.ToString() + ",");
+            Array.Copy(head, 0, dst, 0, head.Length);
+            Array.Copy(net, 0, dst, head.Length, net.Length);
+            return head.Length + net.Length;
+        }
+
+        /// <summary>
         /// Reads the pro.
         /// </summary>
         /// <param name="nobj">The nobj.</param>

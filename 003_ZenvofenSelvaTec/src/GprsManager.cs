@@ -122,7 +122,7 @@ namespace Zenvofen.SelvaTec
                             }
                             for (int j = 0; j < sizeblock; j++)
                                 bufgDump[blockRec * sizeblock + j] = rbuf1[j + off + 4];
-                            crc1 = Str.GetCrc16(bufgDump, blockRec * sizeblock, sizeblock);
+                            crc1 = str.GetCrc16(bufgDump, blockRec * sizeblock, sizeblock);
                             crc2 = (ushort)((rbuf1[sizeblock + off + 4] << 8) + rbuf1[sizeblock + off + 5]);
                             if (crc1 != crc2)
                             {
@@ -303,7 +303,7 @@ namespace Zenvofen.SelvaTec
                     if (bcmp(rbuf1, off, str_evstart, 8))
                     {
                         int zz = off + 11;
-                        number_of_events = Str.StrToInt(rbuf1, zz, rcnt1-zz);
+                        number_of_events = str.StrToInt(rbuf1, zz, rcnt1-zz);
                         Gclear();
                         ansok = GprsAns.Ok;
                         ansok1 = 1;
@@ -514,7 +514,7 @@ namespace Zenvofen.SelvaTec
             Str.StrToByte(ref str_evstart, "eventstart");
             Str.StrToByte(ref str_ev, "ev");
             str_proarec = Str.StrToByte("proarec");
-            Zenvofen.SelvaTec.Str.StrToByte(ref str_prorec_pass_err, "prorec,passerr");
+            Str.StrToByte(ref str_prorec_pass_err, "prorec,passerr");
             maxblock = 120;
             sizeblock = 256;
             sizeBuf = 65536;
@@ -787,7 +787,7 @@ namespace Zenvofen.SelvaTec
 
             SetCancelSignal(false);
 
-            sizePro = FormStrProg.ReadPro0(DevManager.numObj, 0, ref bufPro);
+            sizePro = DevCmd.ReadPro0(DevManager.numObj, 0, ref bufPro);
             string spro = Str.ByteToStr(bufPro, sizePro);
 
             if (CapEvent != null) CapEvent(Lang.Warn7013[Lang.lang]);
@@ -853,11 +853,11 @@ namespace Zenvofen.SelvaTec
 
             if (dumpShort)
             {
-                sizePro = FormStrProg.ReadProC1(DevManager.numObj, 0, sz, ref bufPro);
+                sizePro = DevCmd.ReadProC1(DevManager.numObj, 0, sz, ref bufPro);
             }
             else
             {
-                sizePro = FormStrProg.ReadProC(DevManager.numObj, 0, ref bufPro);
+                sizePro = DevCmd.ReadProC(DevManager.numObj, 0, ref bufPro);
             }
             string spro = Str.ByteToStr(bufPro, sizePro);
 
@@ -970,7 +970,7 @@ namespace Zenvofen.SelvaTec
                 sb1.Append("\r\nsb2 Start read all");
 
                 SetGcmd(Gcmd.ReadStream);
-                sizePro = FormStrProg.ReadPro2(DevManager.numObj, 0, ref bufPro);
+                sizePro = DevCmd.ReadPro2(DevManager.numObj, 0, ref bufPro);
                 string spro = Str.ByteToStr(bufPro, sizePro);
                 Tracex.x("read pro: {0}", spro);
                 Send(serv, port, spro, false);
@@ -1082,7 +1082,7 @@ namespace Zenvofen.SelvaTec
                 sb1.Append("\r\nsb2 Start read all");
 
                 SetGcmd(Gcmd.ReadStream);
-                sizePro = FormStrProg.ReadPro2(DevManager.numObj, 0, ref bufPro);
+                sizePro = DevCmd.ReadPro2(DevManager.numObj, 0, ref bufPro);
                 string spro = Str.ByteToStr(bufPro, sizePro);
                 Tracex.x("read pro: {0}", spro);
                 Send(serv, port, spro, false);
@@ -1190,7 +1190,7 @@ namespace Zenvofen.SelvaTec
                 {
                     SetGcmd(Gcmd.Read);
 
-                    sizePro = FormStrProg.ReadPro(DevManager.numObj, block[j], ref bufPro);
+                    sizePro = DevCmd.ReadPro(DevManager.numObj, block[j], ref bufPro);
                     string spro = Str.ByteToStr(bufPro, sizePro);
 
                     Send(serv, port, spro, false);
@@ -1271,12 +1271,12 @@ namespace Zenvofen.SelvaTec
                     if (j < n)
                     {
                         sb1.Append(cblock);
-                        sizePro = FormStrProg.WritePro(DevManager.numObj, cblock, sizeblock, Dumps.dump2, ref bufPro);
+                        sizePro = DevCmd.WritePro(DevManager.numObj, cblock, sizeblock, Dumps.dump2, ref bufPro);
                     }
                     else
                     {
                         sb1.Append("cmd end");
-                        sizePro = FormStrProg.WriteProEnd(DevManager.numObj, n, Dumps.crc2, ref bufPro);
+                        sizePro = DevCmd.WriteProEnd(DevManager.numObj, n, Dumps.crc2, ref bufPro);
                     }
                     Send(serv, port, bufPro, sizePro, false);
 
@@ -1634,7 +1634,7 @@ namespace Zenvofen.SelvaTec
 
             SetGcmd(Gcmd.Command);
 
-            sizeReq = FormStrProg.TmProg1(DevManager.numObj, ref bufReq);
+            sizeReq = DevCmd.TmProg1(DevManager.numObj, ref bufReq);
             string sreq = Str.ByteToStr(bufReq, sizeReq);
 
             Tracex.Flow("send prog tm, step 1");
@@ -1704,7 +1704,7 @@ namespace Zenvofen.SelvaTec
 
             SetCancelSignal(false);
 
-            sizePro = FormStrProg.ReadProEvents0(DevManager.numObj, 0, ref bufPro);
+            sizePro = DevCmd.ReadProEvents0(DevManager.numObj, 0, ref bufPro);
             string spro = Str.ByteToStr(bufPro, sizePro);
 
             if (CapEvent != null) CapEvent(Lang.Warn7028[Lang.lang]);
@@ -1780,7 +1780,7 @@ namespace Zenvofen.SelvaTec
                 {
                     SetGcmd(Gcmd.ReadEventOne);
 
-                    sizePro = FormStrProg.ReadProEventOne(DevManager.numObj, block[j], ref bufPro);
+                    sizePro = DevCmd.ReadProEventOne(DevManager.numObj, block[j], ref bufPro);
                     string spro = Str.ByteToStr(bufPro, sizePro);
 
                     Send(serv, port, spro, false);
@@ -1861,7 +1861,7 @@ namespace Zenvofen.SelvaTec
                 sb1.Append("\r\nsb2 Start read events");
 
                 SetGcmd(Gcmd.ReadEventsStream);
-                sizePro = FormStrProg.ReadProEventsAll(DevManager.numObj, 0, ref bufPro);
+                sizePro = DevCmd.ReadProEventsAll(DevManager.numObj, 0, ref bufPro);
                 tmp = Str.ByteToStr(bufPro, sizePro);
                 Send(serv, port, tmp, false);
 
@@ -1985,7 +1985,7 @@ namespace Zenvofen.SelvaTec
                 {
                     sb1.Append("\r\nSend block "); sb1.Append(j);
                     SetGcmd(Gcmd.Write);
-                    sizePro = FormStrProg.WritePro(DevManager.numObj, j, sizeblock, buf, ref bufPro);
+                    sizePro = DevCmd.WritePro(DevManager.numObj, j, sizeblock, buf, ref bufPro);
                     Send(serv, port, bufPro, sizePro, false);
 
                     for (int i = 0; i < 200; i++)

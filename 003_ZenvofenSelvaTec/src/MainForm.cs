@@ -340,7 +340,7 @@ namespace Zenvofen.SelvaTec
 
             TmProg.EndEvent += TmProg_EndEvent;
             tboxNumObj.Text = Settings.Default.FtpNobj;
-            Zenvofen.SelvaTec.Csv.Init(Settings.Default.FileNameCsv, Settings.Default.CsvSeparator);
+            Csv.Init(Settings.Default.FileNameCsv, Settings.Default.CsvSeparator);
             GetDevice.Init();
             Dumps.Reset();
         }

@@ -52,7 +52,7 @@ namespace Zenvofen.SelvaTec {
     /// so a full-length number carries none.
     /// </summary>
     override protected string PreDump(string v) {
-      if (v.Length > 0 && v.Length < bn) v += "B";
+      if (v.Length > 0 && v.Length < maxLen) v += "B";
       return v.Replace('+', 'A').Replace('*', 'C');
     }
     /// <summary>
@@ -100,11 +100,11 @@ namespace Zenvofen.SelvaTec {
       tb.Font = TemplateController.FontText;
       tb.Margin = TemplateController.PaddingAll;
       // Tm: Null-terminated версии: входящее значение: 24 символа, байтов 23, нужно для hex24bi соотвествия.
-      tb.MaxLength = nullTerminatedBytes ? bn-1 : bn;
+      tb.MaxLength = eol ? maxLen-1 : maxLen;
       tb.Multiline = false;
       tb.Dock = DockStyle.Left;
       // измерить размер
-      Size auf = TextRenderer.MeasureText( new string('W',bn), tb.Font);
+      Size auf = TextRenderer.MeasureText( new string('W',maxLen), tb.Font);
       // и сделать
       tb.Width = auf.Width;
       valueControls.Add(new List<Control>() { tb });
@@ -138,7 +138,7 @@ namespace Zenvofen.SelvaTec {
     /// </summary>
     private void button_Click(object sender, EventArgs e) {
       dialog.CodeTextBox0.Text = "";
-      dialog.CodeTextBox0.MaxLength = bn;
+      dialog.CodeTextBox0.MaxLength = maxLen;
       dialog.CodeTextBox0.TextChanged += new EventHandler(TextChanged);
       dialog.CodeTextBox0.PreviewKeyDown += new PreviewKeyDownEventHandler(PreviewKeyDown);
       dialog.CodeTextBox1.TextChanged += new EventHandler(TextChanged);
@@ -161,11 +161,11 @@ namespace Zenvofen.SelvaTec {
           if (checkRegex(dialog.CodeTextBox0.Text)) {
             // Length limits are checked only after the pattern passes; a pattern failure leaves
             // checkRegex's message in the dialog instead.
-            if (dialog.CodeTextBox0.Text.Length < bnMin) {
-              dialog.ErrorMessage.Text = "Количество символов меньше чем " + bnMin.ToString();
+            if (dialog.CodeTextBox0.Text.Length < minLen) {
+              dialog.ErrorMessage.Text = "Количество символов меньше чем " + minLen.ToString();
             }
-            else if (dialog.CodeTextBox0.Text.Length > bn) {
-              dialog.ErrorMessage.Text = "Количество символов больше чем " + bn.ToString();
+            else if (dialog.CodeTextBox0.Text.Length > maxLen) {
+              dialog.ErrorMessage.Text = "Количество символов больше чем " + maxLen.ToString();
             } else {
               ValueAndControl = dialog.CodeTextBox0.Text;
               return;
@@ -180,13 +180,13 @@ namespace Zenvofen.SelvaTec {
     /// "****".
     /// </summary>
     protected override void ValueToCotrol(List<Control> cc) {
-      if (s == new string('0', bn)) {
-        button.Text = new string(' ', bn);
+      if (strValue == new string('0', maxLen)) {
+        button.Text = new string(' ', maxLen);
       } else {
         if (SetUser.ShowCodes)
-          button.Text = s;
+          button.Text = strValue;
         else
-          button.Text = new string('*', bn);
+          button.Text = new string('*', maxLen);
       }
     }
 
@@ -220,7 +220,7 @@ namespace Zenvofen.SelvaTec {
     /// itself.
     /// </summary>
     protected override object ControlValue(Control c) {
-      return s;
+      return strValue;
     }
     /// <summary>
     /// Encodes s with enc and writes at most bn bytes, also limited by the room left in dump after
@@ -234,14 +234,14 @@ namespace Zenvofen.SelvaTec {
       int j;
       
       try {
-        bytes = enc.GetBytes(s);
+        bytes = encoding.GetBytes(strValue);
       } catch (Exception e) {
-        throw new FieldDumpCovertionException(this, s, e.Message);
+        throw new FieldDumpCovertionException(this, strValue, e.Message);
       }
       
       // Example: with bn = 4, s = "12" and ample room, j = 2, so only two bytes are written and
       // the rest of the field keeps its earlier contents.
-      j = Math.Min(Math.Min(bn, bytes.Length), dump.Length - startByte);
+      j = Math.Min(Math.Min(maxLen, bytes.Length), dump.Length - startByte);
 
       // проверяем, не является ли кодовое слово пустым - тогда начальные символы тоже пустые
       for (int i = 0; i < 4; i++)
@@ -280,15 +280,15 @@ namespace Zenvofen.SelvaTec {
       string str = "";
       // undump
       try {
-        byte[] bytes = new byte[bn];
-        Array.Copy(dump, startByte, bytes, 0, bn);
+        byte[] bytes = new byte[maxLen];
+        Array.Copy(dump, startByte, bytes, 0, maxLen);
         
         // проверяем, не является ли кодовое слово пустым - тогда начальные символы тоже пустые
         for (int i = 0; i < 4; i++)
           if (bytes[i] != 0 && bytes[i] != 48)
             break;  // где-то в кодовом слове обнаружен непустой символ
        
-        for (int i = 0; i < bn; i++) {
+        for (int i = 0; i < maxLen; i++) {
           if (i == 0) {
             if (bytes[i] == 0x00) bytes[i] = 0x30; // ставим символ '0' вместо нулевого
             if (bytes[i] != 0x30) bytes[i] ^= 0xCA;  // декодируем первый символ
@@ -306,7 +306,7 @@ namespace Zenvofen.SelvaTec {
 
         // Bytes past index 3 are decoded as stored, so a NUL there cuts the code short at the next
         // step.
-        str = enc.GetString(bytes, 0, bn);
+        str = encoding.GetString(bytes, 0, maxLen);
 
         int j = str.IndexOf('\x0');
         if (j >= 0) str = str.Substring(0, j);
@@ -663,7 +663,7 @@ namespace Zenvofen.SelvaTec {
     /// </summary>
     override public int BitCount {
       get {
-        return (bn / 2) * 8 + (bn % 2) * 8;
+        return (maxLen / 2) * 8 + (maxLen % 2) * 8;
       }
     }
     override protected string RegexMess { get { return "Допустимые символы: 0-9 и A-F"; } }
@@ -678,7 +678,7 @@ namespace Zenvofen.SelvaTec {
     /// <summary>
     /// Bytes needed for bn digits, rounded up: 5 digits need 3 bytes.
     /// </summary>
-    protected int bytesLen { get { return bn / 2 + bn % 2; } }
+    protected int bytesLen { get { return maxLen / 2 + maxLen % 2; } }
 
     virtual protected string PreDump(string v) { return v; }
     virtual protected string PostUndump(string v) { return v; }
@@ -692,12 +692,12 @@ namespace Zenvofen.SelvaTec {
     /// </summary>
     override protected void Dump(byte[] dump) {
       // dump
-      string str = PreDump(s);
+      string str = PreDump(strValue);
 
       // halfbytesAlignRight TRUE - if (bn > bi) && (bn % 2 == 1) (e.g., Name=9ab1, Halfbytes=3) then Unsigned:Odd?Half In: "4" => ["f0 04" OR "0f 40"] etc.
       // halfbytesAlignRight FALSE - if (bn > bi) && (bn % 2 == 1) (e.g., Name=9ab1, Halfbytes=5) then Odd?Half In: "4" => [XX 44 OR XX 40] etc.
 
-      if (halfbytesAlignRight && bn % 2 == 1) str = "0" + str;
+      if (halfbytesAlignRight && maxLen % 2 == 1) str = "0" + str;
 
       // Example: bn = 6 and str = "12345" give j = min(min(3, 3), room) = 3, so the last byte
       // written is 0x05.
@@ -716,7 +716,7 @@ namespace Zenvofen.SelvaTec {
           // FieldDumpCovertionException with the original value.
           dump[startByte + i] = Convert.ToByte(str0, 16);
         } catch (Exception e) {
-          throw new FieldDumpCovertionException(this, s, e.Message);
+          throw new FieldDumpCovertionException(this, strValue, e.Message);
         }
       }
     }
@@ -735,7 +735,7 @@ namespace Zenvofen.SelvaTec {
         int tmp = dump[startByte + i];
 
         try {
-          if (!halfbytesAlignRight && bn % 2 == 1 && bn / 2 == i) {
+          if (!halfbytesAlignRight && maxLen % 2 == 1 && maxLen / 2 == i) {
             tmp = tmp >> 4;
             str.Append(String.Format("{0:X}", tmp));
           }
