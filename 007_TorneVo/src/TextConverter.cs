@@ -350,6 +350,21 @@ static class TextConverter
         return res;
     }
 
+    // CRC-16 XMODEM (полином 0x1021) по size байтам buf с offset
+    public static ushort XModemCRC(ushort crc, byte[] buf, int offset, int size)
+    {
+        for (int i = offset; i < offset + size; i++)
+        {
+            crc ^= (ushort)(buf[i] << 8);
+            for (int j = 0; j < 8; j++)
+            {
+                if ((crc & 0x8000) != 0) crc = (ushort)((crc << 1) ^ 0x1021);
+                else crc <<= 1;
+            }
+        }
+        return crc;
+    }
+
     public static int StrToInt(string s)
     {
         int i = 0;

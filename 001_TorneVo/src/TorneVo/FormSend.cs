@@ -1176,7 +1176,7 @@ namespace TorneVo
             this.Controls.Add(this.button2);
             this.Controls.Add(this.bn1);
             this.Controls.Add(this.tb1);
-            this.Icon = ((System.Drawing.Icon)(componentResourceManager.GetObject("$this.Icon")));
+            // значка $this.Icon в ресурсах нет
             this.Name = "FormSend";
             this.Text = "FormSend";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.FormSend_FormClosing);

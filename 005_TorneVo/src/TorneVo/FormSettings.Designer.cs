@@ -271,7 +271,7 @@ namespace TorneVo
             this.Controls.Add(this.btnCancel);
             this.Controls.Add(this.btnSave);
             this.Controls.Add(this.cboxTime);
-            this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
+            // значка $this.Icon в ресурсах нет (окно без значка: ShowIcon = false)
             this.MaximizeBox = false;
             this.Name = "FormSettings";
             this.ShowIcon = false;

@@ -67,7 +67,7 @@ namespace TorneVo
             if (set.binfile != 0)  cboxBin.Checked = true;
             else cboxBin.Checked = false;
 
-            if (set.crLf != 0)  cboxLF.Checked = true;
+            if (set.CrLfFlag != 0)  cboxLF.Checked = true;
             else cboxLF.Checked = false;
 
             if (set.logViewProg != 0)  cboxLogView.Checked = true;
@@ -83,7 +83,7 @@ namespace TorneVo
                 bnSend.Visible = true;
             }
 
-            if (const_app.typeSoft == const_app.Tsoft.CydaZo)
+            if (const_app.typeSoft == const_app.Tsoft.NVKAM)
             {
                 comboBox1.Visible = false;
                 cboxLog.Visible = false;
@@ -169,8 +169,8 @@ namespace TorneVo
         //---crlf---
         private void cbLf_CheckedChanged(object sender, EventArgs e)
         {
-            if (cboxLF.Checked) set.crLf = 1;
-            else set.crLf = 0;
+            if (cboxLF.Checked) set.CrLfFlag = 1;
+            else set.CrLfFlag = 0;
             setChanged = true;
         }
         //-----view exchange----
@@ -186,7 +186,7 @@ namespace TorneVo
             SerPort.OpenPort(0);
             if (SerPort.IsOpen())
             {
-                FormCmdTest fs = new FormCmdTest();
+                FormSend fs = new FormSend();
                 fs.Show();
                 Close();
             }

@@ -53,7 +53,7 @@ namespace TorneVo
                 {
                     a[i + 3] = 0;
                 }
-                crc = Str.XModemCRC(0, a, 3, 128);
+                crc = TextConverter.XModemCRC(0, a, 3, 128);
                 a[131] = (byte)((crc >> 8) & 0xFF);
                 a[132] = (byte)(crc & 0xFF);
                 for (int i = 0; i < 133; i++)
@@ -72,7 +72,7 @@ namespace TorneVo
                     {
                         a[j + 3] = (byte)fs.ReadByte();
                     }
-                    crc = Str.XModemCRC(0, a, 3, numbyte_in_packet);
+                    crc = TextConverter.XModemCRC(0, a, 3, numbyte_in_packet);
                     a[131] = (byte)((crc >> 8) & 0xFF);
                     a[132] = (byte)(crc & 0xFF);
                     for (int j = 0; j < 133; j++)
@@ -96,7 +96,7 @@ namespace TorneVo
                     {
                         a[i + 3] = 0;
                     }
-                    crc = Str.XModemCRC(0, a, 3, numbyte_in_packet);
+                    crc = TextConverter.XModemCRC(0, a, 3, numbyte_in_packet);
                     a[131] = (byte)((crc >> 8) & 0xFF);
                     a[132] = (byte)(crc & 0xFF);
                     for (int i = 0; i < 133; i++)

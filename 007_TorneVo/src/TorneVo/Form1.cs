@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.Data;
 using System.IO;
 using System.IO.Ports;
 using System.Management;
@@ -430,6 +432,160 @@ namespace TorneVo
                 return true;
             }
             else return false;
+        }
+    }
+
+    //
+    // Главное окно: порт, связь с модулем Астра-РИ-М РР, радиосеть, таблицы зон, выходов и брелоков
+    //
+    public partial class Form1 : Form
+    {
+        UsbCdc usb = new UsbCdc();
+
+        public Form1()
+        {
+            InitializeComponent();
+        }
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            Text = const_app.strName + " " + const_app.strVersion;
+            FormReg.LoadReg();
+            Connection.Init();
+            SerPort.PortEvent = s => OnUi(() => lblPort.Text = s == "open" ? "Порт открыт" : "Порт закрыт");
+            SerPort.SendEvent = s => { if (classSet.LogViewProg != 0) OnUi(() => tbLog.AppendText(s + "\r\n")); };
+            SerPort.ChangePortEvent = s => OnUi(() => cboxPort1.Text = s);
+            RadioProgramWorker.EvHUpdLabel = s => OnUi(() => lblStatus.Text = s);
+            RadioDeviceState.EvHRfStart = dt => { dgv.DataSource = dt; dgv.Enabled = false; };
+            RadioDeviceState.OnAnswer = dt => dgv.Enabled = true;
+            RadioDeviceState.OnComboRefresh = ComboRefresh;
+            LoggerView.LogViewEvent = (b, len) => OnUi(() => AddTextBox(b, len));
+            usb.DeviceChanged += (o, a) => SerPort.check_usb_port();
+            SerPort.Init(this);
+            Devices.cboxDeviceInit(this);
+            RadioDeviceState.Init();
+            SerPort.OpenPort(0);
+        }
+
+        private void cboxPort1_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            SerPort.cboxPortChanged(cboxPort1.Text);
+        }
+
+        private void Form1_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            bgw.CancelAsync();
+            SerPort.CloseComPort();
+            FormReg.SaveReg();
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            usb.ParseMessage(ref m);
+            base.WndProc(ref m);
+        }
+
+        // события порта, обработчиков и лога приходят из других потоков
+        void OnUi(MethodInvoker a)
+        {
+            if (IsDisposed || !IsHandleCreated) return;
+            if (InvokeRequired) BeginInvoke(a); else a();
+        }
+
+        public void AddTextBox(byte[] b, int len)
+        {
+            tbLog.AppendText(TextConverter.ByteToStr(b, len));
+        }
+
+        void ComboRefresh()
+        {
+            int r = cboxRtr.SelectedIndex;
+            cboxRtr.Items.Clear();
+            for (int i = 0; i < 4; i++)
+                cboxRtr.Items.Add("РТР " + (i + 1) + (RadioDeviceState.RtrStates[i] != 0 ? "" : " (нет)"));
+            cboxRtr.SelectedIndex = r < 0 ? 0 : r;
+            cboxRtr.Enabled = miRegRtr.Enabled = RadioDeviceState.rtrPresent;
+            cboxProt.SelectedIndex = Math.Max(0, Math.Min(cboxProt.Items.Count - 1, RadioDeviceState.Protocol - 1));
+            cboxTime.SelectedIndex = Math.Max(0, Math.Min(cboxTime.Items.Count - 1, RadioDeviceState.ProgTime - RadioDeviceState.time_min));
+            cboxLitera.SelectedIndex = Math.Max(0, Math.Min(cboxLitera.Items.Count - 1, RadioDeviceState.litera - 1));
+        }
+
+        void ShowTable()
+        {
+            if (RadioDeviceState.indexTable == 0) dgv.DataSource = RadioDeviceState.dtZones;
+            else if (RadioDeviceState.indexTable == 1) dgv.DataSource = RadioDeviceState.dtOut;
+            else dgv.DataSource = RadioDeviceState.dtBrelok;
+        }
+
+        void Run(int cmd)
+        {
+            if (bgw.IsBusy) return;
+            if (!SerPort.IsOpen()) SerPort.OpenPort(0);
+            RadioDeviceState.SetNewProt(cboxProt.SelectedIndex, cboxTime.SelectedIndex, cboxRtr.SelectedIndex, cboxLitera.SelectedIndex);
+            RadioDeviceState.cmd = cmd;
+            progressBar1.Value = 0;
+            bgw.RunWorkerAsync();
+        }
+
+        // команда над выбранной строкой таблицы
+        void RunRow(int cmd)
+        {
+            if (dgv.CurrentRow == null || !dgv.Enabled) return;
+            RadioDeviceState.SetCurrentZone(RadioDeviceState.indexTable, dgv.CurrentRow.Index);
+            Run(cmd);
+        }
+
+        private void btnConnect_Click(object sender, EventArgs e) { Run(1); }
+        private void btnNet_Click(object sender, EventArgs e) { Run(4); }
+        private void miReg_Click(object sender, EventArgs e) { RunRow(RadioDeviceState.indexTable == 2 ? 6 : 2); }
+        private void miRegRtr_Click(object sender, EventArgs e) { RunRow(10); }
+        private void miDel_Click(object sender, EventArgs e) { RunRow(RadioDeviceState.indexTable == 2 ? 7 : 3); }
+        private void miDelAll_Click(object sender, EventArgs e) { Run(5); }
+
+        private void btnToggle_Click(object sender, EventArgs e)
+        {
+            RadioDeviceState.ToggleBrelok(RadioDeviceState.indexTable + 1);
+            ShowTable();
+        }
+
+        private void dgv_CellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right && e.RowIndex >= 0)
+                dgv.CurrentCell = dgv.Rows[e.RowIndex].Cells[0];
+        }
+
+        private void bgw_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        {
+            progressBar1.Value = Math.Min(100, e.ProgressPercentage);
+        }
+
+        private void bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            progressBar1.Value = 0;
+            if (e.Error != null) lblStatus.Text = e.Error.Message;
+            else if (e.Cancelled) return;
+            else if ((string)e.Result == "OK")
+            {
+                RadioDeviceState.UpdateGrid();
+                ShowTable();
+            }
+            else lblStatus.Text = (string)e.Result;
+        }
+
+        private void miSettings_Click(object sender, EventArgs e)
+        {
+            new FormSettings().ShowDialog();
+            SerPort.RestartPort();
+        }
+
+        private void miAbout_Click(object sender, EventArgs e)
+        {
+            MessageBox.Show(const_app.strAbout, const_app.strName);
+        }
+
+        private void miHelp_Click(object sender, EventArgs e)
+        {
+            MessageBox.Show(const_app.strHelp, const_app.strName);
         }
     }
 }

@@ -80,6 +80,9 @@ namespace TorneVo
             serPort.BaudRate = 1200;
             serPort.RtsEnable = true;
             serPort.DataReceived += serPort_DataReceived;
+            // под Mono событие DataReceived не приходит: тот же приём вызывает таймер
+            if (Type.GetType("Mono.Runtime") != null && monoTimer == null)
+                monoTimer = new System.Threading.Timer(MonoTick, null, 20, System.Threading.Timeout.Infinite);
             cboxPortInit(f1);                // список портов перечисляет !!!
             serPort.PortName = classSet.portName;
             serPort.BaudRate = classSet.BaudOfPort;
@@ -137,6 +140,14 @@ namespace TorneVo
         {
             RecComPort();
             RecComPort();
+        }
+
+        static System.Threading.Timer monoTimer;
+        static void MonoTick(object o)
+        {
+            if (serPort.IsOpen)
+                serPort_DataReceived(serPort, null);
+            monoTimer.Change(20, System.Threading.Timeout.Infinite);
         }
 
         // открытие COM порта
@@ -388,6 +399,8 @@ namespace TorneVo
             PortLog.PrgLog("\r\nGet ports info: ", 0, 1);
             Connection.port_usb = 0;
             Connection.str_id = "";
+            try // под Mono WMI не реализован (NotImplementedException)
+            {
             foreach (ManagementObject usb in searcher.Get())
             {
                 s = usb["Name"].ToString();
@@ -401,6 +414,8 @@ namespace TorneVo
                     break;
                 }
             }
+            }
+            catch { }
             
             if (n == 1)
             {
@@ -599,6 +614,37 @@ namespace TorneVo
             if (serPort.IsOpen)
             {
                 try { serPort.Write(b, 0, k); }
+                catch { }
+            }
+        }
+
+        // запись строки без добавления \r: \r и \n в тексте заменяются на CR и LF
+        public static void WrPortWoR(string s, int show)
+        {
+            byte[] b = new byte[544];
+            byte[] b1 = new byte[544];
+            bool slash = false;
+            int i1 = 0;
+            int n = TextConverter.StrToByte(ref b, s);
+            for (int i = 0; i < n; i++)
+            {
+                int tc = b[i];
+                if (slash)
+                {
+                    if (tc == 114) b1[i1++] = 13;  //r...CR
+                    else if (tc == 110) b1[i1++] = 10;
+                    slash = false;
+                }
+                else if (tc == 92) slash = true;
+                else b1[i1++] = (byte)tc;
+            }
+            if (show == 1)
+            {
+                SendPort(TextConverter.ByteToStr(b1, i1));
+            }
+            if (serPort.IsOpen)
+            {
+                try { serPort.Write(b1, 0, i1); }
                 catch { }
             }
         }

@@ -8,6 +8,10 @@ namespace TorneVo
         public static string strRegKey = @"Software\Zenvofen\PririZa";
         public static string strFileFilter = @"hhx files (*.hhx)|*.hhx|All files (*.*)|*.*";
         public static Tsoft typeSoft = Tsoft.PROGRF;
+        // типы устройств для прошивки (Connection.typeDev), по Devices.Dev
+        public const int DG1114 = (int)Devices.Dev.P_1114;
+        public const int DGSTM32 = (int)Devices.Dev.P_STM;
+        public const int DG535 = (int)Devices.Dev.P_SWIM;
         public static string strAbout = strName + " версия " + strVersion +
             "\r\n\r\n" +
             "Программа предназначена для настройки\r\n" +
