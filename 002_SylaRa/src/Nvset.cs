@@ -554,7 +554,7 @@ namespace SylaRa
 
             int cur = CurrentOut;
             int addr = AddrOutDump + cur * 64;
-            dump2[addr] =(byte)val;
+            dump2[addr] = (byte)unconvFout(val);
             CheckChanged();
         }
 
