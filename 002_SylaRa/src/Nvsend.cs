@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.IO.Ports;
 using System.Timers;
 using System.Threading;
+using Zenvofen.SelvaTec;
 
 namespace SylaRa
 {

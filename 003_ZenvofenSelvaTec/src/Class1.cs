@@ -10,7 +10,7 @@ using System.IO;
 
 namespace Zenvofen.SelvaTec
 {
-    class Sha
+    public class Sha
     {
         static Byte[] s_aditionalEntropy = { 0, 0, 0, 0, 0, 0 };
 
