@@ -3,10 +3,13 @@ using System.Threading;
 
 namespace Zenvofen.SelvaTec
 {
-    class DeviceDriver
+    abstract class DeviceDriver
     {
         internal const int BlockSize = 128;
         internal const int BlockSizeFast = 512;
+
+        internal abstract byte[] ReadSettings(TemplateController templateController);  // реализует DeviceTotalDriver
+        internal abstract bool Write(TemplateController templateController, byte[] buffer);
 
         internal static byte[] ReadSettingData(TemplateController templateController, int blockCount, int countDigit)
         {
