@@ -147,5 +147,21 @@ namespace Tests.SylaRa
             Call(f, "toolStripButton2_Click_2");
             Assert.Contains("БРШС-1 версия 01.05", log);
         }
+        // Новое связывание сбрасывает итог прошлого: без этого окно сразу сообщило бы "добавлен".
+        [Fact]
+        public void Pairing_NewCommandClearsLastResult()
+        {
+            Conn.RfRegAfterOk = true;
+            Call(f, "btnAdd_Click");
+            Assert.True(Conn.IsRfCmdReg());
+            Assert.False(Conn.IsRfRegAfterOk());
+            var status = Get<ToolStripStatusLabel>(f, "toolStripStatusLabel3");
+            Assert.Equal("Связывание", status.Text);
+            Call(f, "btnAdd_Click");
+            Assert.True(Conn.IsRfRegCancel());
+            Conn.RfRegAfterCancel = true;
+            Assert.True(Ui.Wait(() => status.Text == "Связывание отменено", 5000));
+            Assert.False(Conn.IsRfCmdReg());
+        }
     }
 }
