@@ -9,11 +9,12 @@ namespace SylaRa
 {
     class RfDevice
     {
-        // типы с двумя записями на один канал (вторая - с номером 1)
+        // типы с двумя записями на один канал: вторая (номер 1) - сенсор температуры (NvCla 4),
+        // ее ищут UpdRssi, RiSetVers, RiUpdSensor и GetDeviceByChanForSens
         public enum DeviceType
         {
-            BUTTON_4_TYPE = 12852,  // ПУВ
-            SENSOR_TYPE = 16688,    // Комфорт: температура и влажность
+            BUTTON_4_TYPE = 5393,   // Фотон-19
+            SENSOR_TYPE = 4625,     // Пирон-8
         }
 
         private int stat_b1; // байт состояния1 устройства
