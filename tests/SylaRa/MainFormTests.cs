@@ -26,6 +26,12 @@ namespace Tests.SylaRa
         {
             f.Close();
             f.Dispose();
+            // главное окно одно на процесс: его подписки на события связи уходят с ним
+            SerPort.StatusPortEvent = null;
+            WatchPort.ChangePortEvent = null;
+            RfDevices.EventUpdStat = null;
+            RiSend.RiConnectEvent = null;
+            RiKoords.EventUpdStatK = null;
             Registry.CurrentUser.DeleteSubKeyTree(ConstApp.strRegKey, false);
         }
 
