@@ -192,17 +192,17 @@ static class conn
         {
             if ((AnswerCnt==21)&&(bb[0]==0x64))
             {
-                strVers = str.ByteToStr(bb, 21);
+                strVers = TextConverter.ByteToStr(bb, 21);
             }
             if ((AnswerCnt>21)&&(bb[0]==0x64))
             {
                 if ((bb[21]>0x2f)&&(bb[21]<0x3a))
                 {
-                    strVers = str.ByteToStr(bb, 22);
+                    strVers = TextConverter.ByteToStr(bb, 22);
                 }
                 else
                 {
-                    strVers = str.ByteToStr(bb, 21);
+                    strVers = TextConverter.ByteToStr(bb, 21);
                 }
             }
             return;
