@@ -223,7 +223,7 @@ namespace Zenvofen.SelvaTec
             {
                 List<FileInfo> fl = new List<FileInfo>();
                 string templIdStr;
-                if( pathEn != "")
+                if( pathEn != "" && Directory.Exists(pathEn))
                 {
                   DirectoryInfo ddd = new DirectoryInfo(pathEn);
                   foreach (FileInfo fi in ddd.GetFiles("*.xml"))

@@ -348,7 +348,7 @@ namespace Zenvofen.SelvaTec {
         public static bool Gserver_v2 = false;
         private static void Language() {
             if (forceCultur == 20) {
-                if (System.Threading.Thread.CurrentThread.CurrentUICulture.Name.Substring(0, 2) == "ru") {
+                if (System.Threading.Thread.CurrentThread.CurrentUICulture.Name.StartsWith("ru")) {
                     Cultur = 1;
                 } else {
                     Cultur = 0;
@@ -534,7 +534,11 @@ namespace Zenvofen.SelvaTec {
             }
             path = System.IO.Path.GetFullPath(path);
             try {
-                System.Diagnostics.Process.Start(path);
+                // под Mono файл (не программу) открывает обработчик рабочего стола
+                if (Type.GetType("Mono.Runtime") != null)
+                    System.Diagnostics.Process.Start("xdg-open", "\"" + path + "\"");
+                else
+                    System.Diagnostics.Process.Start(path);
             } catch (Exception help_ex) {
                 LogManager.LogError("File {0} not found ({1})", path, help_ex.Message);
             }
