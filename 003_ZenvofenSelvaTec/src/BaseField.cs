@@ -455,45 +455,45 @@ namespace Zenvofen.SelvaTec
                     else if (c is NumericUpDown) (c as NumericUpDown).ValueChanged += ControlChangedHandler;
                     else if (c is ComboBox) (c as ComboBox).SelectedIndexChanged += ControlChangedHandler;
                     else if (c is DateTimePicker) (c as DateTimePicker).ValueChanged += ControlChangedHandler;
-                    else if (c is TextBox) (c as TextBox).Validated += ControlChangedHandler;
+                    else if (c is TextBox) (c as TextBox).Validated += TextBoxValidated;
                 }
         }
 
+        // изменение в контроле: проверенное значение - в поле (CheckValue сам пишет, чем значение не годится)
         protected void ControlChangedHandler(object sender, EventArgs e)
         {
+            Commit(sender as Control, false);
+        }
+
+        // текст при уходе из поля ввода: негодный заменяется значением поля
+        void TextBoxValidated(object sender, EventArgs e)
+        {
+            Commit(sender as Control, true);
+        }
+
+        void Commit(Control c, bool restore)
+        {
             TemplateController tc = TemplateController;
-            Control c = sender as Control;
             if (c == null || tc == null || tc.Loading) return;
             if (c is RadioButton && !(c as RadioButton).Checked) return;
             object v = ControlValue(c);
             if (v == null) return;
-            if (CheckValue(v))
+            bool ok = CheckValue(v);
+            if (ok && v.Equals(Value)) return;
+            if (ok) ControlToValue(c);
+            if (!ok && !restore) return;
+            tc.Loading = true;
+            try
             {
-                if (v.Equals(Value)) return;
-                ControlToValue(c);
-                tc.Loading = true;
-                try
-                {
-                    ValueToCotrol();
-                }
-                finally
-                {
-                    tc.Loading = false;
-                }
-                tc.SetChanged();
+                // остальные контролы поля (Ref) и, если значение отвергнуто, этот
+                foreach (List<Control> cc in valueControls)
+                    if (!ok || !cc.Contains(c)) ValueToCotrol(cc);
             }
-            else
+            finally
             {
-                tc.Loading = true;
-                try
-                {
-                    ValueToCotrol();
-                }
-                finally
-                {
-                    tc.Loading = false;
-                }
+                tc.Loading = false;
             }
+            if (ok) tc.SetChanged();
         }
 
         void HintMouseEnter(object sender, EventArgs e)

@@ -53,6 +53,7 @@ namespace Zenvofen.SelvaTec.Forms
         ProgressBar progress = new ProgressBar();
         Label caption = new Label();
         Thread thread;
+        volatile bool wanted;
 
         public ConnectDialog()
         {
@@ -86,10 +87,15 @@ namespace Zenvofen.SelvaTec.Forms
             else m();
         }
 
+        // окно живет в своем потоке до конца программы: поток занятого окна программы его не держит
         public void ShowInThread()
         {
-            if (thread != null && thread.IsAlive) return;
-            SerialPortManager.CancelSignal = false;
+            wanted = true;
+            if (thread != null && thread.IsAlive)
+            {
+                if (IsHandleCreated) Invoke((MethodInvoker)delegate { Show(); });
+                return;
+            }
             thread = new Thread(delegate () { Application.Run(this); });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
@@ -98,12 +104,15 @@ namespace Zenvofen.SelvaTec.Forms
 
         public void HideInThread()
         {
-            if (IsHandleCreated) Invoke((MethodInvoker)delegate { Hide(); ExitThreadCore(); });
+            wanted = false;
+            if (IsHandleCreated) Invoke((MethodInvoker)delegate { Hide(); });
         }
 
-        void ExitThreadCore()
+        // скрыть, если обмен кончился раньше, чем окно успело открыться
+        protected override void OnShown(EventArgs e)
         {
-            Application.ExitThread();
+            base.OnShown(e);
+            if (!wanted) Hide();
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)
