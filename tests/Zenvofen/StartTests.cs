@@ -201,5 +201,31 @@ namespace Tests.Zenvofen
             Settings.Default.Reload();
             Assert.Equal(0, Settings.Default.MainMenuTab);
         }
+
+        [Fact]
+        public void BadTemplate_IsRefusedWithItsMessage()
+        {
+            string src = File.ReadAllText(Path.Combine(Dir, "templates/nv1025.xml"));
+            var cases = new Dictionary<string, string>
+            {
+                // имя поля дважды
+                { src.Replace("name=\"corr\"", "name=\"delay\""), "Дублиакат имени 'delay'" },
+                // нет поля на обязательную роль
+                { src.Replace("role=\"NUMBER_OBJECT\" start=\"8\"", "start=\"8\""), "Не определено поле на роль NUMBER_OBJECT в разделе Settings" },
+                // поле за концом дампа
+                { src.Replace("<Number name=\"double\" start=\"96\"", "<Number name=\"double\" start=\"255\""), "за пределами дампа" },
+            };
+            string dir = Path.Combine(tmp, "bad");
+            Directory.CreateDirectory(dir);
+            foreach (var kv in cases)
+            {
+                File.WriteAllText(Path.Combine(dir, "nv1025.xml"), kv.Key);
+                Run(f =>
+                {
+                    Assert.Equal("", LeftButtons(f));
+                    Assert.Contains(kv.Value, Program.LogWindow.textBox.Text);
+                }, "--ru", "--templates-dir:" + dir);
+            }
+        }
     }
 }
