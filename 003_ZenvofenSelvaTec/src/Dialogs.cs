@@ -18,7 +18,7 @@ namespace Zenvofen.SelvaTec.Forms
 
         public PasscodeDialog()
         {
-            Text = "Код";
+            Text = Program.Cultur == 0 ? "Code" : "Код";
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = MaximizeBox = ShowInTaskbar = false;
@@ -134,7 +134,7 @@ namespace Zenvofen.SelvaTec.Forms
 
         public TipDialog()
         {
-            Text = "Совет";
+            Text = Program.Cultur == 0 ? "Tip" : "Совет";
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterScreen;
             MinimizeBox = MaximizeBox = ShowInTaskbar = false;
