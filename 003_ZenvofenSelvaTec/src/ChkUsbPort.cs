@@ -77,7 +77,7 @@ namespace Zenvofen.SelvaTec
 				for (; j<lens; j++)
 				{					
 					char c=s[j];
-					if(j>3 && (c<'0' || c>'9'))
+					if(j>3 && (c<'0' || c>'9') && port.StartsWith("COM"))
 						break;
 					p[j]=(byte)s[j];
 				}
@@ -118,7 +118,7 @@ namespace Zenvofen.SelvaTec
                 for (; j<lens; j++)
                 {					
                     char c=s[j];
-                    if(j>3 && (c<'0' || c>'9'))
+                    if(j>3 && (c<'0' || c>'9') && port.StartsWith("COM"))
                         break;
                     p[j]=(byte)s[j];
                 }

@@ -46,9 +46,12 @@ namespace Zenvofen.SelvaTec
                     if (DeviceDriver.Connect())
                     {
                         byte[] t = devProg.ReadSettings(templateController);
-                        Dumps.BufferDump = new byte[t.Length];
-                        for (int c = 0; c < t.Length; c++) Dumps.BufferDump[c] = t[c];
-                        Tracex.x("Dumps_BufferDump, o={0} ", Dumps.BufferDump[22]);
+                        if (t != null)
+                        {
+                            Dumps.BufferDump = new byte[t.Length];
+                            for (int c = 0; c < t.Length; c++) Dumps.BufferDump[c] = t[c];
+                            Tracex.x("Dumps_BufferDump, o={0} ", Dumps.BufferDump[22]);
+                        }
 
                         DataManager.ClrTimeBak();
                         if (Dumps.BufferDump != null)
@@ -234,7 +237,7 @@ namespace Zenvofen.SelvaTec
                 }
                 else if (DataManager.progResult == ProgResult.WriteError)
                 {
-                    MessageBox.Show(Lang.Warn4016[Lang.lang], Program.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(Lang.Warn4001[Lang.lang], Program.AppName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 else if (DataManager.progResult == ProgResult.ServiceCode)
                 {

@@ -110,14 +110,14 @@ namespace Zenvofen.SelvaTec
 
             if (!check1)
             {
-                if (DataManager.progResult == ProgResult.Success)
+                if (DataManager.progResult == ProgResult.None)
                     DataManager.progResult = ProgResult.WriteError;
                 return false;
             }
 
             if (!templateController.CheckVersion(bufferCheck, 0, BlockSize))
             {
-                if (DataManager.progResult == ProgResult.Success)
+                if (DataManager.progResult == ProgResult.None)
                     DataManager.progResult = ProgResult.DeviceMismatch;
                 return false;
             }
@@ -203,17 +203,16 @@ namespace Zenvofen.SelvaTec
                         else
                             if ("Service code" == replay1)
                             {
-                                if (DataManager.progResult == ProgResult.Success)
+                                if (DataManager.progResult == ProgResult.None)
                                     DataManager.progResult = ProgResult.ServiceCode;
                                 LogManager.LogError(Lang.Warn4013[Lang.lang]);
                                 return false;
                             }
                             else
                             {
-                                count++;
                                 if (count > 1)
                                 {
-                                    if (DataManager.progResult == ProgResult.Success)
+                                    if (DataManager.progResult == ProgResult.None)
                                         DataManager.progResult = ProgResult.WriteError;
                                     LogManager.LogError(Lang.Warn4014[Lang.lang], forCounter, blockCount, replay1);
                                     return false;
@@ -235,7 +234,7 @@ namespace Zenvofen.SelvaTec
             }
             else
             {
-                if (DataManager.progResult == ProgResult.Success)
+                if (DataManager.progResult == ProgResult.None)
                     DataManager.progResult = ProgResult.WriteError;
                 //no replay pdum
                 LogManager.LogError(Lang.Warn4017[Lang.lang], reply);
@@ -277,14 +276,14 @@ namespace Zenvofen.SelvaTec
 
             if (!check1)
             {
-                if (DataManager.progResult == ProgResult.Success)
+                if (DataManager.progResult == ProgResult.None)
                     DataManager.progResult = ProgResult.WriteError;
                 return false;
             }
 
             if (!templateController.CheckVersion(bufferCheck, 0, BlockSize))
             {
-                if (DataManager.progResult == ProgResult.Success)
+                if (DataManager.progResult == ProgResult.None)
                     DataManager.progResult = ProgResult.DeviceMismatch;
                 return false;
             }
@@ -332,14 +331,14 @@ namespace Zenvofen.SelvaTec
                 String replay1 = SerialPortManager.ReadTo("\r\n", 1000);
                 if ("Service code" == replay1)
                 {
-                    if (DataManager.progResult == ProgResult.Success)
+                    if (DataManager.progResult == ProgResult.None)
                         DataManager.progResult = ProgResult.ServiceCode;
                     LogManager.LogError(Lang.Warn4013[Lang.lang]);
                     return false;
                 }
                 else if ("OK" != replay1)
                 {
-                    if (DataManager.progResult == ProgResult.Success)
+                    if (DataManager.progResult == ProgResult.None)
                         DataManager.progResult = ProgResult.WriteError;
                     LogManager.LogError(Lang.Warn4014[Lang.lang], forCounter, blockCount, replay1);
                     return false;

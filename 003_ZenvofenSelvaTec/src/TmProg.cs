@@ -92,7 +92,7 @@ namespace Zenvofen.SelvaTec
             SerialPortManager.Close();
             if(Key == "") return Key;
 
-            while (!CancelSignal) { }
+            while (!CancelSignal) { Thread.Sleep(100); }
             return Key;
         }
         //
