@@ -33,7 +33,7 @@ namespace ZenDevice
         static string dumpFile;
         static List<byte[]> events = new List<byte[]>();
         static string eventsFile;
-        static string name = "ZD-100.05 v1.2";
+        static string name = "1025.05 v1.2";
         static string code = "";
         static string tmKey = "0100000A1B2C3D4E";
         static int digits = 0;
@@ -43,7 +43,7 @@ namespace ZenDevice
 
         static int Main(string[] args)
         {
-            int blocks = 64, type = 1, eventsCount = 3;
+            int blocks = 2, type = 0, eventsCount = 3;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 string v = args[i + 1];

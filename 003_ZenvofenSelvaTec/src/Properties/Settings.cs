@@ -28,7 +28,7 @@ namespace Zenvofen.SelvaTec.Properties
         [UserScopedSetting, DefaultSettingValue("0")]
         public string CurrentPage { get { return (string)this["CurrentPage"]; } set { this["CurrentPage"] = value; } }
 
-        [UserScopedSetting, DefaultSettingValue("")]
+        [UserScopedSetting, DefaultSettingValue("NV1025")]
         public string TemplateId { get { return (string)this["TemplateId"]; } set { this["TemplateId"] = value; } }
 
         [UserScopedSetting, DefaultSettingValue("")]

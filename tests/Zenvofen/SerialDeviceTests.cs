@@ -1,0 +1,375 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Tests.Common;
+using Xunit;
+using Zenvofen.SelvaTec;
+using Settings = Zenvofen.SelvaTec.Properties.Settings;
+
+namespace Tests.Zenvofen
+{
+    // Работа Zenvofen.SelvaTec с прибором по последовательному порту, через обработчики главного
+    // окна, DataManager/DumpManager и драйверы прибора, с заменителем прибора stubs/ZenDevice на /dev/ttyUSB9.
+    public class SerialDeviceTests : IDisposable
+    {
+        const string Port = "/dev/ttyUSB9";
+        static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        readonly string tmp = Path.Combine(Path.GetTempPath(), "zen-serial-" + Guid.NewGuid().ToString("N"));
+        Process socat;
+        List<string> shown = new List<string>();
+        Ui ui;
+
+        public SerialDeviceTests()
+        {
+            Directory.CreateDirectory(tmp);
+            Settings.Default.Reset();
+        }
+
+        public void Dispose()
+        {
+            StopDevice();
+            Settings.Default.Reset();
+            Directory.Delete(tmp, true);
+        }
+
+        string DumpFile { get { return Path.Combine(tmp, "dump.bin"); } }
+        string EventsFile { get { return Path.Combine(tmp, "events.bin"); } }
+
+        // Заменитель прибора на Port (args == null: порт без прибора).
+        void StartDevice(string args)
+        {
+            string exe = Path.GetFullPath(Path.Combine(Dir, "../../../../stubs/ZenDevice/bin/Debug/net48/ZenDevice.exe"));
+            string script = Path.Combine(tmp, "device.sh");
+            File.WriteAllText(script, "exec mono " + exe + " --dump " + DumpFile + " --events " + EventsFile + " " + args + "\n");
+            string peer = args == null ? "pty,raw,echo=0" : "EXEC:\"sh " + script + "\"";
+            var psi = new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " " + peer) { UseShellExecute = false, RedirectStandardError = true };
+            socat = Process.Start(psi);
+            socat.BeginErrorReadLine();
+            Assert.True(Ui.Wait(() => File.Exists(Port)), "no " + Port);
+            Thread.Sleep(300);
+        }
+
+        void StopDevice()
+        {
+            if (socat == null) return;
+            Process.Start("kill", socat.Id.ToString()).WaitForExit();
+            socat.WaitForExit(3000);
+            socat = null;
+            Ui.Wait(() => !File.Exists(Port), 2000);
+        }
+
+        static byte[] Dump(int blocks, params int[] byteValues)
+        {
+            byte[] d = new byte[blocks * 128];
+            for (int i = 0; i + 1 < byteValues.Length; i += 2) d[byteValues[i]] = (byte)byteValues[i + 1];
+            return d;
+        }
+
+        // Program.Main как из командной строки; act - когда главное окно показано; затем окно закрывается.
+        void Run(Action<MainForm> act, params string[] args)
+        {
+            foreach (string ev in new[] { "TemplateLoaded", "TemplatesListUpdated" })
+                typeof(DataManager).GetField(ev, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Exception err = null;
+            bool done = false;
+            int ticks = 0;
+            using (ui = new Ui(Answer))
+            using (var t = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                t.Tick += (s, e) =>
+                {
+                    MainForm f = Program.MainForm;
+                    if (done || f == null || f.IsDisposed || !f.Visible || Application.OpenForms.Cast<Form>().Any(x => x.Modal && x.Visible))
+                        return;
+                    if (++ticks < 5)
+                        return;
+                    done = true;
+                    ui.Shown.Clear();
+                    try { act(f); } catch (Exception x) { err = new Exception(x.Message + "\n" + Program.LogWindow.textBox.Text, x); }
+                    shown = new List<string>(ui.Shown);
+                    if (DataManager.templateController != null) { DataManager.templateController.ClrChanged(); DataManager.templateController.ClrChangedBak(); }
+                    f.Close();
+                };
+                t.Start();
+                typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { args.Length == 0 ? new[] { "--ru" } : args });
+            }
+            if (err != null) throw err;
+        }
+
+        // ответ теста на модальное окно программы: false - окно закрывается (Cancel)
+        Func<Form, bool> answer;
+        bool Answer(Form f) { return answer != null && answer(f); }
+
+        static void Handler(MainForm f, string name)
+        {
+            typeof(MainForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
+        }
+
+        static T Field<T>(MainForm f, string name)
+        {
+            return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+        }
+
+        // выбрать порт заменителя в списке портов программы
+        static void ChoosePort(MainForm f)
+        {
+            typeof(MainForm).GetMethod("ComPortChoice_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, null });
+            f.ComPortChoice.SelectedItem = Port;
+            Assert.Equal(Port, f.ComPortChoice.SelectedItem);
+        }
+
+        static object Value(string name)
+        {
+            return DataManager.templateController.Names[name].Value;
+        }
+
+        // выбрать шаблон в списке, как пользователь
+        static void Template(MainForm f, string display)
+        {
+            var list = f.templateComboBox;
+            list.SelectedIndex = list.FindString(display);
+            typeof(MainForm).GetMethod("templateComboBox_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
+            Assert.Equal(display, DataManager.CurrentTemplateInfo.Display);
+        }
+
+        static void Wait(Func<bool> done, string what, int ms = 20000)
+        {
+            Assert.True(Ui.Wait(done, ms), what);
+        }
+
+        // Работа 1: выбор порта заменителя и чтение настроек (Upload) - элементы показывают его дамп.
+        [Fact]
+        public void Upload_ControlsShowTheDevicesDump()
+        {
+            File.WriteAllBytes(DumpFile, Dump(2, 13, 42));
+            StartDevice("");
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1025");
+                Handler(f, "buttonSerialRead_Click");
+                Assert.Equal(DumpState.Loaded, DataManager.dumpState);
+                Assert.Equal(42, Value("delay"));
+                Assert.Contains("42", Ui.Text(f.DataRightPanel));
+            });
+            Assert.Empty(shown);
+        }
+
+        // Работа 2: запись измененных настроек (Download) - заменитель хранит новый дамп.
+        [Fact]
+        public void Download_DeviceHoldsTheNewDump()
+        {
+            File.WriteAllBytes(DumpFile, Dump(2, 13, 42));
+            StartDevice("");
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1025");
+                Handler(f, "buttonSerialRead_Click");
+                DataManager.templateController.Names["delay"].ValueAndControl = 77;
+                Handler(f, "buttonSerialWrite_Click");
+            });
+            Assert.Empty(shown);
+            byte[] d = File.ReadAllBytes(DumpFile);
+            Assert.Equal(77, d[13]);
+            Assert.Equal(256, d.Length);
+        }
+
+        // Прибор другого типа, чем в шаблоне: запись отказана ("не соответствует"), дамп прибора прежний.
+        [Fact]
+        public void Download_DeviceOfOtherTypeRefused()
+        {
+            File.WriteAllBytes(DumpFile, Dump(64, 45, 24, 13, 5));
+            StartDevice("--code 1234");
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1000 S");
+                Field<TextBox>(f, "tbServCode1").Text = "1234";
+                Handler(f, "buttonSerialWrite_Click");
+            });
+            Assert.Contains("не соответствует", string.Join("|", shown));
+            Assert.Equal(5, File.ReadAllBytes(DumpFile)[13]);
+        }
+
+        // Число блоков прибора не то, что в шаблоне: чтение отказано тем же сообщением.
+        [Fact]
+        public void Upload_BlockCountMismatchRefused()
+        {
+            File.WriteAllBytes(DumpFile, Dump(3, 13, 42));
+            StartDevice("");
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1025");
+                Handler(f, "buttonSerialRead_Click");
+                Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
+            });
+            Assert.Contains("не соответствует", string.Join("|", shown));
+        }
+
+        // Работа 3: имя прибора ("v") - программа показывает его и предлагает шаблон из devcom.xml.
+        [Fact]
+        public void DeviceName_OffersTheMappedTemplate()
+        {
+            StartDevice("--name \"1000.01 v3.7\"");
+            string question = null;
+            answer = w =>
+            {
+                question = Ui.Text(w);
+                w.DialogResult = DialogResult.Yes;
+                w.Close();
+                return true;
+            };
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1025");
+                Handler(f, "buttonGetDevice_Click");
+                Assert.Equal("NV 1000 S", DataManager.CurrentTemplateInfo.Display);
+            });
+            Assert.Contains("1000.01", question);
+            Assert.Contains("v3.7", question);
+            Assert.Contains("NV 1000 S", question);
+        }
+
+        // Работа 4: прибор с кодом сервиса - чтение и запись с верным кодом из поля кода; неверный код отказан.
+        [Fact]
+        public void ServiceCode_RightCodeReadsAndWrites_WrongRefused()
+        {
+            File.WriteAllBytes(DumpFile, Dump(64, 45, 25, 13, 42));
+            StartDevice("--code 1234");
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1000 S");
+                TextBox code = Field<TextBox>(f, "tbServCode1");
+                code.Text = "1111";
+                Handler(f, "buttonSerialRead_Click");
+                Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
+                Assert.Contains("Неправильный пароль установщика", string.Join("|", ui.Shown));
+
+                code.Text = "1234";
+                Handler(f, "buttonSerialRead_Click");
+                Assert.Equal(DumpState.Loaded, DataManager.dumpState);
+                Assert.Equal(42, Value("delay"));
+
+                ui.Shown.Clear();
+                DataManager.templateController.Names["delay"].ValueAndControl = 43;
+                code.Text = "1111";
+                Handler(f, "buttonSerialWrite_Click");
+                Assert.Contains("Неправильный пароль установщика", string.Join("|", ui.Shown));
+                Assert.Equal(42, File.ReadAllBytes(DumpFile)[13]);
+
+                ui.Shown.Clear();
+                code.Text = "1234";
+                Handler(f, "buttonSerialWrite_Click");
+                Assert.Empty(ui.Shown);
+            });
+            Assert.Equal(43, File.ReadAllBytes(DumpFile)[13]);
+        }
+
+        // Работа 5: журнал событий прибора читается и разбирается полями шаблона; очистка журнала.
+        [Fact]
+        public void Events_ReadParsedAndCleared()
+        {
+            File.WriteAllBytes(DumpFile, Dump(2, 13, 42));
+            File.WriteAllBytes(EventsFile, new byte[] { 9, 41, 5, 18, 12, 26, 15, 0, 7, 3, 0, 0, 0, 0, 1, 0 });
+            StartDevice("");
+            answer = w => { w.DialogResult = DialogResult.OK; w.Close(); return true; };
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1025");
+                Handler(f, "buttonEventsSerialRead_Click");
+                Assert.Equal(DumpState.Loaded, DataManager.eventsDumpState);
+                var ev = DataManager.eventsTemplateController.Names;
+                Assert.Equal(9, ev["ev1Hour"].Value);
+                Assert.Equal(41, ev["ev1Minute"].Value);
+                Assert.Equal(7, ev["ev1User"].Value);
+                Assert.Equal(3, ev["ev1Method"].Value);
+                Handler(f, "buttonEventsClear_Click");
+            });
+            Assert.Equal(0, new FileInfo(EventsFile).Length);
+        }
+
+        // Журнал в стиле 2025 (z25a), где шаблон его просит: записи разобраны в текст; очистка z25b.
+        [Fact]
+        public void Events2025_ReadAsTextAndCleared()
+        {
+            File.WriteAllBytes(EventsFile, new byte[] { 9, 41, 5, 18, 12, 26, 15, 0, 7, 3, 0, 0, 0, 0, 1, 0 });
+            StartDevice("");
+            answer = w => { w.DialogResult = DialogResult.OK; w.Close(); return true; };
+            string text = "";
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1000 S");
+                Assert.True(DataManager.eventsTemplateController.Info.EvCsv);
+                Assert.True(new DeviceEventsDriver().Read2025(DataManager.eventsTemplateController, ref text));
+                Handler(f, "buttonEventsClear_Click");
+            });
+            Assert.Contains("time;user;method;out", text);
+            Assert.Contains("18-12-26 09:41:05;7;RF;1", text);
+            Assert.Equal(0, new FileInfo(EventsFile).Length);
+        }
+
+        // Работа 6: ключ ТМ - окно LogTm показывает ключ; его закрытие кончает ожидание.
+        [Fact]
+        public void TmKey_LogTmShowsKey_ClosingEndsWait()
+        {
+            StartDevice("--tm 01AB34CD56EF7801");
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1000 S");
+                Handler(f, "buttonSerialConnect_Click");
+                Assert.True(Prog.Busy);
+                Form log = Application.OpenForms.OfType<LogTm>().Single();
+                Wait(() => Ui.Text(log).Contains("01AB34CD56EF7801"), "no key in LogTm");
+                Assert.True(Prog.Busy);
+                log.Close();
+                Wait(() => !Prog.Busy, "wait not ended");
+            });
+        }
+
+        // Работа 7: ConnectDialog показывает ход и отменяет идущее чтение; порт без прибора - "не обнаружено".
+        [Fact]
+        public void ConnectDialog_CancelsRead_NoDeviceFound()
+        {
+            File.WriteAllBytes(DumpFile, Dump(64, 45, 25, 13, 42));
+            StartDevice("--code 1234");
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1000 S");
+                Field<TextBox>(f, "tbServCode1").Text = "1234";
+                Form dialog = (Form)typeof(SerialPortManager).GetField("connectDialog", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                ProgressBar bar = dialog.Controls.OfType<ProgressBar>().Single();
+                int seen = 0;
+                var canceller = new Thread(() =>
+                {
+                    while (seen < 10) { Thread.Sleep(5); if (dialog.IsHandleCreated) dialog.Invoke((MethodInvoker)delegate { seen = bar.Value; }); }
+                    dialog.Invoke((MethodInvoker)delegate { dialog.Controls.OfType<Button>().Single().PerformClick(); });
+                });
+                canceller.Start();
+                Handler(f, "buttonSerialRead_Click");
+                canceller.Join();
+                Assert.Equal(ProgResult.Cancel, DataManager.progResult);
+                Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
+                Assert.Empty(ui.Shown);
+
+                StopDevice();
+                StartDevice(null);
+                Handler(f, "buttonSerialRead_Click");
+                Assert.Equal(ProgResult.DeviceAbsent, DataManager.progResult);
+                Assert.Contains("Устройство не обнаружено", string.Join("|", ui.Shown));
+            });
+        }
+    }
+}
