@@ -8,7 +8,7 @@
  *   RFA:4,режим,время,литера - создание радиосети (только без радиоустройств).
  * На команды 2..12 сразу "\rRF Astra wa", затем через 0,5 с "\rRF Astra ok" или "\rRF Astra er".
  * Команда кончается паузой в приёме (программа шлёт её без перевода строки).
- * Аргументы: типы устройств, которые ответят на следующие регистрации по порядку
+ * Аргументы: типы устройств, которые ответят на следующие регистрации зон по порядку
  * (235 - ретранслятор РТР), дальше зона - 12 (ИК), выход - 68 (СЗО), брелок - 14 (РПДУ).
  */
 using System;
@@ -134,7 +134,7 @@ class Program
     {
         if (netCreated == 0 || n >= type.Length || !Bit(en, n) || Bit(present, n) || r < 0 || r > 4 || (r > 0 && rtr[r - 1] == 0))
             return false;
-        int t = types.Count > 0 ? types.Dequeue() : defType;
+        int t = type == zoneType && types.Count > 0 ? types.Dequeue() : defType;
         if (t == 235)
         {
             if (type != zoneType) return false;
