@@ -176,7 +176,7 @@ namespace Zenvofen.SelvaTec
 			v1 = (sbyte)dump[startByte];
 			if (CheckValue(v1))
 			{
-				ValueAndBinds = v;
+				ValueAndBinds = (int)v1;
 			}
 			else
 			{

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Tests.Common;
+using Zenvofen.SelvaTec;
+using Settings = Zenvofen.SelvaTec.Properties.Settings;
+
+namespace Tests.Zenvofen
+{
+    // Zenvofen.SelvaTec, запущенная через свой Program.Main (как из командной строки), и доступ к полям шаблона.
+    static class ZenApp
+    {
+        public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+
+        // act выполняется, когда главное окно показано и модальных окон нет; handler - для окон, открытых в act.
+        public static List<string> Run(Action<MainForm> act, Func<Form, bool> handler, params string[] args)
+        {
+            Settings.Default.Reset();
+            foreach (string ev in new[] { "TemplateLoaded", "TemplatesListUpdated" })
+                typeof(DataManager).GetField(ev, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Exception err = null;
+            bool started = false;
+            int quiet = 0;
+            using (var ui = new Ui(handler))
+            using (var t = new Timer { Interval = 100 })
+            {
+                t.Tick += (s, e) =>
+                {
+                    MainForm f = Program.MainForm;
+                    // окно совета при старте: действие - когда его модальный цикл уже завершен
+                    quiet = f == null || f.IsDisposed || !f.Visible || Application.OpenForms.Cast<Form>().Any(x => x.Modal) ? 0 : quiet + 1;
+                    if (started || quiet < 3)
+                        return;
+                    started = true;
+                    try { act(f); } catch (Exception x) { err = x; }
+                    if (DataManager.templateController != null) DataManager.templateController.ClrChanged();
+                    f.Close();
+                };
+                t.Start();
+                typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { args.Length == 0 ? new[] { "--ru" } : args });
+                if (err != null) throw new Exception(err.Message, err);
+                return ui.Shown;
+            }
+        }
+
+        public static BaseField F(string name)
+        {
+            return DataManager.templateController.Names[name];
+        }
+
+        // первый контрол значения поля
+        public static Control C(string name)
+        {
+            var vc = (List<List<Control>>)typeof(BaseField).GetField("valueControls", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(F(name));
+            return vc[0][0];
+        }
+
+        // ввод в текстовое поле, как пользователь: текст, затем уход с поля (Validated)
+        public static void Type(string name, string text)
+        {
+            TextBox tb = (TextBox)C(name);
+            tb.Text = text;
+            typeof(Control).GetMethod("OnValidated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tb, new object[] { EventArgs.Empty });
+        }
+
+        public static byte[] Dump()
+        {
+            byte[] d = new byte[DataManager.templateController.DumpSize];
+            if (!DataManager.templateController.buildDumpFromFields(d)) throw new Exception("buildDumpFromFields");
+            return d;
+        }
+
+        public static void Click(MainForm f, string handler)
+        {
+            typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
+        }
+    }
+}
