@@ -120,14 +120,14 @@ namespace Zenvofen.SelvaTec
 
         protected override Object ParseValue(XmlNode node)
         {
-            return XmlUtil.GetOptionalElementTextInt(node, "value", 0, 0, choiceBits.Count);
+            return XmlUtil.GetOptionalElementTextInt(node, "value", 0, 0, choiceBits.Count - 1);
         }
 
         internal override object ParseValue(string s)
         {
             try
             {
-                return XmlUtil.IntCheck(null, null, s, 0, choiceBits.Count);
+                return XmlUtil.IntCheck(null, null, s, 0, choiceBits.Count - 1);
             } catch (InvalidAttributeValueException)
             {
                 return null;

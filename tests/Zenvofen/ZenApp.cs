@@ -68,8 +68,15 @@ namespace Tests.Zenvofen
         public static byte[] Dump()
         {
             byte[] d = new byte[DataManager.templateController.DumpSize];
-            if (!DataManager.templateController.buildDumpFromFields(d)) throw new Exception("buildDumpFromFields");
+            if (!DataManager.templateController.buildDumpFromFields(d)) { string r=""; foreach (var x in DataManager.templateController.FieldList) try { x.TryDump(d); } catch (Exception e) { r += x.Name + e; } throw new Exception("buildDumpFromFields: " + r); }
             return d;
+        }
+
+        // конец журнала программы
+        public static string Log()
+        {
+            string t = Program.LogWindow.textBox.Text;
+            return t.Substring(Math.Max(0, t.Length - 1500));
         }
 
         public static void Click(MainForm f, string handler)
