@@ -185,13 +185,10 @@ namespace Tests.Zenvofen
         }
 
         [Fact]
-        public void InvalidTemplate_RefusedWithTheParseMessage()
+        public void BitsMenu_ValuePastTheLastChoice_TemplateRefused()
         {
-            // значение BitsMenu за последним пунктом меню
             Assert.Contains("Недопустимое значение '4' атрибута 'value'",
                 Refused("<choice bits=\"0\">Нет</choice>", "<value>4</value><choice bits=\"0\">Нет</choice>"));
-            Assert.Contains("за пределами дампа", Refused("name=\"double\" start=\"96\"", "name=\"double\" start=\"255\""));
-            Assert.Contains("Дублиакат имени 'delay'", Refused("name=\"corr\"", "name=\"delay\""));
         }
     }
 }

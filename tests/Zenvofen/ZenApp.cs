@@ -20,6 +20,9 @@ namespace Tests.Zenvofen
             Settings.Default.Reset();
             foreach (string ev in new[] { "TemplateLoaded", "TemplatesListUpdated" })
                 typeof(DataManager).GetField(ev, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // таймер программы (TimerApp) запускается один раз за процесс: для каждого запуска Main - заново
+            typeof(TimerApp).GetField("started", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            TimerApp.TimerHandler = null;
             Exception err = null;
             bool started = false;
             int quiet = 0;
