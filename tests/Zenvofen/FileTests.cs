@@ -23,6 +23,8 @@ namespace Tests.Zenvofen
         public void Dispose()
         {
             Directory.Delete(tmp, true);
+            DataManager.curDumpFileName = null;     // имя открытого файла - для следующего запуска Main в этом процессе
+            global::Zenvofen.SelvaTec.Properties.Settings.Default.Reset();
         }
 
         // окно выбора файла программы (DumpManager): имя файла и OK; MessageBox с вопросом - answer

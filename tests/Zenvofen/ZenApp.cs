@@ -23,6 +23,7 @@ namespace Tests.Zenvofen
             // таймер программы (TimerApp) запускается один раз за процесс: для каждого запуска Main - заново
             typeof(TimerApp).GetField("started", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             TimerApp.TimerHandler = null;
+            Program.DebugTemplateMode = false;
             Exception err = null;
             bool started = false;
             int quiet = 0;
@@ -43,6 +44,7 @@ namespace Tests.Zenvofen
                 };
                 t.Start();
                 typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { args.Length == 0 ? new[] { "--ru" } : args });
+                Program.DebugTemplateMode = false;
                 if (err != null) throw new Exception(err.Message, err);
                 return ui.Shown;
             }
