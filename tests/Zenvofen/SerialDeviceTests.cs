@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Tests.Common;
@@ -24,8 +26,14 @@ namespace Tests.Zenvofen
         List<string> shown = new List<string>();
         Ui ui;
 
+        // /dev/ttyUSB9 один на машину: прогоны тестов из разных копий репозитория ждут друг друга
+        [DllImport("libc")]
+        static extern int flock(int fd, int operation);
+        readonly FileStream portLock = new FileStream(Path.Combine(Path.GetTempPath(), "zen-ttyUSB9.lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+
         public SerialDeviceTests()
         {
+            flock((int)portLock.SafeFileHandle.DangerousGetHandle(), 2);
             Directory.CreateDirectory(tmp);
             Settings.Default.Reset();
         }
@@ -35,6 +43,7 @@ namespace Tests.Zenvofen
             StopDevice();
             Settings.Default.Reset();
             Directory.Delete(tmp, true);
+            portLock.Dispose();
         }
 
         string DumpFile { get { return Path.Combine(tmp, "dump.bin"); } }
@@ -52,6 +61,57 @@ namespace Tests.Zenvofen
             socat.BeginErrorReadLine();
             Assert.True(Ui.Wait(() => File.Exists(Port)), "no " + Port);
             Thread.Sleep(300);
+        }
+
+        // Прибор, за который отвечает сам тест: ответы, которых заменитель не дает (неверная сумма, CRC, сбой блока).
+        // reply получает команду до "\r" (и для progXX - блок с суммой), возвращает ответ или null.
+        void StartPeer(Func<string, byte[], byte[]> reply)
+        {
+            string peer = Path.Combine(tmp, "peer");
+            var psi = new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " pty,raw,echo=0,link=" + peer) { UseShellExecute = false, RedirectStandardError = true };
+            socat = Process.Start(psi);
+            socat.BeginErrorReadLine();
+            Assert.True(Ui.Wait(() => File.Exists(Port) && File.Exists(peer)), "no " + Port);
+            var t = new Thread(() =>
+            {
+                try
+                {
+                    using (var io = new FileStream(peer, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1))
+                    using (var output = new FileStream(peer, FileMode.Open, FileAccess.Write, FileShare.ReadWrite, 1))
+                    {
+                        var line = new StringBuilder();
+                        int c;
+                        while ((c = io.ReadByte()) >= 0)
+                        {
+                            if (c != '\r') { line.Append((char)c); continue; }
+                            string cmd = line.ToString();
+                            line.Clear();
+                            byte[] block = new byte[130];
+                            if (cmd.StartsWith("prog"))
+                                for (int n = 0; n < block.Length; ) n += io.Read(block, n, block.Length - n);
+                            byte[] a = reply(cmd, block);
+                            if (a != null) { output.Write(a, 0, a.Length); output.Flush(); }
+                        }
+                    }
+                }
+                catch (Exception) { }
+            });
+            t.IsBackground = true;
+            t.Start();
+            Thread.Sleep(300);
+        }
+
+        static byte[] Bytes(params object[] parts)
+        {
+            var b = new List<byte>();
+            foreach (object p in parts) b.AddRange(p as byte[] ?? Encoding.ASCII.GetBytes((string)p));
+            return b.ToArray();
+        }
+
+        static byte[] Sum(byte[] block)
+        {
+            int sum = block.Sum(x => (int)x);
+            return new byte[] { (byte)(sum >> 8), (byte)sum };
         }
 
         void StopDevice()
@@ -135,6 +195,15 @@ namespace Tests.Zenvofen
             list.SelectedIndex = list.FindString(display);
             typeof(MainForm).GetMethod("templateComboBox_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
             Assert.Equal(display, DataManager.CurrentTemplateInfo.Display);
+        }
+
+        // ответ "Нет" на вопрос о сохранении изменений перед новым чтением
+        bool NoSave(Form w)
+        {
+            if (!Ui.Text(w).Contains("Сохранить изменения")) return false;
+            w.DialogResult = DialogResult.No;
+            w.Close();
+            return true;
         }
 
         static void Wait(Func<bool> done, string what, int ms = 20000)
@@ -369,6 +438,81 @@ namespace Tests.Zenvofen
                 Handler(f, "buttonSerialRead_Click");
                 Assert.Equal(ProgResult.DeviceAbsent, DataManager.progResult);
                 Assert.Contains("Устройство не обнаружено", string.Join("|", ui.Shown));
+            });
+        }
+
+        // Правило суммы блока: блок с неверной суммой не принят, чтение кончается "Чтение неудачно".
+        [Fact]
+        public void BlockSum_WrongSumRefused()
+        {
+            byte[] block = Dump(1, 13, 42);
+            StartPeer((cmd, b) => cmd == "M" ? Bytes("MOK\r") : cmd == "rdump" ? Bytes("02")
+                : cmd.StartsWith("read") ? Bytes(block, new byte[] { 0, 41 }, "OK\r\n") : null);
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1025");
+                Handler(f, "buttonSerialRead_Click");
+                Assert.Equal(ProgResult.ReadError, DataManager.progResult);
+                Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
+            });
+            Assert.Contains("Чтение неудачно", string.Join("|", shown));
+        }
+
+        // Быстрое чтение (brred): дамп с его CRC16 принят (заменитель), с чужим CRC16 - нет; неверный код - отказ.
+        [Fact]
+        public void FastRead_Crc16CheckedAndServiceCodeRefused()
+        {
+            File.WriteAllBytes(DumpFile, Dump(64, 45, 25, 13, 42));
+            StartDevice("--code 1234");
+            answer = NoSave;
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1000 S");
+                DataManager.templateController.Info.DumpFast = 1;
+                TextBox code = Field<TextBox>(f, "tbServCode1");
+                code.Text = "1234";
+                Handler(f, "buttonSerialRead_Click");
+                Assert.Equal(DumpState.Loaded, DataManager.dumpState);
+                Assert.Equal(42, Value("delay"));
+
+                code.Text = "1111";
+                Handler(f, "buttonSerialRead_Click");
+                Assert.Equal(ProgResult.ServiceCode, DataManager.progResult);
+
+                StopDevice();
+                StartPeer((cmd, b) => cmd == "M" ? Bytes("MOK\r") : cmd == "rdump" ? Bytes("40")
+                    : cmd.StartsWith("brred") ? Bytes(Dump(64, 45, 25, 13, 42), new byte[] { 0, 0 }) : null);
+                code.Text = "1234";
+                Handler(f, "buttonSerialRead_Click");
+                Assert.Equal(ProgResult.ReadError, DataManager.progResult);
+                Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
+            });
+        }
+
+        // Блок, не принятый прибором, пишется снова: третья попытка, как в цикле записи, удается.
+        [Fact]
+        public void Download_BlockRetriedThreeTimes()
+        {
+            var tries = new Dictionary<string, int>();
+            StartPeer((cmd, b) =>
+            {
+                if (cmd == "M") return Bytes("MOK\r");
+                if (cmd == "read00") { byte[] d = Dump(1); return Bytes(d, Sum(d), "OK\r\n"); }
+                if (cmd == "pdum02") return Bytes("OK\r\n");
+                if (!cmd.StartsWith("prog")) return null;
+                int n;
+                tries.TryGetValue(cmd, out n);
+                tries[cmd] = ++n;
+                return Bytes(n < 3 ? "Error\r\n" : "OK\r\n");
+            });
+            Run(f =>
+            {
+                ChoosePort(f);
+                Template(f, "NV 1025");
+                Handler(f, "buttonSerialWrite_Click");
+                Assert.Empty(ui.Shown);
             });
         }
     }
