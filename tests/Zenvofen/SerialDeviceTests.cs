@@ -24,7 +24,6 @@ namespace Tests.Zenvofen
         readonly string tmp = Path.Combine(Path.GetTempPath(), "zen-serial-" + Guid.NewGuid().ToString("N"));
         Process socat;
         List<string> shown = new List<string>();
-        Ui ui;
 
         // /dev/ttyUSB9 один на машину: прогоны тестов из разных копий репозитория ждут друг друга
         [DllImport("libc")]
@@ -130,44 +129,25 @@ namespace Tests.Zenvofen
             return d;
         }
 
-        // Program.Main как из командной строки; act - когда главное окно показано; затем окно закрывается.
-        void Run(Action<MainForm> act, params string[] args)
+        // Program.Main как из командной строки (ZenApp.Run); seen - окна, показанные до сих пор; answer - ответ теста на них
+        void Run(Action<MainForm> act)
         {
-            foreach (string ev in new[] { "TemplateLoaded", "TemplatesListUpdated" })
-                typeof(DataManager).GetField(ev, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Exception err = null;
-            bool done = false;
-            int ticks = 0;
-            using (ui = new Ui(Answer))
-            using (var t = new System.Windows.Forms.Timer { Interval = 100 })
+            ZenApp.Run(f =>
             {
-                t.Tick += (s, e) =>
-                {
-                    MainForm f = Program.MainForm;
-                    if (done || f == null || f.IsDisposed || !f.Visible || Application.OpenForms.Cast<Form>().Any(x => x.Modal && x.Visible))
-                        return;
-                    if (++ticks < 5)
-                        return;
-                    done = true;
-                    ui.Shown.Clear();
-                    try { act(f); } catch (Exception x) { err = new Exception(x.Message + "\n" + Program.LogWindow.textBox.Text, x); }
-                    shown = new List<string>(ui.Shown);
-                    if (DataManager.templateController != null) { DataManager.templateController.ClrChanged(); DataManager.templateController.ClrChangedBak(); }
-                    f.Close();
-                };
-                t.Start();
-                typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { args.Length == 0 ? new[] { "--ru" } : args });
-            }
-            if (err != null) throw err;
+                seen.Clear();
+                try { act(f); }
+                catch (Exception x) { throw new Exception(x.Message + "\n" + ZenApp.Log(), x); }
+                DataManager.templateController.ClrChangedBak();
+            }, w => { seen.Add(Ui.Text(w)); return answer != null && answer(w); });
+            shown = new List<string>(seen);
         }
 
-        // ответ теста на модальное окно программы: false - окно закрывается (Cancel)
+        List<string> seen = new List<string>();
         Func<Form, bool> answer;
-        bool Answer(Form f) { return answer != null && answer(f); }
 
         static void Handler(MainForm f, string name)
         {
-            typeof(MainForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
+            ZenApp.Click(f, name);
         }
 
         static T Field<T>(MainForm f, string name)
@@ -185,7 +165,7 @@ namespace Tests.Zenvofen
 
         static object Value(string name)
         {
-            return DataManager.templateController.Names[name].Value;
+            return ZenApp.F(name).Value;
         }
 
         // выбрать шаблон в списке, как пользователь
@@ -321,24 +301,24 @@ namespace Tests.Zenvofen
                 code.Text = "1111";
                 Handler(f, "buttonSerialRead_Click");
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
-                Assert.Contains("Неправильный пароль установщика", string.Join("|", ui.Shown));
+                Assert.Contains("Неправильный пароль установщика", string.Join("|", seen));
 
                 code.Text = "1234";
                 Handler(f, "buttonSerialRead_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.dumpState);
                 Assert.Equal(42, Value("delay"));
 
-                ui.Shown.Clear();
+                seen.Clear();
                 DataManager.templateController.Names["delay"].ValueAndControl = 43;
                 code.Text = "1111";
                 Handler(f, "buttonSerialWrite_Click");
-                Assert.Contains("Неправильный пароль установщика", string.Join("|", ui.Shown));
+                Assert.Contains("Неправильный пароль установщика", string.Join("|", seen));
                 Assert.Equal(42, File.ReadAllBytes(DumpFile)[13]);
 
-                ui.Shown.Clear();
+                seen.Clear();
                 code.Text = "1234";
                 Handler(f, "buttonSerialWrite_Click");
-                Assert.Empty(ui.Shown);
+                Assert.Empty(seen);
             });
             Assert.Equal(43, File.ReadAllBytes(DumpFile)[13]);
         }
@@ -420,10 +400,12 @@ namespace Tests.Zenvofen
                 Field<TextBox>(f, "tbServCode1").Text = "1234";
                 Form dialog = (Form)typeof(SerialPortManager).GetField("connectDialog", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 ProgressBar bar = dialog.Controls.OfType<ProgressBar>().Single();
-                int seen = 0;
+                int progress = 0;
+                if (dialog.IsHandleCreated) dialog.Invoke((MethodInvoker)delegate { bar.Value = 0; });
+                else bar.Value = 0;
                 var canceller = new Thread(() =>
                 {
-                    while (seen < 10) { Thread.Sleep(5); if (dialog.IsHandleCreated) dialog.Invoke((MethodInvoker)delegate { seen = bar.Value; }); }
+                    while (progress < 10) { Thread.Sleep(5); if (dialog.IsHandleCreated) dialog.Invoke((MethodInvoker)delegate { progress = bar.Value; }); }
                     dialog.Invoke((MethodInvoker)delegate { dialog.Controls.OfType<Button>().Single().PerformClick(); });
                 });
                 canceller.Start();
@@ -431,13 +413,13 @@ namespace Tests.Zenvofen
                 canceller.Join();
                 Assert.Equal(ProgResult.Cancel, DataManager.progResult);
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
-                Assert.Empty(ui.Shown);
+                Assert.Empty(seen);
 
                 StopDevice();
                 StartDevice(null);
                 Handler(f, "buttonSerialRead_Click");
                 Assert.Equal(ProgResult.DeviceAbsent, DataManager.progResult);
-                Assert.Contains("Устройство не обнаружено", string.Join("|", ui.Shown));
+                Assert.Contains("Устройство не обнаружено", string.Join("|", seen));
             });
         }
 
@@ -512,7 +494,7 @@ namespace Tests.Zenvofen
                 ChoosePort(f);
                 Template(f, "NV 1025");
                 Handler(f, "buttonSerialWrite_Click");
-                Assert.Empty(ui.Shown);
+                Assert.Empty(seen);
             });
         }
     }
