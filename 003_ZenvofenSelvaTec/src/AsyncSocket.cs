@@ -103,6 +103,8 @@ namespace Zenvofen.SelvaTec
                     if (ErrorEvent != null)
                         ErrorEvent("\r\nError disconnect ");
                 }
+                // под Mono прием, начатый на отключенном сокете, иначе завершается позже и отключает следующее соединение
+                client.Close();
                 client = null;
 
             }

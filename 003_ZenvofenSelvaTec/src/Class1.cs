@@ -34,6 +34,7 @@ namespace Zenvofen.SelvaTec
 
         public static String GetH()
         {
+            if (Pa3.IsG2Enabled()) return G2_GetH();
             StringBuilder sb = new StringBuilder();
             String t=DateTime.Now.ToString("HHmmssff");
             String p = GetP(Properties.Settings.Default.Gpass);

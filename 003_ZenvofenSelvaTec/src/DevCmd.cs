@@ -11,7 +11,8 @@ namespace Zenvofen.SelvaTec
 {
     internal static class DevCmd
     {
-        static string procmd = "procmd,";
+        // через сервер v2 заголовок тот же, что у FormStringCommands.G2_CmdHeader (логин и хеш пароля v2)
+        static string procmd { get { return Pa3.IsG2Enabled() ? "prosend,c," + Pa3.G2_login + "," : "procmd,"; } }
 
         public static int WritePro(string nobj, int block, int szBlock, byte[] src,  ref byte[] dst)
         {

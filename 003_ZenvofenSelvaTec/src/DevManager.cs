@@ -304,27 +304,27 @@ namespace Zenvofen.SelvaTec
 		{
 			// With a service code, the header block is read first. A nonzero byte at offset 45
 			// reports a device mismatch; otherwise ReadWithCode runs with the short-dump settings.
+			string str2;
 			if (DevManager.srvCode)
 			{
-				string str = GprsManager.Read0();
-				if (str == "OK")
+				str2 = GprsManager.Read0();
+				if (str2 == "OK")
 				{
 					if (GprsManager.bufgDump[45] != 0)
 					{
-						str = Lang.Warn7026[Lang.lang];
+						str2 = Lang.Warn7026[Lang.lang];
 						DataManager.progResult = ProgResult.DeviceMismatch;
 					}
 					else
 					{
-						str = GprsManager.ReadWithCode(DevManager.dumpShort, DevManager.SizeDumpShort);
+						str2 = GprsManager.ReadWithCode(DevManager.dumpShort, DevManager.SizeDumpShort);
 					}
 				}
 			}
 			else
 			{
-				string str1 = GprsManager.Read0();
+				str2 = GprsManager.Read0();
 			}
-			string str2 = "OK";
 			if (str2 == "OK")
 			{
 				// Byte 45 of the last block read is checked against the template's type before

@@ -62,8 +62,11 @@ namespace Zenvofen.SelvaTec
             GprsManager.BarEvent += OnBar;
             GprsManager.ReadEvent += OnText;
             GprsManager.SendEvent += OnText;
+            GprsManager.TmEvent += OnTm;
             DevManager.EndEvent += OnEnd;
         }
+
+        void OnTm(string s, bool ok) { OnText(s); }
 
         protected override void OnCancel()
         {
@@ -76,6 +79,7 @@ namespace Zenvofen.SelvaTec
             GprsManager.BarEvent -= OnBar;
             GprsManager.ReadEvent -= OnText;
             GprsManager.SendEvent -= OnText;
+            GprsManager.TmEvent -= OnTm;
             DevManager.EndEvent -= OnEnd;
             if (!ended) GprsManager.SetCancelSignal(true);
             DevManager.LogView = 0;
@@ -164,10 +168,14 @@ namespace Zenvofen.SelvaTec
         }
     }
 
-    // команды управления объектом через сервер GPRS (номер объекта - последний введенный)
+    // команды управления объектом через сервер GPRS (номер объекта - из главного окна):
+    // раздел (Pa3.nPart), выход (Pa3.nOut), телефон SMS и адрес сервера (настройки), версия обновления
     public class FormGCtrl : Form
     {
         ComboBox cmd = new ComboBox();
+        NumericUpDown part = new NumericUpDown(), output = new NumericUpDown();
+        TextBox phone = new TextBox(), address = new TextBox(), boot = new TextBox();
+        Label result = new Label();
 
         public FormGCtrl()
         {
@@ -175,21 +183,59 @@ namespace Zenvofen.SelvaTec
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = MaximizeBox = false;
-            ClientSize = new Size(300, 80);
+            ClientSize = new Size(300, 250);
             cmd.DropDownStyle = ComboBoxStyle.DropDownList;
             cmd.SetBounds(10, 10, 280, 22);
             foreach (DevManager.Gctrl g in Enum.GetValues(typeof(DevManager.Gctrl)))
                 if (g != DevManager.Gctrl.Null) cmd.Items.Add(g);
             cmd.SelectedIndex = 0;
-            Button send = new Button { Text = Program.Cultur == 0 ? "Send" : "Отправить", Bounds = new Rectangle(134, 46, 75, 25) };
-            Button close = new Button { Text = "Close", Bounds = new Rectangle(215, 46, 75, 25) };
+            bool en = Program.Cultur == 0;
+            string[] names = en ? new[] { "Part", "Output", "SMS phone", "Server address", "Update" } : new[] { "Раздел", "Выход", "Телефон SMS", "Адрес сервера", "Обновление" };
+            Control[] boxes = { part, output, phone, address, boot };
+            for (int i = 0; i < 5; i++)
+            {
+                Controls.Add(new Label { Text = names[i], Bounds = new Rectangle(10, 42 + i * 26, 100, 20) });
+                boxes[i].SetBounds(115, 40 + i * 26, 175, 20);
+            }
+            part.Minimum = output.Minimum = 1;
+            part.Maximum = output.Maximum = 64;
+            part.Value = Math.Max(1, Math.Min(64, Pa3.nPart));
+            output.Value = Math.Max(1, Math.Min(64, Pa3.nOut + 1));
+            phone.Text = Properties.Settings.Default.TelephonSms;
+            address.Text = Properties.Settings.Default.SlaveAddress;
+            boot.Text = Pa3.bootVers;
+            result.SetBounds(10, 172, 280, 40);
+            Button send = new Button { Text = en ? "Send" : "Отправить", Bounds = new Rectangle(134, 218, 75, 25) };
+            Button close = new Button { Text = "Close", Bounds = new Rectangle(215, 218, 75, 25) };
             send.Click += delegate
             {
                 if (DevManager.Busy) return;
-                DevManager.GprsControl(str.CheckNobj(Properties.Settings.Default.FtpNobj), (DevManager.Gctrl)cmd.SelectedItem);
+                Pa3.nPart = (int)part.Value;
+                Pa3.nOut = (int)output.Value - 1;
+                Pa3.bootVers = boot.Text;
+                Properties.Settings.Default.TelephonSms = phone.Text;
+                Properties.Settings.Default.SlaveAddress = address.Text;
+                result.Text = "";
+                string nobj = str.CheckNobj(Program.MainForm != null ? Program.MainForm.tboxNumObj.Text : Properties.Settings.Default.FtpNobj);
+                if ((DevManager.Gctrl)cmd.SelectedItem == DevManager.Gctrl.ReqStat) DevManager.ReqStatus(nobj);
+                else DevManager.GprsControl(nobj, (DevManager.Gctrl)cmd.SelectedItem);
             };
             close.Click += delegate { Close(); };
-            Controls.AddRange(new Control[] { cmd, send, close });
+            DevManager.MainCtrlEvent += OnResult;
+            Controls.AddRange(new Control[] { cmd, part, output, phone, address, boot, result, send, close });
+        }
+
+        // ответ команды или состояние объекта (событие приходит из потока DevManager)
+        void OnResult(string s)
+        {
+            if (IsDisposed) return;
+            BeginInvoke(new MethodInvoker(delegate { result.Text = s; }));
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            DevManager.MainCtrlEvent -= OnResult;
+            base.OnFormClosed(e);
         }
     }
 

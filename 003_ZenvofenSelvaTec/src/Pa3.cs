@@ -72,7 +72,7 @@ namespace Zenvofen.SelvaTec
         }
         public static void SetG2Visible(bool enabled)
         {
-            G2_visible = enabled;
+            G2_visible = enabled || Program.Gserver_v2;
             Tracex.x("Set G2_visible= {0}", enabled);
             if (!G2_visible) {
                 G2_enabled = false;

@@ -42,6 +42,8 @@ namespace Zenvofen.SelvaTec
 
 		private CheckBox checkBox2;
 
+		private Button btnPassRes;
+
 		public G2_reset()
 		{
 			this.InitializeComponent();
@@ -154,6 +156,7 @@ namespace Zenvofen.SelvaTec
 			this.btnCancel = new Button();
 			this.tbPassOld = new TextBox();
 			this.label8 = new Label();
+			this.btnPassRes = new Button();
 			this.panel3.SuspendLayout();
 			this.SuspendLayout();
 			this.toolTip1.AutoPopDelay = 5000;
@@ -235,11 +238,19 @@ namespace Zenvofen.SelvaTec
 			this.label8.Size = new Size(113, 17);
 			this.label8.TabIndex = 17;
 			this.label8.Text = "Старый пароль:";
+			this.btnPassRes.Location = new Point(9, 184);
+			this.btnPassRes.Name = "btnPassRes";
+			this.btnPassRes.Size = new Size(249, 28);
+			this.btnPassRes.TabIndex = 7;
+			this.btnPassRes.Text = "Сбросить пароль";
+			this.btnPassRes.UseVisualStyleBackColor = true;
+			this.btnPassRes.Click += new EventHandler(this.btnPassRes_Click);
 			this.AcceptButton = this.btnCancel;
 			this.AutoScaleDimensions = new SizeF(6f, 13f);
 			this.AutoScaleMode = AutoScaleMode.Font;
-			this.ClientSize = new Size(269, 192);
+			this.ClientSize = new Size(269, 222);
 			this.Controls.Add(this.panel3);
+			this.Controls.Add(this.btnPassRes);
 			this.FormBorderStyle = FormBorderStyle.FixedDialog;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;

@@ -2,7 +2,8 @@
 // it relays to. The real server, its relay to the devices and its sign-in are not rebuilt: this
 // plain TCP listener on 127.0.0.1 answers the requests as the program's own code sends and reads
 // them (GprsManager, DevManager, DevCmd, FormStringCommands, Pa3, G2_*):
-//   mono stubs/ZenGprs/bin/Debug/net48/ZenGprs.exe 5023 --pass abcd1234 --obj 1234 --size 4096 --type 5
+//   mono stubs/ZenGprs/bin/Debug/net48/ZenGprs.exe 5021,5022 --pass abcd1234 --obj 1234 --size 256
+// (one or more ports: the program's G1 and G2 settings point at 5021 and 5022 of this machine).
 // It holds, per object number, a settings dump (256-byte blocks, device type at byte 45, object
 // number at 22), event records (16 bytes), a status (version, parts, outputs), an installer code
 // and a TM key; every answer is computed from them and from what is sent (password hash, CRC16,
@@ -12,7 +13,6 @@
 // G1: "getobj"; "procmd,<time><sha1(pass+time)>,<obj>,<len>,<len bytes for the device>".
 // G2: "prosend,getobj,<login>,<hash>"; "prosend,c,<login>,<hash>,<obj>,<len>,<bytes>";
 //     "proasend,reqs|reg|chgpass|rstpass,..." (sign-up, password change and reset).
-// A procmd hash is accepted with the --pass password or the password of a signed-up user.
 // The server answers "ok" (or "error", "err1", "prorec,passerr"), then the device's answer
 // "ans<obj>:..." follows in its own segment.
 //
@@ -69,8 +69,7 @@ namespace ZenGprs
 
         static int Main(string[] args)
         {
-            if (args.Length < 1) { Console.Error.WriteLine("usage: ZenGprs PORT [options]"); return 2; }
-            int port = int.Parse(args[0]);
+            if (args.Length < 1) { Console.Error.WriteLine("usage: ZenGprs PORT[,PORT...] [options]"); return 2; }
             Device d = null;
             int size = 4096, type = 1, events = 3;
             for (int i = 1; i < args.Length; i++)
@@ -103,9 +102,27 @@ namespace ZenGprs
             }
             if (d != null) Finish(d, size, type, events);
 
-            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Console.WriteLine("ZenGprs stand-in on 127.0.0.1:{0}, {1} device(s), {2} user(s)", port, devices.Count, users.Count);
+            List<TcpListener> listeners = new List<TcpListener>();
+            foreach (string p in args[0].Split(','))
+            {
+                TcpListener l = new TcpListener(IPAddress.Loopback, int.Parse(p));
+                l.Start();
+                listeners.Add(l);
+            }
+            Console.WriteLine("ZenGprs stand-in on 127.0.0.1:{0}, {1} device(s), {2} user(s)", args[0], devices.Count, users.Count);
+            for (int i = 1; i < listeners.Count; i++)
+            {
+                TcpListener l = listeners[i];
+                Thread t = new Thread(() => Accept(l));
+                t.IsBackground = true;
+                t.Start();
+            }
+            Accept(listeners[0]);
+            return 0;
+        }
+
+        static void Accept(TcpListener listener)
+        {
             while (true)
             {
                 TcpClient c = listener.AcceptTcpClient();
@@ -228,9 +245,7 @@ namespace ZenGprs
         {
             lock (sync)
             {
-                if (pass != "" && HashOk(h, pass)) return true;
-                foreach (User u in users.Values) if (HashOk(h, u.Pass)) return true;
-                return false;
+                return pass != "" && HashOk(h, pass);
             }
         }
 
@@ -289,7 +304,8 @@ namespace ZenGprs
         static void Relay(Session s, string hash, string refuse, string nobj, byte[] body)
         {
             string cmd = Encoding.ASCII.GetString(body);
-            Console.WriteLine("<- {0}: {1}", nobj, cmd.Length > 40 ? cmd.Substring(0, 40) : cmd);
+            int shown = cmd.IndexOf(',', cmd.IndexOf('=') + 1) + 1;
+            Console.WriteLine("<- {0}: {1}", nobj, shown > 0 ? cmd.Substring(0, shown) : cmd);
             if (refuse != null) { Write(s, refuse); return; }
             Device d;
             lock (sync) devices.TryGetValue(nobj, out d);
