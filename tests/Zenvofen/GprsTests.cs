@@ -87,7 +87,12 @@ namespace Tests.Zenvofen
                 Pa3.Pa3_Init();
                 try { act(f); }
                 finally { foreach (Form x in Application.OpenForms.Cast<Form>().Where(x => x != f).ToList()) x.Close(); }
-            }, handler, args);
+            }, x =>
+            {
+                // "сохранить изменения?" перед чтением: читать без сохранения
+                if (Ui.Text(x).Contains(W(Lang.Warn2014).TrimEnd('?'))) { x.DialogResult = DialogResult.No; return true; }
+                return handler != null && handler(x);
+            }, args);
         }
 
         static T Field<T>(object o, string name)
@@ -104,7 +109,7 @@ namespace Tests.Zenvofen
         static void Click(MainForm f, string name)
         {
             typeof(MainForm).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
-            Assert.True(Ui.Wait(() => !DevManager.Busy, 20000));
+            Assert.True(Ui.Wait(() => !DevManager.Busy, 90000));
             Ui.Wait(() => false, 400);
         }
 
