@@ -29,7 +29,7 @@ namespace SylaRaPanel
         public int Level = 2, Db = 110;     // уровень связи (0x0f)
         public bool Dirty;                  // состояние изменилось, сообщить в 0x69
         public DateTime OutUntil = DateTime.MaxValue;
-        public string Pending;              // команда ждет сеанса связи спящего извещателя
+        public HashSet<string> Pending = new HashSet<string>(); // команды ждут сеанса связи спящего извещателя
 
         public Det(int cla, int chan, int type, int oug, int ser)
         {
@@ -363,12 +363,11 @@ namespace SylaRaPanel
             int t = x.Sens;
             if (x.Type == 16672)
                 return new byte[] { 0, (byte)t, (byte)(t >> 8), (byte)(t >> 16), (byte)(t >> 24) };
-            int a = Math.Abs(t) & 0x7f;
-            int sign = t < 0 ? 0x80 : 0;
+            int a = t & 0xff;   // температура - дополнительным кодом, знак в старшем бите
             if (x.Type == 16661)    // Цельсий: сотни в младшей тетраде, десятки и единицы в BCD
-                return new byte[] { 0, (byte)(sign | (a / 100)), (byte)(((a / 10 % 10) << 4) | (a % 10)) };
+                return new byte[] { 0, (byte)((a & 0x80) | ((a & 0x7f) / 100)), (byte)((((a & 0x7f) / 10 % 10) << 4) | (a & 0x7f) % 10) };
             if (x.Type == 4625 || x.Type == 5393 || x.Type == 16688)
-                return new byte[] { 0, (byte)(sign | a), 0 };
+                return new byte[] { 0, (byte)a, 0 };
             return new byte[] { 0 };
         }
 
@@ -379,12 +378,11 @@ namespace SylaRaPanel
                 || mes == 9 || mes == 19 || mes == 11))
                 return null;
             string key = mes + ":" + Hex(data, data.Length);
-            if (x.Sleeps && x.Pending != key)
+            if (x.Sleeps && !x.Pending.Remove(key))
             {
-                x.Pending = key;
+                x.Pending.Add(key);
                 return new byte[] { 7 };
             }
-            x.Pending = null;
             int v = data.Length > 1 ? data[1] : 0;
             if (setBits.ContainsKey(mes))
                 x.B3 = v != 0 ? (x.B3 | setBits[mes]) : (x.B3 & ~setBits[mes]);
