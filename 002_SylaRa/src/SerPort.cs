@@ -25,6 +25,7 @@ namespace SylaRa
 
         // ------
         static System.Timers.Timer timer = new System.Timers.Timer();
+        static System.Timers.Timer timerMono;
         static Mutex mutex = new Mutex();
 
         // ------
@@ -47,6 +48,14 @@ namespace SylaRa
             busyPortOC = 0;
             opened = false;
             timerInit();
+            // под Mono событие DataReceived не приходит: тот же прием еще и по таймеру
+            if (Type.GetType("Mono.Runtime") != null && timerMono == null)
+            {
+                timerMono = new System.Timers.Timer(10);
+                timerMono.AutoReset = false;
+                timerMono.Elapsed += (s, e) => { RecComPort(); timerMono.Start(); };
+                timerMono.Start();
+            }
         }
 
         // ------

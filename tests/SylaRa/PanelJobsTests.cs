@@ -52,14 +52,17 @@ namespace Tests.SylaRa
                 socat.Kill();
                 socat.WaitForExit();
             }
+            File.Delete(Port);
             File.Delete(image);
-            File.WriteAllText("/tmp/sy/panel.log", PanelLog());
             Registry.CurrentUser.DeleteSubKeyTree(ConstApp.strRegKey, false);
         }
 
         // socat: порт программы и заглушка панели (или второй конец пары, где никто не отвечает)
         void StartPanel(string peer = null)
         {
+            // socat, убитый сигналом, оставляет свою ссылку
+            File.Delete(Port);
+            if (peer != null) File.Delete(peer);
             string other = peer != null ? "pty,raw,echo=0,link=" + peer
                 : "EXEC:mono " + Path.Combine(Root, "stubs/SylaRaPanel/bin/Debug/net48/SylaRaPanel.exe") + " --boot-image " + image;
             var si = new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + Port + " \"" + other + "\"");
@@ -135,7 +138,7 @@ namespace Tests.SylaRa
             Assert.Equal(new[] { "БРШС-1", "БРШС-2" }, dgv2.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => (string)r.Cells[0].Value).ToArray());
             Assert.Equal("02.05 (сер.1201)", dgv2.Rows[0].Cells[1].Value);
             var types = dgv1.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[2].Value as string).Where(s => s != null).ToArray();
-            Assert.Equal(new[] { "Пирон-4", "Пирон-8 (ИК)", "Розетка", "КТС", "Цельсий", "Счетчик", "МК-РК" }, types);
+            Assert.Equal(new[] { "Пирон-4", "Пирон-8 (ИК)", "Пирон-8 (температура)", "Розетка", "КТС", "Цельсий", "Счетчик", "МК-РК" }, types);
             Assert.Equal("NV8321 v02.10.05", Get<ToolStripButton>(f, "toolStripButton1").Text);
             // уровень связи и датчики - из опроса в цикле связи
             Assert.True(Ui.Wait(() => Dev("Цельсий").StrSensValue == "T=-5°C" && Dev("Счетчик").SensValue == 1234, 40000));
@@ -317,6 +320,154 @@ namespace Tests.SylaRa
             Assert.True(Ui.Wait(() => (string)dgv1.Rows[p.Ind].Cells[1].Value == "5"));
         }
 
+        // окно настроек панели: одно действие в обработчике модального окна
+        void InPanelForm(Action<PanelForm> job)
+        {
+            bool done = false;
+            using (var ui = new Ui(w =>
+            {
+                if (!(w is PanelForm) || done) return true;
+                done = true;
+                job((PanelForm)w);
+                w.Close();
+                return true;
+            }))
+                Call(f, "toolStripButton1_Click");
+            Assert.True(done);
+        }
+
+        static string Work(PanelForm w, string button)
+        {
+            var st = Get<Label>(w, "labelStat");
+            Call(w, button);
+            Assert.True(Ui.Wait(() => Get<Button>(w, "btnRead").Enabled, 60000), st.Text);
+            return st.Text;
+        }
+
+        static void Category(PanelForm w, int set, int num)
+        {
+            Get<ListBox>(w, "lbSet").SelectedIndex = set;
+            if (num >= 0) Get<ListBox>(w, "lbNum").SelectedIndex = num;
+        }
+
+        [Fact]
+        public void PanelSettings_ReadChangeWriteAndReadAgain()
+        {
+            StartPanel();
+            f = new MainForm();
+            f.Show();
+            Application.DoEvents();
+            Call(f, "cboxPort1_Click");
+            Get<ToolStripComboBox>(f, "cboxPort1").SelectedItem = Port;
+            var log = new StringBuilder();
+            global::SylaRa.Events.StrHandler h = x => { lock (log) log.Append(x); };
+            SerPort.LogSendPortEvent += h;
+            InPanelForm(w =>
+            {
+                Get<TextBox>(w, "tbCode").Text = "11111111";
+                Assert.Equal("Настройки не прочитаны", Work(w, "btnRead_Click"));
+                Assert.Contains("неправильный пароль установщика", log.ToString());
+                Assert.False(Get<Button>(w, "btnWrite").Enabled);
+
+                Get<TextBox>(w, "tbCode").Text = "12345678";
+                Assert.Equal("Настройки прочитаны", Work(w, "btnRead_Click"));
+                Category(w, 0, -1);
+                Assert.Equal("1234", Get<TextBox>(Get<object>(w, "commanPanel"), "tbNumObj").Text);
+                Get<TextBox>(Get<object>(w, "commanPanel"), "tbNumObj").Text = "5678";
+                Category(w, 1, 5);
+                Get<CheckBox>(Get<object>(w, "zonePanel"), "cbAct").Checked = true;
+                Get<ComboBox>(Get<object>(w, "zonePanel"), "cboxType").SelectedIndex = 2;
+                Category(w, 2, 0);
+                Get<ComboBox>(Get<object>(w, "outPanel"), "cboxFout").SelectedIndex = 3;
+                Category(w, 3, 1);
+                Get<CheckBox>(Get<object>(w, "userPanel"), "cbMaster").Checked = true;
+                Category(w, 4, 0);
+                Get<ComboBox>(Get<object>(w, "sensorPanel"), "cboxType").SelectedIndex = 2;
+                Assert.True(Nvset.DumpChanged);
+                Assert.Equal("Настройки записаны", Work(w, "btnWrite_Click"));
+
+                Nvset.dump2[0x16] = 0;
+                Assert.Equal("Настройки прочитаны", Work(w, "btnRead_Click"));
+                Assert.Equal("5678", Nvset.GetNumObj());
+                Category(w, 1, 5);
+                Assert.True(Get<CheckBox>(Get<object>(w, "zonePanel"), "cbAct").Checked);
+                Assert.Equal(2, Get<ComboBox>(Get<object>(w, "zonePanel"), "cboxType").SelectedIndex);
+                Category(w, 2, 0);
+                Assert.Equal(3, Get<ComboBox>(Get<object>(w, "outPanel"), "cboxFout").SelectedIndex);
+                Category(w, 3, 1);
+                Assert.True(Get<CheckBox>(Get<object>(w, "userPanel"), "cbMaster").Checked);
+                Category(w, 4, 0);
+                Assert.Equal(2, Get<ComboBox>(Get<object>(w, "sensorPanel"), "cboxType").SelectedIndex);
+            });
+            SerPort.LogSendPortEvent -= h;
+            Assert.Contains("write: dump kept", PanelLog());
+        }
+
+        // образ .hhx: первые два байта - число блоков по 128 байт
+        static byte[] Image(int blocks)
+        {
+            byte[] img = new byte[2 + blocks * 128 - 50];
+            img[0] = (byte)(blocks >> 8);
+            img[1] = (byte)blocks;
+            for (int i = 2; i < img.Length; i++) img[i] = (byte)(i * 31);
+            return img;
+        }
+
+        // окно обновления ПО: файл выбран, "Обновить"; cancelAt - ход, на котором нажать "Отмена"
+        string Boot(string hhx, int cancelAt, out int progress)
+        {
+            string stat = null;
+            int pr = 0;
+            bool done = false;
+            using (var ui = new Ui(w =>
+            {
+                if (!(w is BootForm) || done) return true;
+                done = true;
+                typeof(BootForm).GetField("fileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(w, hhx);
+                Call(w, "btnStart_Click");
+                var bar = Get<ProgressBar>(w, "progressBar1");
+                if (cancelAt > 0)
+                {
+                    Assert.True(Ui.Wait(() => bar.Value >= cancelAt, 60000));
+                    Call(w, "btnCancel_Click");
+                }
+                Assert.True(Ui.Wait(() => Get<Label>(w, "labelStat").Text != "Обновление...", 60000));
+                stat = Get<Label>(w, "labelStat").Text;
+                pr = bar.Value;
+                w.Close();
+                return true;
+            }))
+            {
+                if (cancelAt > 0)
+                    Call(f, "MainForm_KeyDown", new KeyEventArgs(Keys.Control | Keys.P));
+                else
+                    Call(f, "toolStripMenuItem8_Click");
+            }
+            progress = pr;
+            return stat;
+        }
+
+        [Fact]
+        public void KoordUpdate_SendsImageAndCancelStops()
+        {
+            Connect();
+            string hhx = image + ".hhx";
+            byte[] img = Image(20);
+            File.WriteAllBytes(hhx, img);
+            int progress;
+            Assert.Equal("Обновление завершено", Boot(hhx, 0, out progress));
+            Assert.Equal(100, progress);
+            Assert.Equal(img, File.ReadAllBytes(image));
+            Assert.True(Ui.Wait(() => Status == "Не подключен", 15000));
+
+            // Ctrl+P: прямо в порт, без цикла связи; отмена на ходу
+            File.WriteAllBytes(hhx, Image(400));
+            Assert.Equal("Обновление отменено", Boot(hhx, 20, out progress));
+            Assert.InRange(progress, 20, 99);
+            Assert.Equal(img, File.ReadAllBytes(image));
+            File.Delete(hhx);
+        }
+
         [Fact]
         public void Upd_RefreshesAndPortWithoutDeviceEndsWithoutConnection()
         {
@@ -324,7 +475,7 @@ namespace Tests.SylaRa
             var dgv1 = Get<DataGridView>(f, "dgv1");
             dgv1.DataSource = null;
             Call(f, "tsb_upd_Click");
-            Assert.Equal(7, RfDevices.listRfDevice.Count);
+            Assert.Equal(8, RfDevices.listRfDevice.Count);
             Assert.Equal("Пирон-4", dgv1.Rows[0].Cells[2].Value);
             Call(f, "btnConnect_Click");
             Assert.True(Ui.Wait(() => Status == "Не подключен", 15000));
@@ -450,6 +601,50 @@ namespace Tests.SylaRa
             Assert.Equal(0xC2 & 0x1f, k.Litera);
             Assert.Equal(0x0C, k.IndexPeriod);
             Assert.Equal(0, k.Period);
+        }
+
+        [Fact]
+        public void DumpReply_SizeChecksumAndCodeRefusalChecked()
+        {
+            // размер дампа - по типу панели в байте 45; CRC всего дампа - старшим байтом вперед
+            byte[] d = new byte[24576 + 2];
+            d[45] = 154;
+            d[100] = 7;
+            ushort c = Crc(d, 0, 24576);
+            d[24576] = (byte)(c >> 8);
+            d[24577] = (byte)c;
+            Nvset.size_dump = 100;      // как при запуске программы
+            Nvrec.ScRec(2);
+            Nvrec.ReadMessage(d.Take(46).Select(b => b == 154 ? (byte)77 : b).ToArray(), 46);
+            Assert.True(Nvrec.RecErr);
+            Assert.False(Nvrec.WaitAnsNv);
+
+            Nvrec.ScRec(2);
+            for (int i = 0; i < d.Length; i += 4000)
+                Nvrec.ReadMessage(d.Skip(i).Take(4000).ToArray(), Math.Min(4000, d.Length - i));
+            Assert.True(Nvrec.RecAns);
+            Assert.False(Nvrec.RecErr);
+            Assert.Equal(24576, Nvset.size_dump);
+            Assert.Equal(7, Nvset.dump1[100]);
+
+            d[100] = 8;
+            Nvrec.ScRec(2);
+            Nvrec.ReadMessage(d, d.Length);
+            Assert.True(Nvrec.RecErr);
+            Assert.False(Nvrec.RecAns);
+            Assert.Equal(7, Nvset.dump1[100]);
+
+            Nvrec.ScRec(2);
+            Nvrec.ReadMessage(Encoding.ASCII.GetBytes("ee22o"), 5);
+            Assert.True(Nvrec.RecErr);
+            Nvrec.ScRec(3);
+            Nvrec.ReadMessage(Encoding.ASCII.GetBytes("e22o"), 4);
+            Assert.True(Nvrec.RecErr);
+            Assert.False(Nvrec.RecAns);
+            Nvrec.ScRec(3);
+            Nvrec.ReadMessage(Encoding.ASCII.GetBytes("OK\r\n"), 4);
+            Assert.True(Nvrec.RecAns);
+            Nvrec.ScRec(0);
         }
     }
 }
