@@ -44,6 +44,12 @@ namespace SylaRa
 			// KeyPreview lets MainForm_KeyDown see F1, Ctrl+P and Ctrl+D even when a grid or combo
 			// box has focus.
 			KeyPreview = true;
+			// Mono не вызывает *ContextMenuStripNeeded: меню таблиц по правой кнопке
+			if (Type.GetType("Mono.Runtime") != null)
+			{
+				dgv1.CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0) { var a = new DataGridViewRowContextMenuStripNeededEventArgs(e.RowIndex); dgv1_RowContextMenuStripNeeded(dgv1, a); if (a.ContextMenuStrip != null) a.ContextMenuStrip.Show(Cursor.Position); } };
+				dgv2.CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0) { var a = new DataGridViewCellContextMenuStripNeededEventArgs(e.ColumnIndex, e.RowIndex); dgv2_CellContextMenuStripNeeded(dgv2, a); if (a.ContextMenuStrip != null) a.ContextMenuStrip.Show(Cursor.Position); } };
+			}
 			Init();
 			// Handlers are attached after Init. Each handler that can be called from another
 			// thread re-posts itself to the UI thread.
