@@ -47,7 +47,7 @@ namespace Tests.Zenvofen
             };
         }
 
-        static Control[] All(Control c)
+        internal static Control[] All(Control c)
         {
             return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))).ToArray();
         }

@@ -29,5 +29,50 @@ namespace Tests.Zenvofen
                 Assert.EndsWith("Свободно 146 байт(а) и 16 бит(а)\r\n", Log());
             }, null, "--ru", "--debug-template");
         }
+
+        [Fact]
+        public void PrintPreview_ShowsTheSettingsBlocks()
+        {
+            DateTime? opened = null;
+            int pages = 0;
+            Run(f => Click(f, "buttonPrintPreview_Click"), w =>
+            {
+                var d = w as PrintPreviewDialog;
+                if (d == null) return false;
+                opened = opened ?? DateTime.Now;
+                if (DateTime.Now < opened.Value.AddSeconds(3)) return true;
+                var infos = (PreviewPageInfo[])typeof(PrintPreviewControl).GetField("page_infos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d.PrintPreviewControl);
+                pages = infos == null ? 0 : infos.Length;
+                System.Diagnostics.Process.Start("import", "-window root " + System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zen-preview.png")).WaitForExit();
+                d.Close();
+                return true;
+            }, "--ru");
+            var tables = (System.Collections.IList)typeof(MainForm).Assembly.GetType("Zenvofen.SelvaTec.PrintManager").GetField("tables", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Equal(3, tables.Count);      // три BlockGrid раздела настроек
+            Assert.True(pages >= 1);
+        }
+
+        static string Jobs()
+        {
+            var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("lpstat", "-W all -o") { UseShellExecute = false, RedirectStandardOutput = true });
+            string o = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return o;
+        }
+
+        // принтер - PDF-принтер CUPS (cups-pdf, см. README)
+        [Fact]
+        public void Print_GoesToThePrinter()
+        {
+            int before = Jobs().Split('\n').Length;
+            Run(f => Click(f, "buttonPrint_Click"), w =>
+            {
+                if (w.Text != "Print") return false;
+                Assert.Contains("PDF", Tests.Common.Ui.Text(w));
+                FileTests.All(w).OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                return true;
+            }, "--ru");
+            Assert.True(Tests.Common.Ui.Wait(() => Jobs().Split('\n').Length > before, 10000), Jobs());
+        }
     }
 }
