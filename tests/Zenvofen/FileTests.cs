@@ -113,9 +113,8 @@ namespace Tests.Zenvofen
             {
                 ((NumericUpDown)C("delay")).Value = 66;
                 Click(f, "buttonSaveAsFile_Click");
+                Choose(f, "NV 1000 S");
                 var list = (ComboBox)typeof(MainForm).GetField("templateComboBox", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-                list.SelectedIndex = list.FindString("NV 1000 S");
-                DataManager.ChangeTemplate(list.SelectedItem, true);
                 Assert.Equal("NV1000S", DataManager.templateController.Info.Id);
 
                 Click(f, "buttonOpenFile_Click");
@@ -124,6 +123,35 @@ namespace Tests.Zenvofen
                 Assert.Equal(66, F("delay").Value);
             }, Answer(() => nvp));
             Assert.Contains(shown, s => s.Contains(string.Format(Lang.Warn0004[Lang.lang], "NV1025", "NV 1025")));
+        }
+    
+        static void Choose(MainForm f, string display)
+        {
+            var list = (ComboBox)typeof(MainForm).GetField("templateComboBox", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+            list.SelectedIndex = list.FindStringExact(display);
+            DataManager.ChangeTemplate(list.SelectedItem, true);
+        }
+
+        // шаблон NV1025v2 (Csv.CheckCsv): список пользователей сохраняется в .csv и открывается из .csv
+        [Fact]
+        public void Csv_UserListSavedAndOpened()
+        {
+            string csv = Path.Combine(tmp, "users.csv");
+            Run(f =>
+            {
+                Choose(f, "NV-1025 v2");
+                Type("phone0", "+79120001");
+                ((NumericUpDown)C("out0")).Value = 3;
+                Click(f, "buttonSaveAsFile_Click");
+                Assert.Equal("id;telephon;out\r\n1;+79120001;3\r\n", File.ReadAllText(csv));
+
+                // список, правленный вне программы
+                File.WriteAllText(csv, "id;telephon;out\r\n1;+79120001;3\r\n2;5551234;2\r\n");
+                Click(f, "buttonOpenFile_Click");
+                Assert.Equal("+79120001", F("phone0").Value);
+                Assert.Equal("5551234", C("phone1").Text);
+                Assert.Equal(2, F("out1").Value);
+            }, Answer(() => csv));
         }
     }
 }

@@ -88,7 +88,7 @@ namespace Tests.Zenvofen
                 Assert.Equal(AppName + " NV 1025 (новый)", f.Text);
                 Assert.StartsWith("Zenvofen SelvaTec: configurator", f.AboutText.Text);
                 var list = f.templateComboBox;
-                Assert.Equal(new[] { "NV 1025", "NV 1000 S" }, list.Items.Cast<TemplateFileInfo>().Select(x => x.Display));
+                Assert.Equal(new[] { "NV-1025 v2", "NV 1025", "NV 1000 S" }, list.Items.Cast<TemplateFileInfo>().Select(x => x.Display));
                 Assert.Equal(TemplateState.TemplateLoaded, DataManager.templateController.State);
                 Assert.Equal("Прибор", LeftButtons(f));
                 Assert.Contains("Задержка, с", Ui.Text(f.DataRightPanel));

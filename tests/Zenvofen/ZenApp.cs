@@ -18,6 +18,7 @@ namespace Tests.Zenvofen
         public static List<string> Run(Action<MainForm> act, Func<Form, bool> handler, params string[] args)
         {
             Settings.Default.Reset();
+            Settings.Default.TemplateId = "NV1025";     // шаблон при старте, как у нового пользователя
             foreach (string ev in new[] { "TemplateLoaded", "TemplatesListUpdated" })
                 typeof(DataManager).GetField(ev, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             // таймер программы (TimerApp) запускается один раз за процесс: для каждого запуска Main - заново
