@@ -234,8 +234,10 @@ namespace Zenvofen.SelvaTec {
 
 
         dialog.Document = printDump;
+        PrintController printController = printDump.PrintController;
 
         dialog.ShowDialog();
+        printDump.PrintController = printController; // Mono оставляет документу контроллер просмотра: печать после просмотра ушла бы в просмотр
 
         Properties.Settings.Default.PrintPreviewLocation = dialog.Location;
         Properties.Settings.Default.PrintPreviewSize = dialog.Size;

@@ -65,8 +65,16 @@ namespace Tests.Zenvofen
         public void Print_GoesToThePrinter()
         {
             int before = Jobs().Split('\n').Length;
-            Run(f => Click(f, "buttonPrint_Click"), w =>
+            // как пользователь: сначала просмотр, затем печать
+            Run(f => { Click(f, "buttonPrintPreview_Click"); Click(f, "buttonPrint_Click"); }, w =>
             {
+                if (w is PrintPreviewDialog)
+                {
+                    // закрыть, когда страница построена
+                    if (typeof(PrintPreviewControl).GetField("page_infos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(((PrintPreviewDialog)w).PrintPreviewControl) != null)
+                        w.Close();
+                    return true;
+                }
                 if (w.Text != "Print") return false;
                 Assert.Contains("PDF", Tests.Common.Ui.Text(w));
                 FileTests.All(w).OfType<Button>().First(b => b.Text == "OK").PerformClick();
