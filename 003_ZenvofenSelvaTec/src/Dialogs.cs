@@ -47,56 +47,47 @@ namespace Zenvofen.SelvaTec.Forms
         }
     }
 
-    // ход обмена с устройством; окно живет в своем потоке, Cancel ставит SerialPortManager.CancelSignal
-    public class ConnectDialog : Form
+    // ход обмена с устройством: окно в своем потоке на время обмена (ShowInThread..HideInThread), Cancel ставит
+    // SerialPortManager.CancelSignal; после обмена поток кончается (под Mono живой второй поток окон забирает
+    // события X-сервера, которых ждет главный поток)
+    public class ConnectDialog
     {
-        ProgressBar progress = new ProgressBar();
-        Label caption = new Label();
+        Form window;
+        Label caption;
+        ProgressBar progress;
+        string text = "";
+        int value;
         Thread thread;
         volatile bool wanted;
-
-        public ConnectDialog()
-        {
-            Text = Program.AppName;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.Manual;
-            Location = Properties.Settings.Default.ConnectDialogLocation;
-            MinimizeBox = MaximizeBox = ShowInTaskbar = false;
-            TopMost = true;
-            ClientSize = new Size(320, 100);
-            caption.SetBounds(10, 10, 300, 20);
-            progress.SetBounds(10, 36, 300, 20);
-            Button cancel = new Button { Text = "Cancel", Bounds = new Rectangle(235, 66, 75, 25) };
-            cancel.Click += delegate { SerialPortManager.CancelSignal = true; };
-            Controls.AddRange(new Control[] { caption, progress, cancel });
-        }
+        public Point Location = Properties.Settings.Default.ConnectDialogLocation;
 
         public void SetProgress(int v)
         {
-            Run(delegate { progress.Value = Math.Max(0, Math.Min(100, v)); });
+            value = Math.Max(0, Math.Min(100, v));
+            Run(delegate { progress.Value = value; });
         }
 
         public void SetCaption(string s)
         {
-            Run(delegate { caption.Text = s; });
+            text = s;
+            Run(delegate { caption.Text = text; });
         }
 
         void Run(MethodInvoker m)
         {
-            if (IsHandleCreated) BeginInvoke(m);
-            else m();
+            Form w = window;
+            if (w != null && w.IsHandleCreated)
+                try { w.BeginInvoke(m); } catch (InvalidOperationException) { }     // окно уже закрыто
         }
 
-        // окно живет в своем потоке до конца программы: поток занятого окна программы его не держит
+        // поток занятого окна программы окно обмена не держит
         public void ShowInThread()
         {
+            if (wanted && thread != null && thread.IsAlive) return;
             wanted = true;
-            if (thread != null && thread.IsAlive)
-            {
-                if (IsHandleCreated) Invoke((MethodInvoker)delegate { Show(); });
-                return;
-            }
-            thread = new Thread(delegate () { Application.Run(this); });
+            if (thread != null) thread.Join();     // окно прошлого обмена закрывается
+            value = 0;
+            thread = new Thread(delegate () { Application.Run(Create()); window = null; });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -105,24 +96,27 @@ namespace Zenvofen.SelvaTec.Forms
         public void HideInThread()
         {
             wanted = false;
-            if (IsHandleCreated) Invoke((MethodInvoker)delegate { Hide(); });
+            Run(delegate { window.Close(); });
+            if (thread != null) thread.Join(2000);     // окна других потоков после обмена не остается
         }
 
-        // скрыть, если обмен кончился раньше, чем окно успело открыться
-        protected override void OnShown(EventArgs e)
+        Form Create()
         {
-            base.OnShown(e);
-            if (!wanted) Hide();
-        }
-
-        protected override void OnFormClosing(FormClosingEventArgs e)
-        {
-            if (e.CloseReason == CloseReason.UserClosing)
-            {
-                SerialPortManager.CancelSignal = true;
-                e.Cancel = true;
-            }
-            base.OnFormClosing(e);
+            Form w = new Form { Text = Program.AppName, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.Manual, Location = Location };
+            w.MinimizeBox = w.MaximizeBox = w.ShowInTaskbar = false;
+            w.TopMost = true;
+            w.ClientSize = new Size(320, 100);
+            caption = new Label { Text = text, Bounds = new Rectangle(10, 10, 300, 20) };
+            progress = new ProgressBar { Value = value, Bounds = new Rectangle(10, 36, 300, 20) };
+            Button cancel = new Button { Text = "Cancel", Bounds = new Rectangle(235, 66, 75, 25) };
+            cancel.Click += delegate { SerialPortManager.CancelSignal = true; };
+            w.Controls.AddRange(new Control[] { caption, progress, cancel });
+            w.Shown += delegate { if (!wanted) w.Close(); };     // обмен кончился раньше, чем окно открылось
+            w.LocationChanged += delegate { Location = w.Location; };
+            // закрыть окно во время обмена - отменить обмен
+            w.FormClosing += (s, e) => { if (wanted) { SerialPortManager.CancelSignal = true; e.Cancel = true; } };
+            window = w;
+            return w;
         }
     }
 

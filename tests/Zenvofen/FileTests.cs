@@ -28,7 +28,7 @@ namespace Tests.Zenvofen
         }
 
         // окно выбора файла программы (DumpManager): имя файла и OK; MessageBox с вопросом - answer
-        static Func<Form, bool> Answer(Func<string> file, DialogResult answer = DialogResult.Yes)
+        internal static Func<Form, bool> Answer(Func<string> file, DialogResult answer = DialogResult.Yes)
         {
             return w =>
             {

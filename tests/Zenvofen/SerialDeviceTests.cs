@@ -323,14 +323,16 @@ namespace Tests.Zenvofen
             Assert.Equal(43, File.ReadAllBytes(DumpFile)[13]);
         }
 
-        // Работа 5: журнал событий прибора читается и разбирается полями шаблона; очистка журнала.
+        // Работа 5: журнал событий прибора читается и разбирается полями шаблона, сохраняется в файл
+        // (вкладка "События": Сохранить как) и открывается из него при следующем запуске; очистка журнала.
         [Fact]
-        public void Events_ReadParsedAndCleared()
+        public void Events_ReadParsedSavedOpenedAndCleared()
         {
+            string evFile = Path.Combine(tmp, "events.nvp");
             File.WriteAllBytes(DumpFile, Dump(2, 13, 42));
             File.WriteAllBytes(EventsFile, new byte[] { 9, 41, 5, 18, 12, 26, 15, 0, 7, 3, 0, 0, 0, 0, 1, 0 });
             StartDevice("");
-            answer = w => { w.DialogResult = DialogResult.OK; w.Close(); return true; };
+            answer = FileTests.Answer(() => evFile, DialogResult.OK);
             Run(f =>
             {
                 ChoosePort(f);
@@ -342,27 +344,39 @@ namespace Tests.Zenvofen
                 Assert.Equal(41, ev["ev1Minute"].Value);
                 Assert.Equal(7, ev["ev1User"].Value);
                 Assert.Equal(3, ev["ev1Method"].Value);
+                Handler(f, "buttonEventsSaveAs_Click");
                 Handler(f, "buttonEventsClear_Click");
             });
             Assert.Equal(0, new FileInfo(EventsFile).Length);
+            Assert.Equal("NVP?", Encoding.ASCII.GetString(File.ReadAllBytes(evFile), 0, 4));
+            Run(f =>
+            {
+                Template(f, "NV 1025");
+                Assert.NotEqual(9, DataManager.eventsTemplateController.Names["ev1Hour"].Value);
+                Handler(f, "buttonEventsOpen_Click");
+                Assert.Equal(DumpState.Loaded, DataManager.eventsDumpState);
+                Assert.Equal(9, DataManager.eventsTemplateController.Names["ev1Hour"].Value);
+                Assert.Equal(7, DataManager.eventsTemplateController.Names["ev1User"].Value);
+            });
         }
 
-        // Журнал в стиле 2025 (z25a), где шаблон его просит: записи разобраны в текст; очистка z25b.
+        // Журнал в стиле 2025 (z25a), где шаблон его просит: записи разобраны в текст и сохранены таблицей .csv; очистка z25b.
         [Fact]
-        public void Events2025_ReadAsTextAndCleared()
+        public void Events2025_ReadAsTextSavedAndCleared()
         {
+            string csv = Path.Combine(tmp, "events.csv");
             File.WriteAllBytes(EventsFile, new byte[] { 9, 41, 5, 18, 12, 26, 15, 0, 7, 3, 0, 0, 0, 0, 1, 0 });
             StartDevice("");
-            answer = w => { w.DialogResult = DialogResult.OK; w.Close(); return true; };
-            string text = "";
+            answer = FileTests.Answer(() => csv, DialogResult.OK);
             Run(f =>
             {
                 ChoosePort(f);
                 Template(f, "NV 1000 S");
                 Assert.True(DataManager.eventsTemplateController.Info.EvCsv);
-                Assert.True(new DeviceEventsDriver().Read2025(DataManager.eventsTemplateController, ref text));
+                Handler(f, "buttonEventsSerialRead_Click");
                 Handler(f, "buttonEventsClear_Click");
             });
+            string text = File.ReadAllText(csv);
             Assert.Contains("time;user;method;out", text);
             Assert.Contains("18-12-26 09:41:05;7;RF;1", text);
             Assert.Equal(0, new FileInfo(EventsFile).Length);
@@ -398,14 +412,18 @@ namespace Tests.Zenvofen
                 ChoosePort(f);
                 Template(f, "NV 1000 S");
                 Field<TextBox>(f, "tbServCode1").Text = "1234";
-                Form dialog = (Form)typeof(SerialPortManager).GetField("connectDialog", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                ProgressBar bar = dialog.Controls.OfType<ProgressBar>().Single();
+                object cd = typeof(SerialPortManager).GetField("connectDialog", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                FieldInfo window = cd.GetType().GetField("window", BindingFlags.NonPublic | BindingFlags.Instance);
                 int progress = 0;
-                if (dialog.IsHandleCreated) dialog.Invoke((MethodInvoker)delegate { bar.Value = 0; });
-                else bar.Value = 0;
                 var canceller = new Thread(() =>
                 {
-                    while (progress < 10) { Thread.Sleep(5); if (dialog.IsHandleCreated) dialog.Invoke((MethodInvoker)delegate { progress = bar.Value; }); }
+                    Form dialog = null;
+                    while (progress < 10)
+                    {
+                        Thread.Sleep(5);
+                        dialog = (Form)window.GetValue(cd);
+                        if (dialog != null && dialog.IsHandleCreated) dialog.Invoke((MethodInvoker)delegate { progress = dialog.Controls.OfType<ProgressBar>().Single().Value; });
+                    }
                     dialog.Invoke((MethodInvoker)delegate { dialog.Controls.OfType<Button>().Single().PerformClick(); });
                 });
                 canceller.Start();
