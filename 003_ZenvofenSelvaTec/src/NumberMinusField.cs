@@ -102,7 +102,7 @@ namespace Zenvofen.SelvaTec
 			ctrl.Minimum = (decimal)min / (decimal)valueFactor;
 			ctrl.Maximum = (decimal)max / (decimal)valueFactor;
 			ctrl.Increment = (decimal)inc / (decimal)valueFactor;
-            ctrl.AutoSize = true;
+            ctrl.AutoSize = Type.GetType("Mono.Runtime") == null;   // Mono's NumericUpDown with AutoSize collapses to a few pixels
 			ctrl.DecimalPlaces = decimalPlaces;
 			ctrl.Padding = TemplateController.PaddingLeft;
 			this.valueControls.Add(new List<Control> { (Control)ctrl });

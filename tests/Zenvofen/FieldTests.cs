@@ -29,6 +29,7 @@ namespace Tests.Zenvofen
                 Assert.Equal(42m, ((NumericUpDown)C("delay")).Value);
                 Assert.Equal(-5, F("corr").Value);
                 Assert.Equal(-5m, ((NumericUpDown)C("corr")).Value);
+                Assert.True(C("delay").Height > 10 && C("corr").Height > 10, "number controls collapsed");
                 Assert.True(((CheckBox)C("armed")).Checked);
                 Assert.True(((RadioButton)C("mode").Parent.Controls[1]).Checked);
                 Assert.Equal("Датчик", ((ComboBox)C("kind")).Text);
