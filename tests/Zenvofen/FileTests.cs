@@ -113,23 +113,15 @@ namespace Tests.Zenvofen
             {
                 ((NumericUpDown)C("delay")).Value = 66;
                 Click(f, "buttonSaveAsFile_Click");
-                Choose(f, "NV 1000 S");
-                var list = (ComboBox)typeof(MainForm).GetField("templateComboBox", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                Template(f, "NV 1000 S");
                 Assert.Equal("NV1000S", DataManager.templateController.Info.Id);
 
                 Click(f, "buttonOpenFile_Click");
                 Assert.Equal("NV1025", DataManager.templateController.Info.Id);
-                Assert.Equal("NV 1025", list.Text);
+                Assert.Equal("NV 1025", f.templateComboBox.Text);
                 Assert.Equal(66, F("delay").Value);
             }, Answer(() => nvp));
             Assert.Contains(shown, s => s.Contains(string.Format(Lang.Warn0004[Lang.lang], "NV1025", "NV 1025")));
-        }
-    
-        static void Choose(MainForm f, string display)
-        {
-            var list = (ComboBox)typeof(MainForm).GetField("templateComboBox", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-            list.SelectedIndex = list.FindStringExact(display);
-            DataManager.ChangeTemplate(list.SelectedItem, true);
         }
 
         // шаблон NV1025v2 (Csv.CheckCsv): список пользователей сохраняется в .csv и открывается из .csv
@@ -139,7 +131,7 @@ namespace Tests.Zenvofen
             string csv = Path.Combine(tmp, "users.csv");
             Run(f =>
             {
-                Choose(f, "NV-1025 v2");
+                Template(f, "NV-1025 v2");
                 Type("phone0", "+79120001");
                 ((NumericUpDown)C("out0")).Value = 3;
                 Click(f, "buttonSaveAsFile_Click");

@@ -168,15 +168,6 @@ namespace Tests.Zenvofen
             return ZenApp.F(name).Value;
         }
 
-        // выбрать шаблон в списке, как пользователь
-        static void Template(MainForm f, string display)
-        {
-            var list = f.templateComboBox;
-            list.SelectedIndex = list.FindString(display);
-            typeof(MainForm).GetMethod("templateComboBox_SelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
-            Assert.Equal(display, DataManager.CurrentTemplateInfo.Display);
-        }
-
         // ответ "Нет" на вопрос о сохранении изменений перед новым чтением
         bool NoSave(Form w)
         {
@@ -200,7 +191,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1025");
+                ZenApp.Template(f, "NV 1025");
                 Handler(f, "buttonSerialRead_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.dumpState);
                 Assert.Equal(42, Value("delay"));
@@ -218,7 +209,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1025");
+                ZenApp.Template(f, "NV 1025");
                 Handler(f, "buttonSerialRead_Click");
                 DataManager.templateController.Names["delay"].ValueAndControl = 77;
                 Handler(f, "buttonSerialWrite_Click");
@@ -238,7 +229,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1000 S");
+                ZenApp.Template(f, "NV 1000 S");
                 Field<TextBox>(f, "tbServCode1").Text = "1234";
                 Handler(f, "buttonSerialWrite_Click");
             });
@@ -255,7 +246,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1025");
+                ZenApp.Template(f, "NV 1025");
                 Handler(f, "buttonSerialRead_Click");
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
             });
@@ -278,7 +269,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1025");
+                ZenApp.Template(f, "NV 1025");
                 Handler(f, "buttonGetDevice_Click");
                 Assert.Equal("NV 1000 S", DataManager.CurrentTemplateInfo.Display);
             });
@@ -296,7 +287,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1000 S");
+                ZenApp.Template(f, "NV 1000 S");
                 TextBox code = Field<TextBox>(f, "tbServCode1");
                 code.Text = "1111";
                 Handler(f, "buttonSerialRead_Click");
@@ -336,7 +327,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1025");
+                ZenApp.Template(f, "NV 1025");
                 Handler(f, "buttonEventsSerialRead_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.eventsDumpState);
                 var ev = DataManager.eventsTemplateController.Names;
@@ -351,7 +342,7 @@ namespace Tests.Zenvofen
             Assert.Equal("NVP?", Encoding.ASCII.GetString(File.ReadAllBytes(evFile), 0, 4));
             Run(f =>
             {
-                Template(f, "NV 1025");
+                ZenApp.Template(f, "NV 1025");
                 Assert.NotEqual(9, DataManager.eventsTemplateController.Names["ev1Hour"].Value);
                 Handler(f, "buttonEventsOpen_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.eventsDumpState);
@@ -371,7 +362,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1000 S");
+                ZenApp.Template(f, "NV 1000 S");
                 Assert.True(DataManager.eventsTemplateController.Info.EvCsv);
                 Handler(f, "buttonEventsSerialRead_Click");
                 Handler(f, "buttonEventsClear_Click");
@@ -390,7 +381,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1000 S");
+                ZenApp.Template(f, "NV 1000 S");
                 Handler(f, "buttonSerialConnect_Click");
                 Assert.True(Prog.Busy);
                 Form log = Application.OpenForms.OfType<LogTm>().Single();
@@ -410,7 +401,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1000 S");
+                ZenApp.Template(f, "NV 1000 S");
                 Field<TextBox>(f, "tbServCode1").Text = "1234";
                 object cd = typeof(SerialPortManager).GetField("connectDialog", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 FieldInfo window = cd.GetType().GetField("window", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -451,7 +442,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1025");
+                ZenApp.Template(f, "NV 1025");
                 Handler(f, "buttonSerialRead_Click");
                 Assert.Equal(ProgResult.ReadError, DataManager.progResult);
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
@@ -469,7 +460,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1000 S");
+                ZenApp.Template(f, "NV 1000 S");
                 DataManager.templateController.Info.DumpFast = 1;
                 TextBox code = Field<TextBox>(f, "tbServCode1");
                 code.Text = "1234";
@@ -510,7 +501,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 ChoosePort(f);
-                Template(f, "NV 1025");
+                ZenApp.Template(f, "NV 1025");
                 Handler(f, "buttonSerialWrite_Click");
                 Assert.Empty(seen);
             });

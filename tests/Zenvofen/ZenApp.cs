@@ -89,5 +89,13 @@ namespace Tests.Zenvofen
         {
             typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
         }
+
+        // выбрать шаблон в списке, как пользователь
+        public static void Template(MainForm f, string display)
+        {
+            f.templateComboBox.SelectedIndex = f.templateComboBox.FindString(display);
+            Click(f, "templateComboBox_SelectionChangeCommitted");
+            Xunit.Assert.Equal(display, DataManager.CurrentTemplateInfo.Display);
+        }
     }
 }
