@@ -95,11 +95,6 @@ namespace Tests.Zenvofen
             }, args);
         }
 
-        static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
         static Button Button(Control c, string text)
         {
             return c.Controls.OfType<Button>().First(b => b.Text == text);
@@ -148,11 +143,11 @@ namespace Tests.Zenvofen
                 // 3 (второе открытие): верные адрес, порт и пароль
                 string[][] entry = { new[] { "127.0.0.1", port.ToString(), "abc" }, new[] { "h", "1", Pass }, new[] { "127.0.0.1", port.ToString(), Pass } };
                 string[] v = entry[step++];
-                Field<TextBox>(x, "tbGserv").Text = v[0];
-                Field<TextBox>(x, "tbGport").Text = v[1];
-                Field<TextBox>(x, "tbGpass").Text = v[2];
+                ZenApp.Field<TextBox>(x, "tbGserv").Text = v[0];
+                ZenApp.Field<TextBox>(x, "tbGport").Text = v[1];
+                ZenApp.Field<TextBox>(x, "tbGpass").Text = v[2];
                 pending = true;
-                x.BeginInvoke(new MethodInvoker(() => { Field<Button>(x, "btnSave").PerformClick(); pending = false; }));
+                x.BeginInvoke(new MethodInvoker(() => { ZenApp.Field<Button>(x, "btnSave").PerformClick(); pending = false; }));
                 return true;
             }, "--ru");
             Assert.Contains(shown, s => s.Contains(W(Lang.Warn1001)));
@@ -187,7 +182,7 @@ namespace Tests.Zenvofen
                 Action<string, string> read = (nobj, code) =>
                 {
                     f.tboxNumObj.Text = nobj;
-                    Field<TextBox>(f, "tbServCode2").Text = code;
+                    ZenApp.Field<TextBox>(f, "tbServCode2").Text = code;
                     Click(f, "buttonRemRead_Click");
                 };
                 read("4444", "");
@@ -264,16 +259,16 @@ namespace Tests.Zenvofen
                 FormGCtrl c = Application.OpenForms.OfType<FormGCtrl>().Single();
                 Func<DevManager.Gctrl, string> send = g =>
                 {
-                    Field<ComboBox>(c, "cmd").SelectedItem = g;
+                    ZenApp.Field<ComboBox>(c, "cmd").SelectedItem = g;
                     Button(c, "Отправить").PerformClick();
                     Assert.True(Ui.Wait(() => !DevManager.Busy, 30000));
                     Ui.Wait(() => false, 300);
-                    return Field<Label>(c, "result").Text;
+                    return ZenApp.Field<Label>(c, "result").Text;
                 };
-                Field<NumericUpDown>(c, "part").Value = 2;
-                Field<NumericUpDown>(c, "output").Value = 3;
-                Field<TextBox>(c, "phone").Text = "+70001112233";
-                Field<TextBox>(c, "address").Text = "10.0.0.1:5021";
+                ZenApp.Field<NumericUpDown>(c, "part").Value = 2;
+                ZenApp.Field<NumericUpDown>(c, "output").Value = 3;
+                ZenApp.Field<TextBox>(c, "phone").Text = "+70001112233";
+                ZenApp.Field<TextBox>(c, "address").Text = "10.0.0.1:5021";
                 Assert.Equal(W(Lang.Warn7022), send(DevManager.Gctrl.Arm));
                 Assert.Contains("armed: 2\r\n", send(DevManager.Gctrl.ReqStat));
                 send(DevManager.Gctrl.Disarm);
@@ -337,7 +332,7 @@ namespace Tests.Zenvofen
                 // вход через сервер v2
                 steps.Enqueue(x =>
                 {
-                    Field<CheckBox>(x, "enabled").Checked = true;
+                    ZenApp.Field<CheckBox>(x, "enabled").Checked = true;
                     Button(x, "OK").PerformClick();
                     return true;
                 });
@@ -349,9 +344,9 @@ namespace Tests.Zenvofen
                 steps.Enqueue(x => { Button(x, "Пароль...").PerformClick(); return true; });
                 steps.Enqueue(x =>
                 {
-                    Field<TextBox>(x, "tbPassOld").Text = "alice123";
-                    Field<TextBox>(x, "tbPassNew").Text = "alice999";
-                    Field<Button>(x, "btnChangePass").PerformClick();
+                    ZenApp.Field<TextBox>(x, "tbPassOld").Text = "alice123";
+                    ZenApp.Field<TextBox>(x, "tbPassNew").Text = "alice999";
+                    ZenApp.Field<Button>(x, "btnChangePass").PerformClick();
                     return true;
                 });
                 Click(f, "buttonSetGprs_Click");
@@ -361,7 +356,7 @@ namespace Tests.Zenvofen
                 Assert.Equal(dump, Dumps.BufferDump.Take(256));
                 // сброс пароля
                 steps.Enqueue(x => { Button(x, "Пароль...").PerformClick(); return true; });
-                steps.Enqueue(x => { Field<Button>(x, "btnPassRes").PerformClick(); return true; });
+                steps.Enqueue(x => { ZenApp.Field<Button>(x, "btnPassRes").PerformClick(); return true; });
                 Click(f, "buttonSetGprs_Click");
             }, x =>
             {

@@ -150,11 +150,6 @@ namespace Tests.Zenvofen
             ZenApp.Click(f, name);
         }
 
-        static T Field<T>(MainForm f, string name)
-        {
-            return (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-        }
-
         // выбрать порт заменителя в списке портов программы
         static void ChoosePort(MainForm f)
         {
@@ -230,7 +225,7 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1000 S");
-                Field<TextBox>(f, "tbServCode1").Text = "1234";
+                ZenApp.Field<TextBox>(f, "tbServCode1").Text = "1234";
                 Handler(f, "buttonSerialWrite_Click");
             });
             Assert.Contains("не соответствует", string.Join("|", shown));
@@ -288,7 +283,7 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1000 S");
-                TextBox code = Field<TextBox>(f, "tbServCode1");
+                TextBox code = ZenApp.Field<TextBox>(f, "tbServCode1");
                 code.Text = "1111";
                 Handler(f, "buttonSerialRead_Click");
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
@@ -402,7 +397,7 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1000 S");
-                Field<TextBox>(f, "tbServCode1").Text = "1234";
+                ZenApp.Field<TextBox>(f, "tbServCode1").Text = "1234";
                 object cd = typeof(SerialPortManager).GetField("connectDialog", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 FieldInfo window = cd.GetType().GetField("window", BindingFlags.NonPublic | BindingFlags.Instance);
                 int progress = 0;
@@ -462,7 +457,7 @@ namespace Tests.Zenvofen
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1000 S");
                 DataManager.templateController.Info.DumpFast = 1;
-                TextBox code = Field<TextBox>(f, "tbServCode1");
+                TextBox code = ZenApp.Field<TextBox>(f, "tbServCode1");
                 code.Text = "1234";
                 Handler(f, "buttonSerialRead_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.dumpState);

@@ -90,6 +90,12 @@ namespace Tests.Zenvofen
             typeof(MainForm).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, EventArgs.Empty });
         }
 
+        // закрытое поле окна (контрол по имени)
+        public static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
         // выбрать шаблон в списке, как пользователь
         public static void Template(MainForm f, string display)
         {
