@@ -145,22 +145,12 @@ namespace Tests.Zenvofen
         List<string> seen = new List<string>();
         Func<Form, bool> answer;
 
-        static void Handler(MainForm f, string name)
-        {
-            ZenApp.Click(f, name);
-        }
-
         // выбрать порт заменителя в списке портов программы
         static void ChoosePort(MainForm f)
         {
             typeof(MainForm).GetMethod("ComPortChoice_MouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f, new object[] { f, null });
             f.ComPortChoice.SelectedItem = Port;
             Assert.Equal(Port, f.ComPortChoice.SelectedItem);
-        }
-
-        static object Value(string name)
-        {
-            return ZenApp.F(name).Value;
         }
 
         // ответ "Нет" на вопрос о сохранении изменений перед новым чтением
@@ -187,9 +177,9 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1025");
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.dumpState);
-                Assert.Equal(42, Value("delay"));
+                Assert.Equal(42, ZenApp.F("delay").Value);
                 Assert.Contains("42", Ui.Text(f.DataRightPanel));
             });
             Assert.Empty(shown);
@@ -205,9 +195,9 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1025");
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 DataManager.templateController.Names["delay"].ValueAndControl = 77;
-                Handler(f, "buttonSerialWrite_Click");
+                ZenApp.Click(f, "buttonSerialWrite_Click");
             });
             Assert.Empty(shown);
             byte[] d = File.ReadAllBytes(DumpFile);
@@ -226,7 +216,7 @@ namespace Tests.Zenvofen
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1000 S");
                 ZenApp.Field<TextBox>(f, "tbServCode1").Text = "1234";
-                Handler(f, "buttonSerialWrite_Click");
+                ZenApp.Click(f, "buttonSerialWrite_Click");
             });
             Assert.Contains("не соответствует", string.Join("|", shown));
             Assert.Equal(5, File.ReadAllBytes(DumpFile)[13]);
@@ -242,7 +232,7 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1025");
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
             });
             Assert.Contains("не соответствует", string.Join("|", shown));
@@ -265,7 +255,7 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1025");
-                Handler(f, "buttonGetDevice_Click");
+                ZenApp.Click(f, "buttonGetDevice_Click");
                 Assert.Equal("NV 1000 S", DataManager.CurrentTemplateInfo.Display);
             });
             Assert.Contains("1000.01", question);
@@ -285,25 +275,25 @@ namespace Tests.Zenvofen
                 ZenApp.Template(f, "NV 1000 S");
                 TextBox code = ZenApp.Field<TextBox>(f, "tbServCode1");
                 code.Text = "1111";
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
                 Assert.Contains("Неправильный пароль установщика", string.Join("|", seen));
 
                 code.Text = "1234";
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.dumpState);
-                Assert.Equal(42, Value("delay"));
+                Assert.Equal(42, ZenApp.F("delay").Value);
 
                 seen.Clear();
                 DataManager.templateController.Names["delay"].ValueAndControl = 43;
                 code.Text = "1111";
-                Handler(f, "buttonSerialWrite_Click");
+                ZenApp.Click(f, "buttonSerialWrite_Click");
                 Assert.Contains("Неправильный пароль установщика", string.Join("|", seen));
                 Assert.Equal(42, File.ReadAllBytes(DumpFile)[13]);
 
                 seen.Clear();
                 code.Text = "1234";
-                Handler(f, "buttonSerialWrite_Click");
+                ZenApp.Click(f, "buttonSerialWrite_Click");
                 Assert.Empty(seen);
             });
             Assert.Equal(43, File.ReadAllBytes(DumpFile)[13]);
@@ -323,15 +313,15 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1025");
-                Handler(f, "buttonEventsSerialRead_Click");
+                ZenApp.Click(f, "buttonEventsSerialRead_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.eventsDumpState);
                 var ev = DataManager.eventsTemplateController.Names;
                 Assert.Equal(9, ev["ev1Hour"].Value);
                 Assert.Equal(41, ev["ev1Minute"].Value);
                 Assert.Equal(7, ev["ev1User"].Value);
                 Assert.Equal(3, ev["ev1Method"].Value);
-                Handler(f, "buttonEventsSaveAs_Click");
-                Handler(f, "buttonEventsClear_Click");
+                ZenApp.Click(f, "buttonEventsSaveAs_Click");
+                ZenApp.Click(f, "buttonEventsClear_Click");
             });
             Assert.Equal(0, new FileInfo(EventsFile).Length);
             Assert.Equal("NVP?", Encoding.ASCII.GetString(File.ReadAllBytes(evFile), 0, 4));
@@ -339,7 +329,7 @@ namespace Tests.Zenvofen
             {
                 ZenApp.Template(f, "NV 1025");
                 Assert.NotEqual(9, DataManager.eventsTemplateController.Names["ev1Hour"].Value);
-                Handler(f, "buttonEventsOpen_Click");
+                ZenApp.Click(f, "buttonEventsOpen_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.eventsDumpState);
                 Assert.Equal(9, DataManager.eventsTemplateController.Names["ev1Hour"].Value);
                 Assert.Equal(7, DataManager.eventsTemplateController.Names["ev1User"].Value);
@@ -359,8 +349,8 @@ namespace Tests.Zenvofen
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1000 S");
                 Assert.True(DataManager.eventsTemplateController.Info.EvCsv);
-                Handler(f, "buttonEventsSerialRead_Click");
-                Handler(f, "buttonEventsClear_Click");
+                ZenApp.Click(f, "buttonEventsSerialRead_Click");
+                ZenApp.Click(f, "buttonEventsClear_Click");
             });
             string text = File.ReadAllText(csv);
             Assert.Contains("time;user;method;out", text);
@@ -377,7 +367,7 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1000 S");
-                Handler(f, "buttonSerialConnect_Click");
+                ZenApp.Click(f, "buttonSerialConnect_Click");
                 Assert.True(Prog.Busy);
                 Form log = Application.OpenForms.OfType<LogTm>().Single();
                 Wait(() => Ui.Text(log).Contains("01AB34CD56EF7801"), "no key in LogTm");
@@ -413,7 +403,7 @@ namespace Tests.Zenvofen
                     dialog.Invoke((MethodInvoker)delegate { dialog.Controls.OfType<Button>().Single().PerformClick(); });
                 });
                 canceller.Start();
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 canceller.Join();
                 Assert.Equal(ProgResult.Cancel, DataManager.progResult);
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
@@ -421,7 +411,7 @@ namespace Tests.Zenvofen
 
                 StopDevice();
                 StartDevice(null);
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.Equal(ProgResult.DeviceAbsent, DataManager.progResult);
                 Assert.Contains("Устройство не обнаружено", string.Join("|", seen));
             });
@@ -438,7 +428,7 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1025");
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.Equal(ProgResult.ReadError, DataManager.progResult);
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
             });
@@ -459,19 +449,19 @@ namespace Tests.Zenvofen
                 DataManager.templateController.Info.DumpFast = 1;
                 TextBox code = ZenApp.Field<TextBox>(f, "tbServCode1");
                 code.Text = "1234";
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.Equal(DumpState.Loaded, DataManager.dumpState);
-                Assert.Equal(42, Value("delay"));
+                Assert.Equal(42, ZenApp.F("delay").Value);
 
                 code.Text = "1111";
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.Equal(ProgResult.ServiceCode, DataManager.progResult);
 
                 StopDevice();
                 StartPeer((cmd, b) => cmd == "M" ? Bytes("MOK\r") : cmd == "rdump" ? Bytes("40")
                     : cmd.StartsWith("brred") ? Bytes(Dump(64, 45, 25, 13, 42), new byte[] { 0, 0 }) : null);
                 code.Text = "1234";
-                Handler(f, "buttonSerialRead_Click");
+                ZenApp.Click(f, "buttonSerialRead_Click");
                 Assert.Equal(ProgResult.ReadError, DataManager.progResult);
                 Assert.NotEqual(DumpState.Loaded, DataManager.dumpState);
             });
@@ -497,7 +487,7 @@ namespace Tests.Zenvofen
             {
                 ChoosePort(f);
                 ZenApp.Template(f, "NV 1025");
-                Handler(f, "buttonSerialWrite_Click");
+                ZenApp.Click(f, "buttonSerialWrite_Click");
                 Assert.Empty(seen);
             });
         }
