@@ -137,7 +137,6 @@ namespace Tests.Zenvofen
                 seen.Clear();
                 try { act(f); }
                 catch (Exception x) { throw new Exception(x.Message + "\n" + ZenApp.Log(), x); }
-                DataManager.templateController.ClrChangedBak();
             }, w => { seen.Add(Ui.Text(w)); return answer != null && answer(w); });
             shown = new List<string>(seen);
         }

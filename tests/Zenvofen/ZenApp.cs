@@ -40,7 +40,9 @@ namespace Tests.Zenvofen
                         return;
                     started = true;
                     try { act(f); } catch (Exception x) { err = x; }
-                    if (DataManager.templateController != null) DataManager.templateController.ClrChanged();
+                    // изменения не сохраняются при закрытии; флаг бекапа тоже снят, иначе таймер бекапа (раз в 3 с)
+                    // вызывает BeginInvoke у закрытого окна, и исключение в пуле потоков завершает процесс тестов
+                    if (DataManager.templateController != null) { DataManager.templateController.ClrChanged(); DataManager.templateController.ClrChangedBak(); }
                     f.Close();
                 };
                 t.Start();
