@@ -13,6 +13,7 @@ namespace Tests.Common
         public readonly List<string> Shown = new List<string>();
         readonly Timer timer = new Timer { Interval = 50 };
         readonly Func<Form, bool> handler;
+        Exception error;
 
         // handler: true — окно обработано тестом; иначе окно закрывается (Cancel).
         public Ui(Func<Form, bool> handler = null)
@@ -29,7 +30,10 @@ namespace Tests.Common
                 if (!f.Modal || !f.Visible)
                     continue;
                 Shown.Add(Text(f));
-                if (handler == null || !handler(f))
+                bool handled = false;
+                try { handled = handler != null && handler(f); }
+                catch (Exception x) { error = error ?? x; }     // окно закрывается, тест завершается ошибкой (Dispose)
+                if (!handled)
                 {
                     f.DialogResult = DialogResult.Cancel;
                     f.Close();
@@ -68,6 +72,8 @@ namespace Tests.Common
         {
             timer.Stop();
             timer.Dispose();
+            if (error != null)
+                throw new Exception("Обработчик окна: " + error.Message, error);
         }
     }
 }

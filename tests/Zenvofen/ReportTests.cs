@@ -43,7 +43,6 @@ namespace Tests.Zenvofen
                 if (DateTime.Now < opened.Value.AddSeconds(3)) return true;
                 var infos = (PreviewPageInfo[])typeof(PrintPreviewControl).GetField("page_infos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(d.PrintPreviewControl);
                 pages = infos == null ? 0 : infos.Length;
-                System.Diagnostics.Process.Start("import", "-window root " + System.IO.Path.Combine(System.IO.Path.GetTempPath(), "zen-preview.png")).WaitForExit();
                 d.Close();
                 return true;
             }, "--ru");
