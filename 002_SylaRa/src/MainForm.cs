@@ -44,9 +44,11 @@ namespace SylaRa
 			// KeyPreview lets MainForm_KeyDown see F1, Ctrl+P and Ctrl+D even when a grid or combo
 			// box has focus.
 			KeyPreview = true;
-			// Mono не вызывает *ContextMenuStripNeeded: меню таблиц по правой кнопке
+			// Mono не вызывает *ContextMenuStripNeeded: меню таблиц по правой кнопке;
+			// текст шире надписи состояния Mono переносит (видна первая строка): ширина по тексту
 			if (Type.GetType("Mono.Runtime") != null)
 			{
+				toolStripStatusLabel2.AutoSize = true;
 				dgv1.CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0) { var a = new DataGridViewRowContextMenuStripNeededEventArgs(e.RowIndex); dgv1_RowContextMenuStripNeeded(dgv1, a); if (a.ContextMenuStrip != null) a.ContextMenuStrip.Show(Cursor.Position); } };
 				dgv2.CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0) { var a = new DataGridViewCellContextMenuStripNeededEventArgs(e.ColumnIndex, e.RowIndex); dgv2_CellContextMenuStripNeeded(dgv2, a); if (a.ContextMenuStrip != null) a.ContextMenuStrip.Show(Cursor.Position); } };
 			}
