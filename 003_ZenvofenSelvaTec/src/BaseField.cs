@@ -452,7 +452,11 @@ namespace Zenvofen.SelvaTec
                     subscribed.Add(c);
                     if (c is CheckBox) (c as CheckBox).CheckedChanged += ControlChangedHandler;
                     else if (c is RadioButton) (c as RadioButton).CheckedChanged += ControlChangedHandler;
-                    else if (c is NumericUpDown) (c as NumericUpDown).ValueChanged += ControlChangedHandler;
+                    else if (c is NumericUpDown)
+                    {
+                        (c as NumericUpDown).ValueChanged += ControlChangedHandler;
+                        (c as NumericUpDown).Validated += (s, e) => Util.TypedValue(s as NumericUpDown);  // набранное при уходе с поля
+                    }
                     else if (c is ComboBox) (c as ComboBox).SelectedIndexChanged += ControlChangedHandler;
                     else if (c is DateTimePicker) (c as DateTimePicker).ValueChanged += ControlChangedHandler;
                     else if (c is TextBox) (c as TextBox).Validated += TextBoxValidated;

@@ -59,6 +59,7 @@ namespace Zenvofen.SelvaTec.Forms
         int value;
         Thread thread;
         volatile bool wanted;
+        internal static volatile bool Open;     // поток окна обмена идет
         public Point Location = Properties.Settings.Default.ConnectDialogLocation;
 
         public void SetProgress(int v)
@@ -87,7 +88,8 @@ namespace Zenvofen.SelvaTec.Forms
             wanted = true;
             if (thread != null) thread.Join();     // окно прошлого обмена закрывается
             value = 0;
-            thread = new Thread(delegate () { Application.Run(Create()); window = null; });
+            Open = true;
+            thread = new Thread(delegate () { Application.Run(Create()); window = null; Open = false; });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
@@ -163,6 +165,7 @@ namespace Zenvofen.SelvaTec.Forms
                 Controls.Add(boxes[i]);
             }
             pass.PasswordChar = '*';
+            pass.MaxLength = 8;     // как в окнах смены и сброса пароля (G2_reset)
             Button ok = new Button { Text = "OK", Bounds = new Rectangle(134, 98, 75, 25) };
             Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Bounds = new Rectangle(215, 98, 75, 25) };
             ok.Click += delegate

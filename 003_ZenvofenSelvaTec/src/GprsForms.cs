@@ -68,9 +68,11 @@ namespace Zenvofen.SelvaTec
 
         void OnTm(string s, bool ok) { OnText(s); }
 
+        // "Список" (Getobj) и "Ключ ТМ" (GprsKeyTm2) не поднимают EndEvent: их сеанс кончен, когда DevManager не занят
         protected override void OnCancel()
         {
-            GprsManager.SetCancelSignal(true);
+            if (!DevManager.Busy) { ended = true; Close(); }
+            else GprsManager.SetCancelSignal(true);
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
@@ -183,7 +185,7 @@ namespace Zenvofen.SelvaTec
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = MaximizeBox = false;
-            ClientSize = new Size(300, 250);
+            ClientSize = new Size(300, 320);
             cmd.DropDownStyle = ComboBoxStyle.DropDownList;
             cmd.SetBounds(10, 10, 280, 22);
             foreach (DevManager.Gctrl g in Enum.GetValues(typeof(DevManager.Gctrl)))
@@ -204,14 +206,14 @@ namespace Zenvofen.SelvaTec
             phone.Text = Properties.Settings.Default.TelephonSms;
             address.Text = Properties.Settings.Default.SlaveAddress;
             boot.Text = Pa3.bootVers;
-            result.SetBounds(10, 172, 280, 40);
-            Button send = new Button { Text = en ? "Send" : "Отправить", Bounds = new Rectangle(134, 218, 75, 25) };
-            Button close = new Button { Text = "Close", Bounds = new Rectangle(215, 218, 75, 25) };
+            result.SetBounds(10, 172, 280, 110);     // ответ на запрос статуса - семь строк
+            Button send = new Button { Text = en ? "Send" : "Отправить", Bounds = new Rectangle(134, 288, 75, 25) };
+            Button close = new Button { Text = "Close", Bounds = new Rectangle(215, 288, 75, 25) };
             send.Click += delegate
             {
                 if (DevManager.Busy) return;
-                Pa3.nPart = (int)part.Value;
-                Pa3.nOut = (int)output.Value - 1;
+                Pa3.nPart = (int)Util.TypedValue(part);
+                Pa3.nOut = (int)Util.TypedValue(output) - 1;
                 Pa3.bootVers = boot.Text;
                 Properties.Settings.Default.TelephonSms = phone.Text;
                 Properties.Settings.Default.SlaveAddress = address.Text;

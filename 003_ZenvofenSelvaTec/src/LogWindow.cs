@@ -18,6 +18,7 @@ namespace Zenvofen.SelvaTec
         private Panel panel1;
         private Button SaveLogFileButton;
         public TextBox textBox;
+        private string pending = "";
         private Button ClearLogButton;
 
         #region Getters and Setters
@@ -76,6 +77,15 @@ namespace Zenvofen.SelvaTec
         /// </summary>
         internal void AppendText(string p)
         {
+            // Под Mono прокрутка текста ждет событие X, которое может забрать поток окна обмена:
+            // пока он идет, текст копится и добавляется после обмена (SerialPortManager.HideDialog)
+            if (Forms.ConnectDialog.Open && Type.GetType("Mono.Runtime") != null)
+            {
+                pending += p;
+                return;
+            }
+            p = pending + p;
+            pending = "";
             int selectionLength = textBox.SelectionLength;
             int selectionStart = textBox.SelectionStart;
             bool userViewingEndOfText = (textBox.SelectionStart == textBox.Text.Length);

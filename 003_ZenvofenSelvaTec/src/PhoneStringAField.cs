@@ -686,8 +686,9 @@ namespace Zenvofen.SelvaTec {
     /// <summary>
     /// Applies PreDump and, for right alignment with an odd bn, adds one leading '0' so the digits
     /// end on the last nibble. Each pair of hex digits then becomes one byte, and a single leftover
-    /// digit is written as its own byte with a leading '0'. For example, "ABC" without right
-    /// alignment gives bytes AB 0C. Only as many bytes as the text fills are written, capped by
+    /// digit is written as its own byte: in its high nibble, where Undump reads it, or with right
+    /// alignment in its low nibble. For example, "ABC" without right
+    /// alignment gives bytes AB C0. Only as many bytes as the text fills are written, capped by
     /// bytesLen and the end of the image.
     /// </summary>
     override protected void Dump(byte[] dump) {
@@ -700,12 +701,12 @@ namespace Zenvofen.SelvaTec {
       if (halfbytesAlignRight && maxLen % 2 == 1) str = "0" + str;
 
       // Example: bn = 6 and str = "12345" give j = min(min(3, 3), room) = 3, so the last byte
-      // written is 0x05.
+      // written is 0x50.
       int j = Math.Min(Math.Min(bytesLen, str.Length / 2 + str.Length % 2), dump.Length - startByte);
       for (int i = 0; i < j; i++) {
         string str0;
         if (str.Length % 2 == 1 && str.Length / 2 == i) {
-          str0 = "0" + str.Substring(i * 2, 1);
+          str0 = halfbytesAlignRight ? "0" + str.Substring(i * 2, 1) : str.Substring(i * 2, 1) + "0";
         }
         else {
           str0 = str.Substring(i * 2, 2);

@@ -662,6 +662,8 @@ namespace Zenvofen.SelvaTec
             Application.DoEvents();
             Program.MainForm.Enabled = true;
             connectDialog.HideInThread();
+            if (Program.LogWindow != null)
+                Program.LogWindow.AppendText("");     // текст журнала, накопленный за обмен
             Zenvofen.SelvaTec.Properties.Settings.Default.ConnectDialogLocation = connectDialog.Location;
         }
 

@@ -36,8 +36,9 @@ namespace Tests.Zenvofen
                 Assert.Equal(37, F("total").Value);                     // BindEval: delay + corr
 
                 // правки через контролы
-                ((NumericUpDown)C("delay")).Value = 7;
-                ((NumericUpDown)C("corr")).Value = -3;
+                Type("delay", "7");
+                Type("corr", "-3");
+                Type("serial", "12345");                                // нечетная последняя цифра - в старшей тетраде
                 ((CheckBox)C("armed")).Checked = false;
                 ((ComboBox)C("kind")).SelectedIndex = 3;                // "Выход 1": bits 3
                 Type("title", "Dacha 5");
@@ -50,6 +51,7 @@ namespace Tests.Zenvofen
                 Assert.Equal("Dacha 5", System.Text.Encoding.ASCII.GetString(o, 100, 7));
                 Assert.Equal(new byte[] { 0xA7, 0x91, 0x2C, 0x5B }, o.Skip(32).Take(4));
                 Assert.Equal(new byte[] { 0x00, 0x00, 0x43, 0x21 }, o.Skip(8).Take(4));
+                Assert.Equal(new byte[] { 0x12, 0x34, 0x50 }, o.Skip(60).Take(3));
                 Assert.Equal(4, F("total").Value);
 
                 // всё, что записано, читается обратно теми же значениями

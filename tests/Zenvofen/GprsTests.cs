@@ -116,6 +116,13 @@ namespace Tests.Zenvofen
 
         static string W(string[] m) { return m[1]; }
 
+        // набор с клавиатуры (WM_CHAR), как у пользователя: MaxLength действует
+        static void Keys(TextBox t, string s)
+        {
+            foreach (char ch in s)
+                typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(t, new object[] { Message.Create(t.Handle, 0x0102, (IntPtr)ch, IntPtr.Zero) });
+        }
+
         [Fact]
         public void ServerDialog_ChecksEntry_ThenSessionsListed()
         {
@@ -265,8 +272,8 @@ namespace Tests.Zenvofen
                     Ui.Wait(() => false, 300);
                     return ZenApp.Field<Label>(c, "result").Text;
                 };
-                ZenApp.Field<NumericUpDown>(c, "part").Value = 2;
-                ZenApp.Field<NumericUpDown>(c, "output").Value = 3;
+                ZenApp.Type(ZenApp.Field<NumericUpDown>(c, "part"), "2");       // набор, как у пользователя
+                ZenApp.Type(ZenApp.Field<NumericUpDown>(c, "output"), "3");
                 ZenApp.Field<TextBox>(c, "phone").Text = "+70001112233";
                 ZenApp.Field<TextBox>(c, "address").Text = "10.0.0.1:5021";
                 Assert.Equal(W(Lang.Warn7022), send(DevManager.Gctrl.Arm));
@@ -277,6 +284,8 @@ namespace Tests.Zenvofen
                 send(DevManager.Gctrl.ReqSms);
                 send(DevManager.Gctrl.Slave);
                 string st = send(DevManager.Gctrl.ReqStat);
+                Label r = ZenApp.Field<Label>(c, "result");     // ответ виден целиком
+                Assert.True(TextRenderer.MeasureText(st, r.Font, new System.Drawing.Size(r.Width, 0), TextFormatFlags.WordBreak).Height <= r.Height, st);
                 Assert.Contains("sms: +70001112233", st);
                 Assert.Contains("server: 10.0.0.1:5021", st);
                 Assert.Equal(W(Lang.Warn7022), send(DevManager.Gctrl.Reload));
@@ -298,8 +307,14 @@ namespace Tests.Zenvofen
                 Assert.Equal(20, GprsManager.strEvents.Split('\n').Count(l => l.Contains(':')));
                 Click(f, "buttonEventsRemoteClear_Click");
                 Click(f, "buttonEventsRemoteRead_Click");
+                Button(Application.OpenForms.OfType<LOGgprs>().Single(), "OK").PerformClick();
+                Assert.True(DataManager.templateController.Info.RemoteProgTm);     // кнопка "TM ключ" у NV 1025
                 Click(f, "btnTmGprs_Click");
                 Assert.Contains("0123456789ABCDEF", Log());
+                // сеанс ключа ТМ не поднимает EndEvent: окно журнала после него закрывается своей кнопкой
+                LOGgprs w = Application.OpenForms.OfType<LOGgprs>().Single();
+                Button(w, "Cancel").PerformClick();
+                Assert.True(w.IsDisposed);
             }, x =>
             {
                 if (!Ui.Text(x).Contains(W(Lang.Warn2016))) return false;
@@ -324,7 +339,8 @@ namespace Tests.Zenvofen
                 steps.Enqueue(x =>
                 {
                     TextBox[] t = x.Controls.OfType<TextBox>().ToArray();
-                    t[0].Text = "alice"; t[1].Text = "a@x"; t[2].Text = "alice123";
+                    t[0].Text = "alice"; t[1].Text = "a@x";
+                    Keys(t[2], "alice1234");        // пароль длиннее 8 знаков окно не берет
                     Button(x, "OK").PerformClick();
                     return true;
                 });

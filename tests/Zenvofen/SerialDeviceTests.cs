@@ -184,6 +184,24 @@ namespace Tests.Zenvofen
             Assert.Empty(shown);
         }
 
+        // Журнал открыт и полон: чтение доходит до конца (под Mono его прокрутка ждала событие X, которое забирал поток окна обмена)
+        [Fact]
+        public void Upload_WithTheLogWindowOpenAndFull()
+        {
+            File.WriteAllBytes(DumpFile, Dump(2, 13, 42));
+            StartDevice("");
+            Run(f =>
+            {
+                ChoosePort(f);
+                ZenApp.Template(f, "NV 1025");
+                Program.LogWindow.UserShow();
+                for (int i = 0; i < 300; i++)
+                    LogManager.LogInfo("{0}", i);
+                ZenApp.Click(f, "buttonSerialRead_Click");
+                Assert.Equal(42, ZenApp.F("delay").Value);
+            });
+        }
+
         // Работа 2: запись измененных настроек (Download) - заменитель хранит новый дамп.
         [Fact]
         public void Download_DeviceHoldsTheNewDump()

@@ -95,6 +95,22 @@ namespace Tests.Zenvofen
             }, "--ru");
         }
 
+        // Mono писал настройки со значением по умолчанию пустыми: следующий запуск читал пустые
+        [Fact]
+        public void FirstStart_SavesTheDefaultSettings()
+        {
+            // как у нового пользователя: файла настроек нет (его путь - самый новый user.config)
+            Settings.Default.Save();
+            string path = Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "user.config", SearchOption.AllDirectories).OrderBy(File.GetLastWriteTimeUtc).Last();
+            File.Delete(path);
+            Settings.Default.Reload();
+            Run(f => { }, "--ru");
+            var config = new System.Xml.XmlDocument();
+            config.Load(path);
+            Assert.Equal(";", config.SelectSingleNode("//setting[@name='CsvSeparator']/value").InnerText);
+            Assert.Equal("127.0.0.1", config.SelectSingleNode("//setting[@name='Gserv']/value").InnerText);
+        }
+
         [Fact]
         public void StatusBar_OpensLogWindowWithTheLog()
         {

@@ -65,12 +65,17 @@ namespace Tests.Zenvofen
             return vc[0][0];
         }
 
-        // ввод в текстовое поле, как пользователь: текст, затем уход с поля (Validated)
+        // ввод в поле, как пользователь: текст (в поле числа - в его TextBox), затем уход с поля (Validated)
         public static void Type(string name, string text)
         {
-            TextBox tb = (TextBox)C(name);
+            Type(C(name), text);
+        }
+
+        public static void Type(Control c, string text)
+        {
+            TextBox tb = c as TextBox ?? c.Controls.OfType<TextBox>().First();
             tb.Text = text;
-            typeof(Control).GetMethod("OnValidated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tb, new object[] { EventArgs.Empty });
+            typeof(Control).GetMethod("OnValidated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
         }
 
         public static byte[] Dump()

@@ -13,6 +13,16 @@ namespace Zenvofen.SelvaTec.Properties
 
         public static Settings Default { get { return defaultInstance; } }
 
+        // Mono пишет настройку со значением по умолчанию пустой (при следующем запуске она пуста):
+        // значения задаются явно
+        public override void Save()
+        {
+            if (System.Type.GetType("Mono.Runtime") != null)
+                foreach (SettingsProperty p in Properties)
+                    this[p.Name] = this[p.Name];
+            base.Save();
+        }
+
         [UserScopedSetting, DefaultSettingValue("True")]
         public bool Upgrade { get { return (bool)this["Upgrade"]; } set { this["Upgrade"] = value; } }
 
