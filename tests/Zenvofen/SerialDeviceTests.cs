@@ -167,26 +167,9 @@ namespace Tests.Zenvofen
         }
 
         // Работа 1: выбор порта заменителя и чтение настроек (Upload) - элементы показывают его дамп.
+        // Журнал открыт и полон: под Mono его прокрутка ждала событие X, которое забирал поток окна обмена.
         [Fact]
         public void Upload_ControlsShowTheDevicesDump()
-        {
-            File.WriteAllBytes(DumpFile, Dump(2, 13, 42));
-            StartDevice("");
-            Run(f =>
-            {
-                ChoosePort(f);
-                ZenApp.Template(f, "NV 1025");
-                ZenApp.Click(f, "buttonSerialRead_Click");
-                Assert.Equal(DumpState.Loaded, DataManager.dumpState);
-                Assert.Equal(42, ZenApp.F("delay").Value);
-                Assert.Contains("42", Ui.Text(f.DataRightPanel));
-            });
-            Assert.Empty(shown);
-        }
-
-        // Журнал открыт и полон: чтение доходит до конца (под Mono его прокрутка ждала событие X, которое забирал поток окна обмена)
-        [Fact]
-        public void Upload_WithTheLogWindowOpenAndFull()
         {
             File.WriteAllBytes(DumpFile, Dump(2, 13, 42));
             StartDevice("");
@@ -198,8 +181,13 @@ namespace Tests.Zenvofen
                 for (int i = 0; i < 300; i++)
                     LogManager.LogInfo("{0}", i);
                 ZenApp.Click(f, "buttonSerialRead_Click");
+                Assert.Equal(DumpState.Loaded, DataManager.dumpState);
+                string log = Program.LogWindow.textBox.Text;       // журнал обмена - после прежних строк
+                Assert.True(log.IndexOf(Lang.Warn4008[1].Substring(0, 20)) > log.IndexOf("Info: 299"), ZenApp.Log());
                 Assert.Equal(42, ZenApp.F("delay").Value);
+                Assert.Contains("42", Ui.Text(f.DataRightPanel));
             });
+            Assert.Empty(shown);
         }
 
         // Работа 2: запись измененных настроек (Download) - заменитель хранит новый дамп.
