@@ -49,6 +49,7 @@ namespace SylaRa
 			if (Type.GetType("Mono.Runtime") != null)
 			{
 				toolStripStatusLabel2.AutoSize = true;
+				toolStripStatusLabel3.Spring = false;
 				dgv1.CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0) { var a = new DataGridViewRowContextMenuStripNeededEventArgs(e.RowIndex); dgv1_RowContextMenuStripNeeded(dgv1, a); if (a.ContextMenuStrip != null) a.ContextMenuStrip.Show(Cursor.Position); } };
 				dgv2.CellMouseDown += (s, e) => { if (e.Button == MouseButtons.Right && e.RowIndex >= 0) { var a = new DataGridViewCellContextMenuStripNeededEventArgs(e.ColumnIndex, e.RowIndex); dgv2_CellContextMenuStripNeeded(dgv2, a); if (a.ContextMenuStrip != null) a.ContextMenuStrip.Show(Cursor.Position); } };
 			}

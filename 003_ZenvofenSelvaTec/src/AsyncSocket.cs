@@ -110,11 +110,12 @@ namespace Zenvofen.SelvaTec
             }
         }
         string response = String.Empty;
-        StateObject state = new StateObject();
         public void Receive()
         {
             try
             {
+                // у каждого соединения свое состояние: поздний прием закрытого сокета завершается на нем самом
+                StateObject state = new StateObject();
                 state.workSocket = client;
                 // Начинаем получать данные
                 client.BeginReceive(state.buffer, 0, StateObject.BufferSize, 0,

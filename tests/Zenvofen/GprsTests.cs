@@ -27,7 +27,7 @@ namespace Tests.Zenvofen
         readonly string tmp = Path.Combine(Path.GetTempPath(), "zeng-" + Guid.NewGuid().ToString("N"));
         readonly string dumpFile;
         readonly byte[] dump = new byte[256];
-        readonly int port;
+        readonly int port, port2;
         readonly StringBuilder serverLog = new StringBuilder();
         Process server;
         List<string> shown = new List<string>();
@@ -35,10 +35,11 @@ namespace Tests.Zenvofen
         public GprsTests()
         {
             Directory.CreateDirectory(tmp);
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0), l2 = new TcpListener(IPAddress.Loopback, 0);
+            l.Start(); l2.Start();
             port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
+            port2 = ((IPEndPoint)l2.LocalEndpoint).Port;
+            l.Stop(); l2.Stop();
             // дамп прибора у заменителя: версия, номер объекта, задержка 42
             Encoding.ASCII.GetBytes("N1025.05").CopyTo(dump, 0);
             dump[11] = 0x12; dump[12] = 0x34; dump[13] = 42;
@@ -58,7 +59,7 @@ namespace Tests.Zenvofen
 
         void Server(params string[] args)
         {
-            var si = new ProcessStartInfo("mono", "\"" + Stub + "\" " + port + " " + string.Join(" ", args))
+            var si = new ProcessStartInfo("mono", "\"" + Stub + "\" " + port + "," + port2 + " " + string.Join(" ", args))
             { UseShellExecute = false, RedirectStandardOutput = true };
             server = Process.Start(si);
             var started = new ManualResetEvent(false);
@@ -83,7 +84,7 @@ namespace Tests.Zenvofen
                 Settings.Default.Gserv = gserv;
                 Settings.Default.Gport = gserv == "127.0.0.1" ? port.ToString() : "5021";
                 Settings.Default.Gpass = Sha.WrP(gpass);
-                Settings.Default.G2_port = port.ToString();
+                Settings.Default.G2_port = port2.ToString();
                 Pa3.Pa3_Init();
                 try { act(f); }
                 finally { foreach (Form x in Application.OpenForms.Cast<Form>().Where(x => x != f).ToList()) x.Close(); }
@@ -333,7 +334,7 @@ namespace Tests.Zenvofen
             Run(f =>
             {
                 Assert.True(Pa3.IsG2Visible());
-                Assert.Equal(port.ToString(), Pa3.G2_port);
+                Assert.Equal(port2.ToString(), Pa3.G2_port);
                 // регистрация
                 steps.Enqueue(x => { Button(x, "Регистрация").PerformClick(); return true; });
                 steps.Enqueue(x =>
@@ -345,7 +346,7 @@ namespace Tests.Zenvofen
                     return true;
                 });
                 Click(f, "buttonSetGprs_Click");
-                // вход через сервер v2
+                // вход через сервер v2 (другой порт: первое задание после смены сервера получает свой ответ)
                 steps.Enqueue(x =>
                 {
                     ZenApp.Field<CheckBox>(x, "enabled").Checked = true;
