@@ -167,6 +167,8 @@ namespace TorneVo
                 MessageBox.Show(Ex.Message);
                 return 0;
             }
+            try
+            {
             string nfile2 = nfile.Substring(nfile.LastIndexOf('\\') + 1);
             ch_device = nfile2.ToCharArray();
             len2 = ch_device.Length;
@@ -175,7 +177,7 @@ namespace TorneVo
             {
                 if (ch_device[i] == '_') { index++; }
                 else if (ch_device[i] == 'v') { ver = 1; break; }
-                else { index++; buf_device[i] = (byte)ch_device[i]; }
+                else { index++; if (i < buf_device.Length) buf_device[i] = (byte)ch_device[i]; }
             }
             for (; i < 12; i++) { buf_device[i] = (byte)' '; }
 
@@ -192,7 +194,7 @@ namespace TorneVo
             
 
             len = fs_src.Length;
-            if (len == 0) { fs_src.Close(); fs_dst.Close(); return 0; }
+            if (len == 0) { return 0; }
             
             do
             {
@@ -211,7 +213,7 @@ namespace TorneVo
                 }
                 else if (buf_in[8] == 0x32)
                 {
-                    ext_addr += get_addr(buf_in[9], buf_in[10], buf_in[11], buf_in[12]) << 4;
+                    ext_addr = get_addr(buf_in[9], buf_in[10], buf_in[11], buf_in[12]) << 4;
                     i_in += flag * 2 + 13;
                 }
                 else if (buf_in[8] != 0x30)
@@ -236,13 +238,13 @@ namespace TorneVo
                     
                     fs_dst.Position = ind_out;
                     for (; ind_out < addr; ind_out++) fs_dst.WriteByte(0xFF);
-                    ind_out = addr;
+                    fs_dst.Position = addr;
 
                     for (i = 0; i < flag; i++)
                     {
                         fs_dst.WriteByte(buf_out[i]);
                     }
-                    ind_out += flag;
+                    ind_out = Math.Max(ind_out, addr + flag);
                     i_in += flag * 2 + 13;
                 }
             } while (i_in < len);
@@ -252,11 +254,16 @@ namespace TorneVo
             }
             else
             {
+                fs_dst.Position = ind_out;
                 for (; ((ind_out % 512) != 0); ind_out++) fs_dst.WriteByte(0xFF);
             }
-            fs_src.Close();
-            fs_dst.Close();
 
+            }
+            finally
+            {
+                fs_src.Close();
+                fs_dst.Close();
+            }
             return ind_out;
         }
 
@@ -277,7 +284,10 @@ namespace TorneVo
             int ExtLen;
 
             FileStream fsh = new FileStream(fbin, FileMode.Open, FileAccess.Read);
-            FileStream fs_dst = new FileStream(nfile, FileMode.Create, FileAccess.Write);
+            FileStream fs_dst = null;
+            try
+            {
+            fs_dst = new FileStream(nfile, FileMode.Create, FileAccess.Write);
 
             if (dev == 0)//3xx
             {
@@ -441,8 +451,12 @@ namespace TorneVo
             {
                 fs_dst.WriteByte(buf_out[j]);
             }
-            fsh.Close();
-            fs_dst.Close();
+            }
+            finally
+            {
+                fsh.Close();
+                if (fs_dst != null) fs_dst.Close();
+            }
             return ind_out;
         }
 
@@ -459,7 +473,10 @@ namespace TorneVo
             int cnt_package = 0;
 
             FileStream fsh = new FileStream(fbin, FileMode.Open, FileAccess.Read);
-            FileStream fs_dst = new FileStream(nfile, FileMode.Create, FileAccess.Write);
+            FileStream fs_dst = null;
+            try
+            {
+            fs_dst = new FileStream(nfile, FileMode.Create, FileAccess.Write);
 
             LenFile = fsh.Length;
             if (dev == 3) { LenFile -= OFFSET_2023; }
@@ -478,7 +495,7 @@ namespace TorneVo
             }
             for (i = 0; i < ii; i++)
             {
-                fsh.Position = i * LenBuf;
+                fsh.Position = i * LenBuf + (dev == 3 ? OFFSET_2023 : 0);
                 for (j = 0; j < LenBuf; j++)
                 {
                     buf_in[j] = (byte)(fsh.ReadByte());
@@ -546,8 +563,12 @@ namespace TorneVo
             {
                 fs_dst.WriteByte(buf_out[j]);
             }
-            fsh.Close();
-            fs_dst.Close();
+            }
+            finally
+            {
+                fsh.Close();
+                if (fs_dst != null) fs_dst.Close();
+            }
             return ind_out;
         }
 
@@ -577,6 +598,8 @@ namespace TorneVo
                 MessageBox.Show(Ex.Message);
                 return 0;
             }
+            try
+            {
             string nfile2 = nfile.Substring(nfile.LastIndexOf('\\') + 1);
             ch_device = nfile2.ToCharArray();
             len2 = ch_device.Length;
@@ -585,7 +608,7 @@ namespace TorneVo
             {
                 if (ch_device[i] == '_') { index++; }
                 else if (ch_device[i] == 'v') { ver = 1; break; }
-                else { index++; buf_device[i] = (byte)ch_device[i]; }
+                else { index++; if (i < buf_device.Length) buf_device[i] = (byte)ch_device[i]; }
             }
             for (; i < 12; i++) { buf_device[i] = (byte)' '; }
 
@@ -602,7 +625,7 @@ namespace TorneVo
 
 
             len = fs_src.Length;
-            if (len == 0) { fs_src.Close(); fs_dst.Close(); return 0; }
+            if (len == 0) { return 0; }
 
             do
             {
@@ -621,7 +644,7 @@ namespace TorneVo
                 }
                 else if (buf_in[8] == 0x32)
                 {
-                    ext_addr += get_addr(buf_in[9], buf_in[10], buf_in[11], buf_in[12]) << 4;
+                    ext_addr = get_addr(buf_in[9], buf_in[10], buf_in[11], buf_in[12]) << 4;
                     i_in += flag * 2 + 13;
                 }
                 else if (buf_in[8] != 0x30)
@@ -646,14 +669,14 @@ namespace TorneVo
 
                     fs_dst.Position = ind_out;
                     for (; ind_out < addr; ind_out++) fs_dst.WriteByte(0xFF);
-                    ind_out = addr;
+                    fs_dst.Position = addr;
 
                     for (i = 0; i < flag; i++)
                     {
                         fs_dst.WriteByte(buf_out[i]);
                         
                     }
-                    ind_out += flag;
+                    ind_out = Math.Max(ind_out, addr + flag);
                     i_in += flag * 2 + 13;
                 }
             } while (i_in < len);
@@ -663,10 +686,16 @@ namespace TorneVo
             }
             else
             {
+                fs_dst.Position = ind_out;
                 for (; ((ind_out % 512) != 0); ind_out++) fs_dst.WriteByte(0xFF);
             }
-            fs_src.Close();
-            fs_dst.Close();
+
+            }
+            finally
+            {
+                fs_src.Close();
+                fs_dst.Close();
+            }
 
             return ind_out;
         }
@@ -697,6 +726,8 @@ namespace TorneVo
                 MessageBox.Show(Ex.Message);
                 return 0;
             }
+            try
+            {
             string nfile2 = nfile.Substring(nfile.LastIndexOf('\\') + 1);
             ch_device = nfile2.ToCharArray();
             len2 = ch_device.Length;
@@ -705,7 +736,7 @@ namespace TorneVo
             {
                 if (ch_device[i] == '_') { index++; }
                 else if (ch_device[i] == 'v') { ver = 1; break; }
-                else { index++; buf_device[i] = (byte)ch_device[i]; }
+                else { index++; if (i < buf_device.Length) buf_device[i] = (byte)ch_device[i]; }
             }
             for (; i < 12; i++) { buf_device[i] = (byte)' '; }
 
@@ -722,7 +753,7 @@ namespace TorneVo
 
 
             len = fs_src.Length;
-            if (len == 0) { fs_src.Close(); fs_dst.Close(); return 0; }
+            if (len == 0) { return 0; }
 
             do
             {
@@ -741,7 +772,7 @@ namespace TorneVo
                 }
                 else if (buf_in[8] == 0x32)
                 {
-                    ext_addr += get_addr(buf_in[9], buf_in[10], buf_in[11], buf_in[12]) << 4;
+                    ext_addr = get_addr(buf_in[9], buf_in[10], buf_in[11], buf_in[12]) << 4;
                     i_in += flag * 2 + 13;
                 }
                 else if (buf_in[8] != 0x30)
@@ -766,13 +797,13 @@ namespace TorneVo
 
                     fs_dst.Position = ind_out;
                     for (; ind_out < addr; ind_out++) fs_dst.WriteByte(0xFF);
-                    ind_out = addr;
+                    fs_dst.Position = addr;
 
                     for (i = 0; i < flag; i++)
                     {
                         fs_dst.WriteByte(buf_out[i]);
                     }
-                    ind_out += flag;
+                    ind_out = Math.Max(ind_out, addr + flag);
                     i_in += flag * 2 + 13;
                 }
             } while (i_in < len);
@@ -782,10 +813,16 @@ namespace TorneVo
             }
             else
             {
+                fs_dst.Position = ind_out;
                 for (; ((ind_out % 512) != 0); ind_out++) fs_dst.WriteByte(0xFF);
             }
-            fs_src.Close();
-            fs_dst.Close();
+
+            }
+            finally
+            {
+                fs_src.Close();
+                fs_dst.Close();
+            }
 
             return ind_out;
         }
