@@ -58,15 +58,21 @@ namespace TorneVo
           {
                 if (ind == 0)
                     fs_dump = new FileStream(classSet.PathLog + "\\dump.bin", FileMode.Create, FileAccess.Write);
-                else fs_dump = new FileStream(classSet.PathLog + "\\dump.bin", FileMode.Append, FileAccess.Write);
+                else fs_dump = new FileStream(classSet.PathLog + "\\dump.bin", FileMode.OpenOrCreate, FileAccess.Write);
                 flag_OK = 1;
             }
             catch (Exception) { }
             if (flag_OK == 0) return;
-            fs_dump.Position = ind * 128;
-            for (i = 0; i < len; i++)
-                fs_dump.WriteByte(b[i]);
-            fs_dump.Close();
+            try
+            {
+                fs_dump.Position = ind * 128;
+                for (i = 0; i < len; i++)
+                    fs_dump.WriteByte(b[i]);
+            }
+            finally
+            {
+                fs_dump.Close();
+            }
 
         }
 
