@@ -871,6 +871,7 @@ if(CheckDevice.CheckDevAndFile() == 0)
 						if (ProgStep3_usb(sender, e) == 0)
 						{
 							e.Result = (object)"Error";
+							return;
 						}
 					}
 					else if (ProgStep3(sender, e) == 0)
