@@ -115,7 +115,7 @@ namespace TorneVo
             }
             if (start == 2) // закрыть последнюю удачную картинку
             {
-                fs_img.Close();
+                if (fs_img != null) fs_img.Close();
                 ImageFileOpened = false;
             }
         }
