@@ -162,8 +162,8 @@ namespace TorneVo
            rcnt1 = n;
         }
   
-        try { serPort.Read(rbuf1, 0, rcnt1); }
-        catch { }
+        try { rcnt1 = serPort.Read(rbuf1, 0, rcnt1); }
+        catch { rcnt1 = 0; }
 
         for (i = 0; i < rcnt1; i++)
         {
@@ -327,6 +327,7 @@ namespace TorneVo
             return;
         }
         //если не удалось
+        classSet.BaudOfPort = classSet.RestoreBaud;
         serPort.BaudRate = classSet.BaudOfPort;
         return;
     }
@@ -594,11 +595,13 @@ namespace TorneVo
       string query = "SELECT DeviceID FROM Win32_SerialPort";
       bool flag = false;
       
-      ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query);
+      using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query))
       
       try
       {
-         foreach (ManagementObject s in managementObjectSearcher.Get())
+         using (ManagementObjectCollection coll = managementObjectSearcher.Get())
+         foreach (ManagementObject s in coll)
+         using (s)
          {
             if (s["DeviceID"].ToString() == classSet.portName)
             {
@@ -616,11 +619,13 @@ namespace TorneVo
         string query = "SELECT DeviceID FROM Win32_SerialPort";
         bool flag = false;
 
-        ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query);
+        using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query))
 
         try
         {
-            foreach (ManagementObject s in managementObjectSearcher.Get())
+            using (ManagementObjectCollection coll = managementObjectSearcher.Get())
+            foreach (ManagementObject s in coll)
+            using (s)
             {
                 if (s["DeviceID"].ToString() == classSet.portName)
                 {
@@ -639,11 +644,13 @@ namespace TorneVo
         string query = "SELECT DeviceID FROM Win32_SerialPort";
         bool flag = false;
 
-        ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query);
+        using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query))
 
         try
         {
-            foreach (ManagementObject s in managementObjectSearcher.Get())
+            using (ManagementObjectCollection coll = managementObjectSearcher.Get())
+            foreach (ManagementObject s in coll)
+            using (s)
             {
                 if (s["DeviceID"].ToString() == classSet.portName)
                 {
@@ -664,10 +671,12 @@ namespace TorneVo
     
       string vendstr; string str1 = "";
       
-      ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query);
+      using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(query))
       try
       {
-         foreach (ManagementObject s in managementObjectSearcher.Get())
+         using (ManagementObjectCollection coll = managementObjectSearcher.Get())
+         foreach (ManagementObject s in coll)
+         using (s)
          {
              vendstr = s["PNPDeviceID"].ToString();
           
