@@ -21,7 +21,7 @@ namespace SylaRa
             BuildTime = BuildTime.AddDays(verInfo.Build);
             //Revision*2 number of seconds since midnight of actual build date
             BuildTime = BuildTime.AddSeconds(verInfo.Revision * 2);
-            string ret = BuildTime.ToString("yyMMdd.hhmmss");
+            string ret = BuildTime.ToString("yyMMdd.HHmmss");
             return verInfo + " " + ret;
         }
     }
