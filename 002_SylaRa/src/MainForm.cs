@@ -677,8 +677,7 @@ namespace SylaRa
 			var d = RfDevices.GetDeviceByInd(i);
 			if (d == null)
 				return;
-			if (d.NvCla == 2)
-				toolStripMenuItem7.Enabled = true;
+			toolStripMenuItem7.Enabled = (d.NvCla == 2);
 			e.ContextMenuStrip = contextMenuStrip1;
 		}
 
@@ -2091,7 +2090,7 @@ namespace SylaRa
         {
             if (stat == 0)
             {
-                if ((dgv1.RowCount-1) != RfDevices.listRfDevice.Count)
+                if (((dgv1.RowCount-1) != RfDevices.listRfDevice.Count) || (dt.Rows.Count != RfDevices.listRfDevice.Count))
                     createDgvDevice();
                 else
                     updateDgvDevice();
@@ -2189,9 +2188,17 @@ namespace SylaRa
                 dataTable.Rows.Add(row);
             }
 
+            cboxDisable = true;
             dgv2.DataSource = null;
             dgv2.ColumnCount = 0;
             dgv2.DataSource = dataTable;
+            dgv2.ClearSelection();
+            for (var i = 0; i < data.Count; i++)
+            {
+                if (RiKoords.GetKoordByInd(i) == Conn.CurrentKoord)
+                    dgv2.Rows[i].Selected = true;
+            }
+            cboxDisable = false;
 
             foreach (DataGridViewColumn c in dgv2.Columns)
             {
