@@ -30,7 +30,7 @@ namespace SylaRa
             byte[] buf = new byte[16];
 
             int r = src[0];
-            int ser = (src[2] << 8) + src[1];
+            int ser = (src[3] << 8) + src[2];
 
             if (r == 7)
                 return;

@@ -195,6 +195,7 @@ namespace Tests.SylaRa
             Assert.True(Ui.Wait(() => st.Text == "Извещатель добавлен", 30000), st.Text);
             Assert.True(Ui.Wait(() => Dev("Фотон-12") != null));
             Assert.Equal("К.1 Класс:1 Адрес:3", Dev("Фотон-12").Descr);
+            Assert.Equal((33000 + Dev("Фотон-12").Oug).ToString(), Dev("Фотон-12").SerNum);
 
             Call(f, "btnAdd_Click");
             Thread.Sleep(300);
