@@ -44,7 +44,7 @@ namespace SylaRa
             // ------
             if (statRec == 1)
             { /// connect
-                if (len_src < 5)
+                if (len_src < 4)
                     return;
                 n = len_src - 4;
                 for (i = 0; i < 4; i++)
