@@ -975,7 +975,7 @@ namespace SylaRa
         {
             if (!DumpExist)
                 return;
-            if (s != null)
+            if (!string.IsNullOrEmpty(s))
             {
                 setIp(2, "home.alarmcloud.example");
                 setIpPort(2, 2083);
@@ -1850,13 +1850,14 @@ namespace SylaRa
             {
                 SaveBytesToDump(new byte[4], addr, 4);
                 Tracex.d(" del user code {0}. ", cur+1);
+                CheckChanged();
                 return;
             }
 
             if (s.Length < 4)
                 return;
 
-            SaveBytesToDump(GetCodeFromDump(Str.StrToByte(s), 4), addr, 4);
+            SaveBytesToDump(GetCodeFromDump(Str.StrToByte(s), 4) ?? new byte[4], addr, 4);
 
             Tracex.d(" set user code {0} {1}. ", cur+1, s);
             CheckChanged();

@@ -399,6 +399,10 @@ namespace Tests.SylaRa
                 Assert.True(Get<CheckBox>(Get<object>(w, "userPanel"), "cbMaster").Checked);
                 Category(w, 4, 0);
                 Assert.Equal(2, Get<ComboBox>(Get<object>(w, "sensorPanel"), "cboxType").SelectedIndex);
+                Category(w, 3, 1);
+                Get<TextBox>(Get<object>(w, "userPanel"), "tbCode").Text = "0000";
+                Call(Get<object>(w, "userPanel"), "tbCode_Validating", new System.ComponentModel.CancelEventArgs());
+                Assert.Equal("", Nvset.GetUserCode()); // код из нулей - "нет кода"
             });
             SerPort.LogSendPortEvent -= h;
             Assert.Contains("write: dump kept", PanelLog());
