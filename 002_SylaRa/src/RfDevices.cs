@@ -370,19 +370,17 @@ namespace SylaRa
         // переиндексация после удаления записи
         static void reformList()
         {
-            lrf_temp.Clear();
-            int cntn = lrf.Count;
-            for (int i = 0; i < cntn; i++)
-            {
-                lrf_temp.Add(lrf[i]);
-            }
+            List<RfDevice> l = new List<RfDevice>(lrf);
+            List<RfDevice> lt = new List<RfDevice>(lrf_temp);
             lrf.Clear();
-            for (int k = 0; k < lrf_temp.Count; k++)
+            lrf_temp.Clear();
+            for (int k = 0; k < l.Count; k++)
             {
-                RfDevice rn = lrf_temp[k];
+                RfDevice rn = l[k];
                 if (!rn.Enabled) continue;
                 rn.SetInd(k);
                 lrf.Add(rn);
+                lrf_temp.Add(k < lt.Count ? lt[k] : new RfDevice(rn));
             }
         }
 
@@ -433,6 +431,7 @@ namespace SylaRa
         public static void RiDel()
         {
             RfDevice r = GetDeviceByInd(Conn.CurrentDevice);
+            if (r == null) return;
             RiLog.Info("Удаление извещателя {0} ", r.StrType);
             Conn.SetRfCmd(CmdRi.DELETE, r.Ri, r.Cla, r.Chan, r.NvCla);
         }
@@ -487,6 +486,7 @@ namespace SylaRa
             FillTempList();
 
             RfDevice r = GetDeviceByInd(Conn.CurrentDevice);
+            if (r == null) return;
             RiLog.Debug3("[ri] RiNvDestZone, ri={0} cla={1} chan={2} z={3}",
                 r.Ri + 1, r.Cla, r.Chan + 1, destZone);
             Conn.SetRfCmd(CmdRi.NVDEST, destZone, r);
@@ -517,6 +517,7 @@ namespace SylaRa
             int cnt = lrf.Count;
             for (int i = 0; i < cnt; i++)
             {
+                if (i >= lrf_temp.Count) break;
                 RfDevice rr = lrf[i];
                 RfDevice rr_old = lrf_temp[i];
                 if (!rr.Enabled) continue;
