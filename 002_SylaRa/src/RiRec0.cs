@@ -90,7 +90,7 @@ namespace SylaRa
 			}
 			for (i = 0; i < len_one; i++)
 			{
-				if (i > len_src)
+				if (i >= len_src)
 				{
 					RiLog0.TraceLog("err, len in src > len {0} {1}", len_one, len_src);
 					return 0;
@@ -124,7 +124,7 @@ namespace SylaRa
 				return 0;
 			}
 			len_one = (buf[3] << 8) + buf[4];
-			if (len_one + 5 > len_src)
+			if (len_one + 7 > len_src)
 			{
 				RiLog0.TraceLog("err, len in src > len {0} {1}", len_one, len_src);
 				return 0;
