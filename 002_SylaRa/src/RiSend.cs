@@ -122,6 +122,7 @@ namespace SylaRa
             r = GetVersPanel();
 
             r = Find();
+            if (r != 1) return r;
 
             Ri.PAUSA = 10;
 
