@@ -120,7 +120,8 @@ namespace SylaRa
                     Thread.Sleep(10);
                 }
             }
-            Tracex.x("Send1.send_rec_ri_boot, not ans {0:X4} {1}", 1, 1);
+            Tracex.x("Send1.send_rec_ri_boot, not ans {0:X4} {1}",
+                RiSend0.TrCmd, RiSend0.TrAddress);
             return 0;
         }
     }
