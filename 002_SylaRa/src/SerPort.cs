@@ -27,6 +27,7 @@ namespace SylaRa
         static System.Timers.Timer timer = new System.Timers.Timer();
         static System.Timers.Timer timerMono;
         static Mutex mutex = new Mutex();
+        static readonly Object recLock = new Object();
 
         // ------
         static int busyD;
@@ -121,7 +122,10 @@ namespace SylaRa
             if (tend)
             {
                 timer.Stop();
-                RecComTimer();
+                lock (recLock)
+                {
+                    RecComTimer();
+                }
             }
         }
 
@@ -141,6 +145,8 @@ namespace SylaRa
             // -----
             mutex.ReleaseMutex();
             // -----
+            lock (recLock)
+            {
             if (stt==0)
                 rcnt2 = 0;
             // ------
@@ -164,6 +170,7 @@ namespace SylaRa
                 // ------
                 if (rcnt2 < MAX_REC_PORT)
                     rbuf2[rcnt2++] = by; 
+            }
             }
             if (stt == 0)
             {
@@ -210,6 +217,8 @@ namespace SylaRa
             }
             catch
             {
+                rcnt1 = 0;
+                return;
             }
             // ------
             if (Nvrec.WaitAnsNv)
