@@ -45,8 +45,9 @@ namespace SylaRa
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                PortLog.PrgLog("Get ports info error: " + ex.Message,0,1);
                 
             }
             if (nvport == 1)
@@ -67,10 +68,11 @@ namespace SylaRa
         {
             String s3 = "SELECT DeviceID FROM Win32_SerialPort", s2 = "";
             Boolean stt = false;
-            ManagementObjectSearcher query = new ManagementObjectSearcher(s3);
+            using (ManagementObjectSearcher query = new ManagementObjectSearcher(s3))
             try
             {
-                foreach (ManagementObject mo1 in query.Get())
+                using (ManagementObjectCollection res = query.Get())
+                foreach (ManagementObject mo1 in res)
                 {
                     s2 = mo1["DeviceID"].ToString();
                     if (s2 == NvPort)
