@@ -10,7 +10,7 @@ class AppVersion {
         DateTime baseDate = new DateTime(2000, 1, 1);
         baseDate = baseDate.AddDays(version.Build);
         buildDate = baseDate.AddSeconds(version.Revision * 2);
-        dataTimestr = buildDate.ToString("yyMMdd.hhmmss");
+        dataTimestr = buildDate.ToString("yyMMdd.HHmmss");
 
         return version?.ToString() + " " + dataTimestr;
     }
