@@ -33,7 +33,7 @@ namespace Zenvofen.SelvaTec
         public IPAddress getIpFromHost(string host)
         {
             IPHostEntry hostinfo = System.Net.Dns.GetHostEntry(host);
-            return hostinfo.AddressList[0];
+            return hostinfo.AddressList.FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork) ?? hostinfo.AddressList[0];
         }
 
          /// <summary>
@@ -56,6 +56,8 @@ namespace Zenvofen.SelvaTec
                 ipAddress= getIpFromHost(serv);
             }
             remoteEP = new IPEndPoint(ipAddress,port);
+            if (client != null)
+                client.Close();
             client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             client.BeginConnect(remoteEP, new AsyncCallback(ConnectCallback), client);
             return false;
@@ -123,7 +125,8 @@ namespace Zenvofen.SelvaTec
             }
             catch (System.Exception)
             {
-
+                if (ErrorEvent != null)
+                    ErrorEvent("\r\nError receive ");
             }
         }
         void ReceiveCallback(IAsyncResult ar)
@@ -160,6 +163,8 @@ namespace Zenvofen.SelvaTec
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                if (!(ex is ObjectDisposedException) && ErrorEvent != null)
+                    ErrorEvent("\r\nError receive ");
             }
         }
         public bool Send(string data)
@@ -211,10 +216,10 @@ namespace Zenvofen.SelvaTec
             {
                 if (SendEvent != null)
                     SendEvent(sendMes);
-                else
-                if (ErrorEvent != null)
-                    ErrorEvent("\r\nError: " + s);
             }
+            else
+            if (ErrorEvent != null)
+                ErrorEvent("\r\nError: " + s);
 
         }
     }
