@@ -178,9 +178,10 @@ namespace Zenvofen.SelvaTec
                 LogManager.LogError("Неверный тип значения");
                 return false;
             }
-            if (v.Length > maxLen)
+            int limit = eol ? maxLen - 1 : maxLen;
+            if (v.Length > limit)
             {
-                LogManager.LogError("Количество символов не должно превышать {0}", maxLen);
+                LogManager.LogError("Количество символов не должно превышать {0}", limit);
                 return false;
             }
             if (v.Length < minLen)
