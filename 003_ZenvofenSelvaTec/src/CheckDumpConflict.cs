@@ -956,7 +956,7 @@ namespace Zenvofen.SelvaTec
             }
             else if (o_type == OFFSET_O_9120)
             {
-                if (o_addr > MAX_O_ADDR_9120)
+                if (o_addr >= MAX_O_ADDR_9120)
                 {
                     MessageBox.Show(
                         String.Format("Вход {0} назначен 9120 с адресом {1}. Максимально возможный адрес 9120 - {2}.", inp+1, o_addr+1, MAX_O_ADDR_9120), Program.AppName,
