@@ -22,11 +22,12 @@ namespace Zenvofen.SelvaTec
 			string PNPDevice_ID = "";
 
 			busyWim = 1;
-			ManagementObjectSearcher MosResults = new ManagementObjectSearcher(WMIQuery);
+			using (ManagementObjectSearcher MosResults = new ManagementObjectSearcher(WMIQuery))
 
 			try
 			{
-				foreach (ManagementObject mObj2 in MosResults.Get())
+				using (ManagementObjectCollection mocResults = MosResults.Get())
+				foreach (ManagementObject mObj2 in mocResults)
 				{
 					PNPDevice_ID = mObj2["PNPDeviceID"].ToString();
 					if (String.Compare(PNPDevice_ID, 0, nvVendor, 0, nvVendor.Length) == 0)
