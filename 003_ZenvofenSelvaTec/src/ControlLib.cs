@@ -224,7 +224,7 @@ namespace Zenvofen.SelvaTec
         g.DrawRectangle(c.Parent == Program.MainForm.DataLeftPanel ? pen3 : pen1, 0, 0, c.Width - 1, c.Height - 1);
     }
 
-    Pen pen1 = new Pen(Color.Red, 1.0f), pen3 = new Pen(Color.Red, 3.0f);
+    static readonly Pen pen1 = new Pen(Color.Red, 1.0f), pen3 = new Pen(Color.Red, 3.0f);
     bool marked = false;
   }
 
