@@ -29,9 +29,9 @@ namespace Zenvofen.SelvaTec
     {
       if (root == Program.MainForm.DataLeftPanel)
       {
-        foreach (Control left in Program.MainForm.DataLeftPanel.Controls)
+        foreach (Control left in Program.MainForm.DataLeftPanel.Controls.Cast<Control>().ToList())
           left.Dispose();
-        foreach (Control right in Program.MainForm.DataRightPanel.Controls)
+        foreach (Control right in Program.MainForm.DataRightPanel.Controls.Cast<Control>().ToList())
           right.Dispose();
         Program.MainForm.DataLeftPanel.Controls.Clear();
         Program.MainForm.DataRightPanel.Controls.Clear();
@@ -40,7 +40,7 @@ namespace Zenvofen.SelvaTec
       }
       else
       {
-        foreach (Control c in root.Controls)
+        foreach (Control c in root.Controls.Cast<Control>().ToList())
           c.Dispose();
         root.Controls.Clear();
       }
