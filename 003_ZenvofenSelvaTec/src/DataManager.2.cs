@@ -42,6 +42,7 @@ namespace Zenvofen.SelvaTec
 
         static public void CurrentTemplateReload()
         {
+            if (templateController == null) return;
             LogManager.LogInfo(Lang.Warn2016[Lang.lang], templateController.Filename);
             string fileName = templateController.Filename;
 
@@ -146,6 +147,7 @@ namespace Zenvofen.SelvaTec
         static private void DumpProcessingSimpleFinish1()
         {
             Thread.Sleep(1000);
+            if (dumpState != DumpState.Ready) return;
             dumpState = DumpState.Idle;
             GarbageModules.GarbageCollector.IsEnabled = true;
         }
