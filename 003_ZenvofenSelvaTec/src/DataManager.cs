@@ -83,11 +83,11 @@ namespace Zenvofen.SelvaTec
                 try
                 {
                     Program.MainForm.templateFileWatcher.Path = Program.TemplatesDir;
+                    Program.MainForm.templateFileWatcher.EnableRaisingEvents = true;
                 }
                 catch (Exception)
                 {
                 }
-                Program.MainForm.templateFileWatcher.EnableRaisingEvents = true;
             }
 
             NvpPath = Properties.Settings.Default.NvpPath;
@@ -527,6 +527,7 @@ namespace Zenvofen.SelvaTec
             }
             catch (Exception e2)
             {
+                openXmls.Clear();
                 LogManager.LogError(Lang.Warn2004[Lang.lang], templInfo.FileName, e2.Message);
             }
 
