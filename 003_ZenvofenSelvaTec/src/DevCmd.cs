@@ -43,14 +43,14 @@ namespace Zenvofen.SelvaTec
             // Convert bytes
             pos = System.Text.Encoding.Default.GetByteCount(net_e);
             byte[] data_e = new byte[pos];
-            byte[] net = new byte[pos + 512];
+            byte[] net = new byte[pos + szBlock + 2];
             data_e = System.Text.Encoding.Default.GetBytes(net_e);
 
             for ( i = 0; i < pos; i++)
                 net[i] = data_e[i];
 
             // Copy Data
-            for ( i = 0; i < 256; i++)
+            for ( i = 0; i < szBlock; i++)
                 net[pos++] = src[i + block * szBlock];
 
             // Calc and bind Crc
