@@ -461,7 +461,7 @@ namespace Zenvofen.SelvaTec
                         goto A0_exit;
                     }
                     int i0 = -1, i1 = -1;
-                    string subs = str_n0.Substring(0,15);
+                    string subs = str_n0.Substring(0, Math.Min(15, str_n0.Length));
                     Tracex.x("s0001={0} ", subs);
 
 					try
@@ -495,7 +495,7 @@ namespace Zenvofen.SelvaTec
 					try
 						{
 						n = Convert.ToInt32(str_n);
-						}catch{}
+						}catch{ n = -1; }
                     if (n < 0 || n > 1999)
                     {
                         err = 6;
