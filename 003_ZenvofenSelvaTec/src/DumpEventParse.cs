@@ -375,8 +375,8 @@ namespace Zenvofen.SelvaTec
             dst[dst_of + ret++] = str.bcd2char0(src[src_of + 2]);
             dst[dst_of + ret++] = str.bcd2char1(src[src_of + 3]);
             dst[dst_of + ret++] = str.bcd2char0(src[src_of + 3]);
+            dst[dst_of + ret++] = str.bcd2char1(src[src_of + 4]);
             dst[dst_of + ret++] = str.bcd2char0(src[src_of + 4]);
-            dst[dst_of + ret++] = str.bcd2char1(src[src_of + 5]);
             dst[dst_of + ret++] = str.bcd2char0(src[src_of + 5]);
             dst[dst_of + ret++] = str.bcd2char1(src[src_of + 6]);
             dst[dst_of + ret++] = str.bcd2char0(src[src_of + 6]);
