@@ -448,6 +448,7 @@ namespace Zenvofen.SelvaTec
             {
                 FileDumpController fileDumpController = new FileDumpController();
                 fileDumpController.SaveBak(DataManager.templateController, DataManager.FileNameBak);
+                return true;
             }
             return false;
         }
