@@ -43,9 +43,10 @@ namespace Zenvofen.SelvaTec
 
                 try
                 {
-                    FileStream fs = new FileStream(s, FileMode.Create, FileAccess.Write);
-                    fs.Write(b, 0, len);
-                    fs.Close();
+                    using (FileStream fs = new FileStream(s, FileMode.Create, FileAccess.Write))
+                    {
+                        fs.Write(b, 0, len);
+                    }
                 }
                 catch { }
             }
@@ -131,9 +132,10 @@ namespace Zenvofen.SelvaTec
 
                 try
                 {
-                    FileStream fs = new FileStream(s, FileMode.Create, FileAccess.Write);
-                    fs.Write(b, 0, len);
-                    fs.Close();
+                    using (FileStream fs = new FileStream(s, FileMode.Create, FileAccess.Write))
+                    {
+                        fs.Write(b, 0, len);
+                    }
                 }
                 catch { }
             }
