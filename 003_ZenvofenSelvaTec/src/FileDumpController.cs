@@ -73,7 +73,7 @@ namespace Zenvofen.SelvaTec
             {
                 if (fileNvpExist)
                 {
-                    CheckFile(templateController);
+                    if (CheckFile(templateController) != 0) return false;
                 }
                 if (!fileNvpExist)
                 {
@@ -162,6 +162,7 @@ namespace Zenvofen.SelvaTec
                 }
                 catch (Exception ex)
                 {
+                    rez = false;
                     LogManager.LogError(Lang.Warn3004[Lang.lang], fileName, ex.Message);
                 }
                 finally
@@ -254,7 +255,11 @@ namespace Zenvofen.SelvaTec
                                 fi.Delete();
                                 fileNvpExist = false;
                             }
-                            catch { }
+                            catch (Exception ex)
+                            {
+                                LogManager.LogError("Не удалось удалить файл {0}: {1}", fileName, ex.Message);
+                                return 1;
+                            }
                         }
                         return 0;
                     }
