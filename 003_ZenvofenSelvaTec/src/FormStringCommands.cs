@@ -432,6 +432,10 @@ namespace Zenvofen.SelvaTec
               return fullStat;
           }
           k++;
+          if (stat.Length - k < len_real)
+          {
+              return fullStat;
+          }
           fullStat = stat.Substring(k, len_real);
 
           return fullStat;
