@@ -58,12 +58,14 @@ namespace Zenvofen.SelvaTec
             if (!DumpManager.CheckUnsaved())
             {
                  MessageBox.Show("canseled ");
+                 return false;
             }
 
             String curDumpFile = DataManager.curDumpFileName;
             if (curDumpFile == null)
             {
                 MessageBox.Show("no file");
+                return false;
             }
 
             String remote="ftp://" + serv + "/" + path + "/" + numObj;
