@@ -23,15 +23,22 @@ namespace Zenvofen.SelvaTec
                 return null;
             }
 
+            int waitStart = Environment.TickCount;
+            int waitLimit = SerialPortManager.serialPort.ReadTimeout;
             while (true)
             {
                 try
                 {
-                    if (SerialPortManager.serialPort.BytesToRead == 2)
+                    if (SerialPortManager.serialPort.BytesToRead >= 2)
                     {
                         devType = SerialPortManager.serialPort.ReadExisting();
                         return devType;
                     }
+                    if (waitLimit >= 0 && unchecked(Environment.TickCount - waitStart) > waitLimit)
+                    {
+                        return null;
+                    }
+                    Thread.Sleep(1);
                 }
                 catch (TimeoutException)
                 {
