@@ -64,6 +64,7 @@ namespace Zenvofen.SelvaTec
         {
             bool sucsess = false;
             DevManager.Write(Dumps.BufferDump, templateController);
+            sucsess = true;
             return sucsess;
         }
     }
