@@ -131,7 +131,7 @@ namespace Zenvofen.SelvaTec
                                 ansok = GprsAns.SumError;
                             }
                             Gclear();
-                            if (blockRec == maxblock - 1) ansok = GprsAns.Ok;
+                            if (blockRec == maxblock - 1 && ansok != GprsAns.SumError) ansok = GprsAns.Ok;
                             ansok1 = 1;
 
                             sb.Append("\r\nblock:"); sb.Append(blockRec); sb.Append(" read");
@@ -223,7 +223,7 @@ namespace Zenvofen.SelvaTec
                 rcnt2 = rcnt1;
                 for (int i = 0; i < rcnt1; i++)
                     rbuf2[i] = rbuf1[i];
-                ansok = GprsAns.Ok;
+                ansok1 = 1;
                 return;
             }
             else if (gcmd == Gcmd.Status)
@@ -1215,7 +1215,7 @@ namespace Zenvofen.SelvaTec
 
             if (IsCancelSignal()) reply = "a0";
             else if (ansServer == 0) reply = Lang.Warn7007[Lang.lang];
-            else if (ansok1 != 0) reply = "OK";
+            else if (ansok1 != 0 && ansok != GprsAns.SumError) reply = "OK";
             else if (ansok == GprsAns.NotDevice) reply = Lang.Warn7008[Lang.lang];
             else if (ansok == GprsAns.Armed)
             {
@@ -1590,6 +1590,7 @@ namespace Zenvofen.SelvaTec
             for (int k = 0; k < 4; k++)
             {
                 if (SendEvent != null) SendEvent(Lang.Warn7021[Lang.lang]);
+                SetGcmd(gcmd);
                 if (k == 0) Send(serv, port, strSend, false);
                 else SendBytes(serv, port, strSend, false);
 
