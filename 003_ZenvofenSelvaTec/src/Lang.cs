@@ -102,14 +102,14 @@ namespace Zenvofen.SelvaTec
     public static string[] Warn4005 = new[] {"Invalid checksum of the block {0} / {1}", "Неверная контрольная сумма блока {0}/{1}"};
     public static string[] Warn4006 = new[] {"Uploading device data...", "Чтение данных устройства..."};
     public static string[] Warn4007 = new[] {"Incorrect data on the number of dump block settings", "Некорректные данные о числе блоков дампа настроек"};
-    public static string[] Warn4008 = new[] {"Device data were successfully read ({0} by 0x {1: X})", "Данные устройства успешно прочтены ({0} по 0x{1:X})"};
+    public static string[] Warn4008 = new[] {"Device data were successfully read ({0} by 0x{1:X})", "Данные устройства успешно прочтены ({0} по 0x{1:X})"};
     public static string[] Warn4009 = new[] {"It is not possible to obtain data on the number of blocks", "Невозможно получить данные о количестве блоков"};
     public static string[] Warn4010 = new[] {"Upload interrupted by user", "Чтение прервано пользователем"};
     public static string[] Warn4011 = new[] {"Downloading data to device...", "Запись данных в устройство..."};
     public static string[] Warn4012 = new[] {"Downloading was interrupted by the user", "Запись прервана пользователем"};
     public static string[] Warn4013 = new[] {"The installer code does not match", "Неправильный пароль установщика"};
     public static string[] Warn4014 = new[] {"Can not download block {0} / {1} (response from device: '{2}')", "Невозможно записать блок {0}/{1} (ответ от устройства: '{2}')"};
-    public static string[] Warn4015 = new[] {"The data was successfully transferred to the device ({0} by 0x {1: X})", "Данные успешно переданы в устройство ({0} по 0x{1:X})"};
+    public static string[] Warn4015 = new[] {"The data was successfully transferred to the device ({0} by 0x{1:X})", "Данные успешно переданы в устройство ({0} по 0x{1:X})"};
     public static string[] Warn4016 = new[] {"Uploading failed", "Чтение неудачно"};
     public static string[] Warn40161 = new[] {"crc {0:X4} {1:X4}", "crc {0:X4} {1:X4}"};
     public static string[] Warn4017 = new[] {"Can not transfer data on the number of blocks (response from the device: '{0}')", "Невозможно передать данные о количестве блоков (ответ от устройства: '{0}')"};
