@@ -129,7 +129,7 @@ namespace Zenvofen.SelvaTec
     public static void LogBindsText(BaseField f, string s)
     {
       if (!f.TemplateController.Loading)
-        LogBindsBase(@"[{0}] " + s + "\r\n", f.Name);
+        LogBindsBase(@"[{0}] {1}" + "\r\n", f.Name, s);
     }
 
     public static void LogBindsIn(BindAction action, BaseField fIn)
