@@ -41,8 +41,10 @@ namespace Zenvofen.SelvaTec
         #region Functionality
         private void logWindowClosing(object sender, FormClosingEventArgs e)
         {
-            // Cancelling the close keeps the form and its text alive. Every close request,
-            // whatever its source, becomes a hide.
+            // Cancelling the close keeps the form and its text alive. A close request becomes a
+            // hide, except when Windows is shutting down or the application is exiting.
+            if (e.CloseReason == CloseReason.WindowsShutDown || e.CloseReason == CloseReason.ApplicationExitCall)
+                return;
             e.Cancel = true;
             Program.LogWindow.Hide();
             UserVisible = false;
@@ -107,22 +109,24 @@ namespace Zenvofen.SelvaTec
 
         private void SaveLogFileButton_Click(object sender, EventArgs e)
         {
-            SaveFileDialog dlg = new SaveFileDialog();
-            dlg.Filter = Lang.Warn1002[Lang.lang];
-            if (dlg.ShowDialog() == DialogResult.OK)
+            using (SaveFileDialog dlg = new SaveFileDialog())
             {
-                try
+                dlg.Filter = Lang.Warn1002[Lang.lang];
+                if (dlg.ShowDialog() == DialogResult.OK)
                 {
-                    // The using block closes the file even when Write throws. A failure is
-                    // reported through LogManager.LogError with the exception message.
-                    using (TextWriter tw = new StreamWriter(dlg.FileName))
+                    try
                     {
-                        tw.Write(textBox.Text);
+                        // The using block closes the file even when Write throws. A failure is
+                        // reported through LogManager.LogError with the exception message.
+                        using (TextWriter tw = new StreamWriter(dlg.FileName))
+                        {
+                            tw.Write(textBox.Text);
+                        }
                     }
-                }
-                catch (Exception ex)
-                {
-                    LogManager.LogError(Lang.Warn1003[Lang.lang], ex.Message);
+                    catch (Exception ex)
+                    {
+                        LogManager.LogError(Lang.Warn1003[Lang.lang], ex.Message);
+                    }
                 }
             }
         }
