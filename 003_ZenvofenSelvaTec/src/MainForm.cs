@@ -535,6 +535,7 @@ namespace Zenvofen.SelvaTec
             if (!DumpManager.CheckUnsaved())
             {
                 e.Cancel = true;
+                return;
             }
             else
             {
@@ -781,6 +782,7 @@ namespace Zenvofen.SelvaTec
             {
                 FormServiceCode f = new FormServiceCode();
                 f.ShowDialog();
+                f.Dispose();
             }
         }
 
@@ -996,15 +998,18 @@ namespace Zenvofen.SelvaTec
             {
                 GprsServer f = new GprsServer();
                 f.ShowDialog();
+                f.Dispose();
                 return;
             }
             Pa3.Clear_G2();
             G2_set f2 = new G2_set();
             f2.ShowDialog();
+            f2.Dispose();
             if (Pa3.SignUpForm)
             {
                 Zenvofen.SelvaTec.Forms.G2_reg f3 = new Zenvofen.SelvaTec.Forms.G2_reg();
                 f3.ShowDialog();
+                f3.Dispose();
                 if (Pa3.SignUp)
                 {
                     Tracex.x("gs2 reg");
@@ -1016,6 +1021,7 @@ namespace Zenvofen.SelvaTec
             {
                 G2_reset f4 = new G2_reset();
                 f4.ShowDialog();
+                f4.Dispose();
                 if (Pa3.ResetPass)
                 {
                     Tracex.x("gs2 reset");
@@ -1273,7 +1279,8 @@ namespace Zenvofen.SelvaTec
                 unhide = true;
             }
             SetUser.SetShowCodes(unhide);
-            DataManager.templateController.CorrectTextBoxCodes(unhide);
+            if (DataManager.templateController != null)
+                DataManager.templateController.CorrectTextBoxCodes(unhide);
         }
 
         bool enServiceCode;

@@ -90,9 +90,10 @@ namespace Tests.Zenvofen
                 finally { foreach (Form x in Application.OpenForms.Cast<Form>().Where(x => x != f).ToList()) x.Close(); }
             }, x =>
             {
+                if (handler != null && handler(x)) return true;
                 // "сохранить изменения?" перед чтением: читать без сохранения
                 if (Ui.Text(x).Contains(W(Lang.Warn2014).TrimEnd('?'))) { x.DialogResult = DialogResult.No; return true; }
-                return handler != null && handler(x);
+                return false;
             }, args);
         }
 
@@ -164,6 +165,7 @@ namespace Tests.Zenvofen
         [Fact]
         public void RemoteRead_ShowsStandInDumpAndLogsExchange()
         {
+            bool closing = false;
             Server("--pass", Pass, "--obj", "1234", "--dump", dumpFile);
             Run(f =>
             {
@@ -177,7 +179,22 @@ namespace Tests.Zenvofen
                 Assert.Contains("block 0 read", log);
                 Assert.Contains(W(Lang.Warn7016).Trim(), log);
                 Assert.Contains("OK", log);
-            }, null, "--ru");
+                // закрытие, отмененное при несохраненных данных ("Отмена"), оставляет окну его события
+                ZenApp.Type("delay", "5");
+                closing = true;
+                f.Close();
+                closing = false;
+                Assert.True(f.Visible);
+                DataManager.templateController.ClrChanged();
+                Click(f, "buttonRemRead_Click");
+                Assert.Equal(42, DataManager.templateController.Names["delay"].Value);
+            }, x =>
+            {
+                if (!closing) return false;
+                x.DialogResult = DialogResult.Cancel;
+                x.Close();
+                return true;
+            }, "--ru");
         }
 
         [Fact]
