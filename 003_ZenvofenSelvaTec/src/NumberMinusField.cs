@@ -34,6 +34,10 @@ namespace Zenvofen.SelvaTec
 			decimal dv = (decimal)value / (decimal)valueFactor;
 			if (zeros)
 			{
+				if (dv < 0)
+				{
+					return "-" + (-dv).ToString().PadLeft(places + decimalPlaces + (decimalPlaces > 0 ? 1 : 0) - 1, '0');
+				}
 				return dv.ToString().PadLeft(places + decimalPlaces + (decimalPlaces > 0 ? 1 : 0), '0');
 			}
 			else
@@ -113,8 +117,8 @@ namespace Zenvofen.SelvaTec
 		{
             if (cc.Count > 0 && (cc[0] is NumericUpDown))
             {
-                int v = (sbyte)value;
-                (cc[0] as NumericUpDown).Value = (decimal)v;
+                decimal v = (decimal)value / (decimal)valueFactor;
+                (cc[0] as NumericUpDown).Value = v;
             }
 		}
 
@@ -160,7 +164,11 @@ namespace Zenvofen.SelvaTec
 
         protected override void Dump(byte[] dump)
         {
-			dump[startByte] = (byte)(value % 256);
+			for (int i = 0; i < len; i++)
+			{
+				int b = bigendian ? len - 1 - i : i;
+				dump[startByte + i] = (byte)((value >> (8 * b)) & 0xFF);
+			}
 		}
 
         protected override void Undump(byte[] dump)
@@ -171,12 +179,14 @@ namespace Zenvofen.SelvaTec
 				int b = bigendian ? len - 1 - i : i;
 				v += dump[startByte + i] << 8 * b;
 			}
-
-			sbyte v1 = 0;
-			v1 = (sbyte)dump[startByte];
-			if (CheckValue(v1))
+			if (len < 4 && (v & (1 << (8 * len - 1))) != 0)
 			{
-				ValueAndBinds = (int)v1;
+				v -= 1 << (8 * len);
+			}
+
+			if (CheckValue(v))
+			{
+				ValueAndBinds = v;
 			}
 			else
 			{
