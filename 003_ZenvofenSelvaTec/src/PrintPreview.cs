@@ -28,6 +28,8 @@ namespace Zenvofen.SelvaTec {
 
         protected override void OnEndPrint(PrintEventArgs e) {
             base.OnEndPrint(e);
+            fontTable.Dispose();
+            fontHeader.Dispose();
         }
 
         protected override void OnPrintPage(PrintPageEventArgs e) {
@@ -241,6 +243,7 @@ namespace Zenvofen.SelvaTec {
 
         Properties.Settings.Default.PrintPreviewLocation = dialog.Location;
         Properties.Settings.Default.PrintPreviewSize = dialog.Size;
+        dialog.Dispose();
     }
 
     internal static void Print(TemplateController templateController) {
