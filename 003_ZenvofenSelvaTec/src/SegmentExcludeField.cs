@@ -100,7 +100,7 @@ namespace Zenvofen.SelvaTec
 			bytesLen = XmlUtil.GetMandatoryAttributeValueInt(node, "len", -1, int.MaxValue);
             if (bytesLen < 0)
             {
-                bytesLen = TemplateController.DumpSize;
+                bytesLen = TemplateController.DumpSize - startByte;
             }
 		}
 	}
