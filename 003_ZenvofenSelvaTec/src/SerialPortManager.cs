@@ -166,7 +166,7 @@ namespace Zenvofen.SelvaTec
                     if (read > 256) read = 256;
                     for (i = 0; i < read; i++) 
                         serbuf[i] = (byte)serialPort.ReadByte();
-                    for (i = 0; i < read; i++) 
+                    for (i = 0; i < read && !send; i++) 
                     {
                         if (serbuf[i] == buffans[0])
                         {
@@ -339,7 +339,7 @@ namespace Zenvofen.SelvaTec
                     }
                     catch (TimeoutException) { }
                 }
-                Tracex.h8("r: ", buffer, 0, total);
+                Tracex.h8("r: ", buffer, offset, total);
                 LogManager.LogError("er read buf: {0}/{1}", total, count);
             }
             return false;
@@ -401,12 +401,12 @@ namespace Zenvofen.SelvaTec
             ReadTimeout = 500;
             int cnt = 0;
             int i;
-            while (true)
+            while (cnt < buf.Length)
             {
                 try
                 {
                     i = serialPort.ReadBufferSize;
-                    for (int c = 0; c < i; c++)
+                    for (int c = 0; c < i && cnt < buf.Length; c++)
                         buf[cnt++] = (byte)serialPort.ReadByte();
                 }
                 catch (TimeoutException) { break; }
@@ -636,11 +636,11 @@ namespace Zenvofen.SelvaTec
             if (!serialPort.IsOpen) OpenPort();
             if (!serialPort.IsOpen) return ret;
 
-            Write(command);
+            bool written = Write(command);
             System.Threading.Thread.Sleep(500);
             ans = ReadExisting(1000);
             LogManager.LogInfo("Answer:: {0}", ans);
-            ret = 1;
+            if (written && !string.IsNullOrEmpty(ans)) ret = 1;
 
             Close();
             return ret;
