@@ -408,6 +408,6 @@ static class Str {
     }
 
     public static string GetDateTime() {
-        return (DateTime.Now.ToString("yy/MM/dd-hh:mm:ss"));
+        return (DateTime.Now.ToString("yy/MM/dd-HH:mm:ss"));
     }
 }
