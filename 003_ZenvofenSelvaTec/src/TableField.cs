@@ -54,6 +54,7 @@ namespace Zenvofen.SelvaTec {
                             column.HeaderText = XmlUtil.GetOptionalElementText(child, "title", "");
                             columns.Add(column);
                         }
+                        int cellCount = 0;
                         foreach (XmlNode cell in child) {
                             if (cell.Name == "title") {
                                 // данный узел используется для определения заголовка таблицы в методе XmlUtil.GetMandatoryElementText
@@ -62,6 +63,11 @@ namespace Zenvofen.SelvaTec {
                             // Title elements inside a Column are skipped; every other element
                             // becomes the cell for this row and column.
                             cellFields.Add(parseChildNode(cell, true));
+                            cellCount++;
+                        }
+                        if (cellCount != 1) {
+                            LogManager.LogError("Table: Колонка должна содержать ровно один элемент значения");
+                            throw new TemplateParseException();
                         }
                     } else {
                         // Other elements are parsed as ordinary child fields but do not appear in
