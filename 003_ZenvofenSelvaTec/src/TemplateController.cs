@@ -330,15 +330,22 @@ namespace Zenvofen.SelvaTec
 
         private void reportFreeBits(int b0, int b1, ref int freeBytes, ref int freeBits)        // отчет сколько свободных бит в дампе
         {
-            freeBytes += b1 / 8 - b0 / 8;
-            if (b0 % 8 != 0)
+            if (b0 / 8 == b1 / 8)
             {
-                freeBytes--;
-                freeBits += 8 - b0 % 8;
+                freeBits += b1 - b0;
             }
-            if (b1 % 8 != 0)
+            else
             {
-                freeBits += b1 % 8;
+                freeBytes += b1 / 8 - b0 / 8;
+                if (b0 % 8 != 0)
+                {
+                    freeBytes--;
+                    freeBits += 8 - b0 % 8;
+                }
+                if (b1 % 8 != 0)
+                {
+                    freeBits += b1 % 8;
+                }
             }
             b1 = Math.Min(b1,DumpSize * 8)-1;
             LogManager.LogInfo("Свободные биты с 0x{0:X}:{1} по 0x{2:X}:{3}", b0 / 8, b0 % 8, b1 / 8, b1 % 8);
@@ -470,7 +477,6 @@ namespace Zenvofen.SelvaTec
                 {
                     bf.ValueToCotrol();                             // отраразить состояние полей в состоянии формы
                 }
-                ControlManager.ResumeContainers(this);
                 
             }
             catch (FieldOutOfDumpException fode)
@@ -481,6 +487,10 @@ namespace Zenvofen.SelvaTec
             {
                 DumpErrorState = true;
                 LogManager.LogException(e);
+            }
+            finally
+            {
+                ControlManager.ResumeContainers(this);
             }
             Loading = false;    
             loadingUndump = false; 

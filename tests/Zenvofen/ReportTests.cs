@@ -26,7 +26,7 @@ namespace Tests.Zenvofen
                 Click(f, "buttonDumpFreeBits_Click");
                 Assert.Contains("Свободные биты с 0xC:3 по 0xC:3", Log());
                 Assert.Contains("Свободные биты с 0x62:0 по 0x63:7", Log());
-                Assert.EndsWith("Свободно 146 байт(а) и 16 бит(а)\r\n", Log());
+                Assert.EndsWith("Свободно 147 байт(а) и 8 бит(а)\r\n", Log());
             }, null, "--ru", "--debug-template");
         }
 
