@@ -42,7 +42,7 @@ namespace Zenvofen.SelvaTec
 		protected virtual DateTime MinDate { 
             get
             {
-                return DateTime.MinValue;
+                return DateTimePicker.MinimumDateTime;
             }
         }
 
