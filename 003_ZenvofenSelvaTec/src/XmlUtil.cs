@@ -43,7 +43,7 @@ namespace Zenvofen.SelvaTec
                 value = XmlUtil.ReplaceHexs(value);
                 NCalc.Expression exp = XmlUtil.Context.GetExpression(value);
                 exp.Parameters = this.Vars;
-                return (int)exp.Evaluate();
+                return Convert.ToInt32(exp.Evaluate());
             }
             catch (Exception e)
             {
