@@ -446,7 +446,7 @@ internal static class Csv {
         }
         String[] separatingStrings = { "\r\n", "\r", "\n" };
 
-        char sp = (char)';';
+        char sp = separator.Length > 0 ? separator[0] : ';';
         char[] del_char = { sp };
 
         int f = 0;
@@ -534,7 +534,7 @@ internal static class Csv {
                                 brelok = Convert.ToInt32(words2[4]);
                                 if (brelok > 65535)
                                 {
-                                    b = 0;
+                                    brelok = 0;
                                 }
                                 dst[indDump + ind1 * indMul + indBrelok + 1] = (Byte)((brelok >> 8) & 0xff);
                                 dst[indDump + ind1 * indMul + indBrelok] = (Byte)(brelok & 0xff);
@@ -545,6 +545,9 @@ internal static class Csv {
                         }
 
 
+                        admin = 0;
+                        block = 0;
+                        grp = 1;
                         if (words2.Length > 5)
                         {
                             try
@@ -623,7 +626,7 @@ internal static class Csv {
         }
         String[] separatingStrings = { "\r\n", "\r", "\n" };
 
-        char sp = (char)';';
+        char sp = separator.Length > 0 ? separator[0] : ';';
         char[] del_char = { sp };
 
         int f = 0;
@@ -702,6 +705,7 @@ internal static class Csv {
                             str.StrToByteB(ref dst, indDump + ind1 * indMul + indDescr, (int)32, words2[3]);
                         }
 
+                        grp = 1;
                         if (words2.Length > 4)
                         {
                             try
@@ -736,7 +740,7 @@ internal static class Csv {
         }
         String[] separatingStrings = { "\r\n", "\r", "\n" };
 
-        char sp = (char)';';
+        char sp = separator.Length > 0 ? separator[0] : ';';
         char[] del_char = { sp };
 
         int f = 0;
@@ -824,7 +828,7 @@ internal static class Csv {
                                     brelok = Convert.ToInt32(words2[4]);
                                     if (brelok > 65535)
                                     {
-                                        b = 0;
+                                        brelok = 0;
                                     }
                                     dst[indDump + ind1 * indMul + indBrelok + 1] = (Byte)((brelok >> 8) & 0xff);
                                     dst[indDump + ind1 * indMul + indBrelok] = (Byte)(brelok & 0xff);
@@ -864,7 +868,7 @@ internal static class Csv {
         }
         String[] separatingStrings = { "\r\n", "\r", "\n" };
 
-        char sp = (char)';';
+        char sp = separator.Length > 0 ? separator[0] : ';';
         char[] del_char = { sp };
 
         int f = 0;
@@ -983,6 +987,10 @@ internal static class Csv {
         {
             n = Csv2Nvp_1025(fileSrc, ref dst, max_users);
         }
+        else if (dev_name == "NV1045")
+        {
+            n = Csv2Nvp_1035v3(fileSrc, ref dst, max_users);
+        }
 
         return n;
     }
@@ -1030,7 +1038,16 @@ internal static class Csv {
         {
             f = Nvp2Csv_1025(fileDst, buf_dump, max_users);
         }
+        else if (dev_name == "NV1045")
+        {
+            f = Nvp2Csv_1035v3(fileDst, buf_dump, max_users);
+        }
+        if (f == "")
+        {
+            return (0);
+        }
         WriteToFile(fileDst, f);
+        n = 1;
         return(n);
     }
 
