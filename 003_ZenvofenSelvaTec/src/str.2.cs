@@ -428,7 +428,7 @@ static class str
         int k;
         
         k = s.Length;
-        byte[] bsrc = new byte[len_src];
+        byte[] bsrc = new byte[Math.Max(len_src, Encoding.Default.GetByteCount(s))];
         byte be;
         int err = 0;
         StrToByte(ref bsrc, s);
@@ -469,7 +469,7 @@ static class str
     }
     public static String GetPass(String s)
     {
-        byte[] bsrc = new byte[32];
+        byte[] bsrc = new byte[Math.Max(32, Encoding.Default.GetByteCount(s))];
         int k;
         int i;
 
