@@ -59,6 +59,11 @@ namespace Tests.NV_PRO_convertation
                 Assert.Equal(src[Head + 100], dst[Head + 100]);
                 Assert.Equal(0, dst[Head + V5 + 5]);
                 Assert.Equal("NV 8704v8 x", Encoding.ASCII.GetString(dst, Head + V7, 11));
+                // хвост без строки версии остается как есть
+                Encoding.ASCII.GetBytes("NV 8704 x").CopyTo(src, Head + V5);
+                dst = File.ReadAllBytes(Run(src, false));
+                Assert.Equal("NV 8704 x", Encoding.ASCII.GetString(dst, Head + V7, 9));
+                Assert.Empty(ui.Shown);
             }
         }
 

@@ -73,9 +73,12 @@ namespace NV_PRO_convertation
                 dst[62] = 8;
                 string oblomS = Str.ByteToStrB(buf, size_mp_v5 + srcLen, 128);
                 int bui = oblomS.IndexOf("8704v");
-                bui = bui + 5;
+                if (bui >= 0)
+                {
+                    bui = bui + 5;
 
-                dst[size_mp_v7 + srcLen + bui] = (byte)'8';
+                    dst[size_mp_v7 + srcLen + bui] = (byte)'8';
+                }
 
                 #endregion
                 try
