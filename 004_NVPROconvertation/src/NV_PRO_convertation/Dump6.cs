@@ -133,7 +133,7 @@ namespace NV_PRO_convertation
                 int bui = oblomS.IndexOf("8704v");
                 bui = bui + 5;
 
-                dst[size_mp_v9 + srcLen + bui] = (byte)'9';
+                if (bui >= 5) dst[size_mp_v9 + srcLen + bui] = (byte)'9';
 
                 #endregion
                 try
