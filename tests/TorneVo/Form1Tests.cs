@@ -233,6 +233,18 @@ namespace Tests.TorneVo
         public void Settings_KeptAfterRestart()
         {
             Start();
+            var seen = new System.Collections.Generic.List<string>();
+            SerPort.PortEventHandler shown = SerPort.PortEvent;
+            SerPort.PortEvent = s => { seen.Add(s); shown(s); };
+            using (new Ui(w =>
+            {
+                if (!(w is FormSettings)) return false;
+                ((Button)w.Controls.Cast<Control>().First(x => x.Name == "btnSave")).PerformClick();
+                return true;
+            }))
+                Get<ToolStripMenuItem>("miSettings").PerformClick();
+            SerPort.PortEvent = shown;
+            Assert.Empty(seen); // сохранение без изменений не перезапускает порт
             using (new Ui(w =>
             {
                 if (!(w is FormSettings)) return false;

@@ -93,6 +93,7 @@ namespace TorneVo
                 label1.Visible = false;
                 label2.Text="Папка для фото:";
             }
+            setChanged = false;
         }
         //----change baud rate----------
         private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
