@@ -1430,7 +1430,7 @@ namespace TorneVo
 
                     if (Connection.port_usb != 0)
                     {
-                        if (ProgBkg1.ProgStep3_usb(sender, e) == 0) { e.Result = "Error"; }      // LCDG-WI код записи
+                        if (ProgBkg1.ProgStep3_usb(sender, e) == 0) { e.Result = "Error"; return; }      // LCDG-WI код записи
                     }
                     else
                          if (ProgBkg1.ProgStep3(sender, e) == 0) { e.Result = "Error"; return; }   // LCD SCH, код записи bac
