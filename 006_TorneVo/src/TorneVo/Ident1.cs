@@ -34,6 +34,7 @@ class Timer
     public static void Stop()
     {
         timer.Dispose();
+        started = false;
     }
 }
 
