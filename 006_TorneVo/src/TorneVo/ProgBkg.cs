@@ -737,7 +737,8 @@ namespace TorneVo
             {
                 ProgF207(sender, e);
             }
-            e.Result = "OK";
+            if (e.Result == null)
+                e.Result = "OK";
         }
     }
 }
