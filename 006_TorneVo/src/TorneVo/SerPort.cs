@@ -137,10 +137,12 @@ namespace TorneVo
                     rcnt1 = n;
                 try
                 {
-                    serPort.Read(rbuf1, 0, rcnt1);
+                    rcnt1 = serPort.Read(rbuf1, 0, rcnt1);
                 }
                 catch (Exception)
                 {
+                    busyD = 0;
+                    return;
                 }
 
                 for (k = 0; k < rcnt1; k++)
@@ -250,6 +252,10 @@ namespace TorneVo
             if (parity != 0)
             {
                 serPort.Parity = Parity.Even;
+            }
+            else
+            {
+                serPort.Parity = Parity.None;
             }
             opened = false;
             if (baud != 0)
@@ -575,9 +581,11 @@ namespace TorneVo
             busyWim = 1;
 
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+            ManagementObjectCollection results = null;
             try
             {
-                foreach (ManagementObject queryObj in searcher.Get())        // перебор порта по имени
+                results = searcher.Get();
+                foreach (ManagementObject queryObj in results)        // перебор порта по имени
                 {
                     if (queryObj["DeviceID"].ToString() == classSet.portName)
                     {
@@ -589,6 +597,11 @@ namespace TorneVo
             catch
             {
             }
+            if (results != null)
+            {
+                results.Dispose();
+            }
+            searcher.Dispose();
 
             busyWim = 0;
             return bl;
@@ -605,9 +618,11 @@ namespace TorneVo
             busyWim = 1;
 
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+            ManagementObjectCollection results = null;
             try
             {
-                foreach (ManagementObject queryObj in searcher.Get())        // перебор порта по имени
+                results = searcher.Get();
+                foreach (ManagementObject queryObj in results)        // перебор порта по имени
                 {
                     s = queryObj["PNPDeviceID"].ToString();                 // device ID
                     if (string.Compare(s, 0, nvVendor, 0, nvVendor.Length) == 0)
@@ -621,6 +636,11 @@ namespace TorneVo
             catch
             {
             }
+            if (results != null)
+            {
+                results.Dispose();
+            }
+            searcher.Dispose();
             if(bl)
             {
                 int i = s.IndexOf("(COM");
@@ -773,7 +793,7 @@ namespace TorneVo
                     }
                 }
             }
-            else if(conn.UsbPortOpened == 0 && opened == false)
+            else if(conn.UsbPortOpened == 0 && opened == false && conn.UsbSilicon != 2)
             {
                 if(portWim2() == true)
                 {
