@@ -122,13 +122,14 @@ namespace TorneVo
         private static void ReceiveMessage()
         {
             IPEndPoint ep = null;
+            UdpClient client = udp;
             do
             {
                 try
                 {
                     while (true)
                     {
-                        byte[] buf = udp.Receive(ref ep);
+                        byte[] buf = client.Receive(ref ep);
                         rcnt = buf.Length;
                         if (rcnt > 0)
                         {
@@ -142,16 +143,16 @@ namespace TorneVo
                 }
                 catch (Exception)
                 {
-                    listen = false;
+                    if (udp == client) listen = false;
                 }
             }
-            while (listen);
+            while (listen && udp == client);
             if (ErrorEvent != null) ErrorEvent("\r\nclosed2");
-            if (udp != null)
+            if (client != null)
             {
                 try
                 {
-                    udp.Close();
+                    client.Close();
                 }
                 catch (Exception) { }
             }
