@@ -226,6 +226,8 @@ namespace nsHex2hhx
 				fs.Close();
 				return 0;
 			}
+			try
+			{
 
 			String fname;
 			int idx = nfile.LastIndexOf('\\') + 1;
@@ -249,7 +251,8 @@ namespace nsHex2hhx
 				else
 				{
 					vout++;
-					buf_device[(int)j] = (byte)ch_device[j];
+					if (j < buf_device.Length)
+						buf_device[(int)j] = (byte)ch_device[j];
 				}
 
 			for (; j < 12; j++)
@@ -278,8 +281,6 @@ namespace nsHex2hhx
 			file_size = fs_src.Length;
 			if (file_size == 0)
 			{
-				fs_src.Close();
-				fs.Close();
 				return 0;
 			}
 			while (data_start < file_size)
@@ -309,7 +310,7 @@ namespace nsHex2hhx
 				}
 				else if (buf_in[8] == '2')
 				{
-					offset = offset + (get_addr(buf_in[9], buf_in[10], buf_in[11], buf_in[12]) << 4);
+					offset = get_addr(buf_in[9], buf_in[10], buf_in[11], buf_in[12]) << 4;
 				}
 				else if (buf_in[8] == '0')
 					ck = true;
@@ -341,11 +342,11 @@ namespace nsHex2hhx
 					fs.WriteByte(0xff);
 					ind_end++;
 				}
-				ind_end = l;
+				fs.Position = l;
 				for (j = 0; j < s; j++)
 					fs.WriteByte(buf_out[j]);
 
-				ind_end += s;
+				ind_end = Math.Max(ind_end, l + s);
 				data_start = data_start + s * 2 + 13;
 			}
 
@@ -355,14 +356,19 @@ namespace nsHex2hhx
 			}
 			else
 			{
+				fs.Position = ind_end;
 				while (ind_end % 512 != 0)
 				{
 					fs.WriteByte(0xff);
 					ind_end++;
 				}
 			}
-			fs_src.Close();
-			fs.Close();
+			}
+			finally
+			{
+				fs_src.Close();
+				fs.Close();
+			}
 
 			return ind_end;
 		}
@@ -370,7 +376,10 @@ namespace nsHex2hhx
 		public int bin2hhx(String nfile, String fbin, int dev)
 		{
 			FileStream fs = new FileStream(fbin, FileMode.Open, FileAccess.Read);
-			FileStream fdst = new FileStream(nfile, FileMode.Create, FileAccess.Write);
+			FileStream fdst = null;
+			try
+			{
+			fdst = new FileStream(nfile, FileMode.Create, FileAccess.Write);
 			long fsize;
 			int ff, i, j;
 			int s_idx = 0;
@@ -583,16 +592,23 @@ namespace nsHex2hhx
 				fdst.WriteByte(buf_out[i]);
 
 
-			fs.Close();
-			fdst.Close();
-
 			return bin_off;
+			}
+			finally
+			{
+				fs.Close();
+				if (fdst != null) fdst.Close();
+			}
+
 		}
 
 		public int bin2hhx_1114(String nfile, String fbin, int dev)
 		{
 			FileStream fs = new FileStream(fbin, FileMode.Open, FileAccess.Read);
-			FileStream fdst = new FileStream(nfile, FileMode.Create, FileAccess.Write);
+			FileStream fdst = null;
+			try
+			{
+			fdst = new FileStream(nfile, FileMode.Create, FileAccess.Write);
 			long fsize;
 			int pnum;
 			int bin_off = 0;
@@ -623,7 +639,7 @@ namespace nsHex2hhx
 						
 			for (ff = 0; ff < pnum; ff++)
 			{
-				fs.Position = ff * count;
+				fs.Position = ff * count + (dev == 4 ? OFFSET_2023 : 0);
 
 				for (i = 0; i < count; i++)
 					buf_in[i] = (byte)fs.ReadByte();
@@ -696,10 +712,14 @@ namespace nsHex2hhx
 				fdst.WriteByte(buf_out[i]);
 
 
-			fs.Close();
-			fdst.Close();
-
 			return data_idx;
+			}
+			finally
+			{
+				fs.Close();
+				if (fdst != null) fdst.Close();
+			}
+
 		}
 
 	}
