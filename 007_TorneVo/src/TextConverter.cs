@@ -37,7 +37,7 @@ static class TextConverter
 
     public static string ByteToStrD(byte[] b, int len_src)
     {
-        byte[] buf = new byte[4096];
+        byte[] buf = new byte[len_src * 4];
         int len = 0;
         len += hex2d(ref buf, len, b, 0, len_src);
         string str = System.Text.Encoding.Default.GetString(buf, 0, len);
@@ -46,7 +46,7 @@ static class TextConverter
 
     public static string ByteToStrHex(byte[] b, int len_src)
     {
-        byte[] buf = new byte[4096];
+        byte[] buf = new byte[len_src * 6];
         int len = 0;
 
         len += TextConverter.hex2hexd(ref buf, len, b, 0, len_src);
@@ -334,8 +334,12 @@ static class TextConverter
         if (buf[offset] == ' ')
         {
             offset++;
+            len--;
             if (buf[offset] == ' ')
+            {
                 offset++;
+                len--;
+            }
         }
         int offset_end = 0;
         int tmp;
