@@ -296,7 +296,10 @@ namespace TorneVo
             }
             if (start == 2)
             {
-                fs_img.Close();
+                if (ImageFileOpened)
+                {
+                    fs_img.Close();
+                }
                 ImageFileOpened = false;
             }
             
