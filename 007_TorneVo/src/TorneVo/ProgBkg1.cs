@@ -828,7 +828,7 @@ namespace TorneVo
                         break;
                     Thread.Sleep(10);
                 }
-                if (Connection.AnswerCode != 1)
+                if (Connection.AnswerCode != 1 && Connection.AnswerCode != 2)
                     break;
                 if (Connection.AnswerCode == 1)
                 {
@@ -1138,6 +1138,7 @@ namespace TorneVo
                             if (ProgStep3_usb(sender, e) == 0)
                             {
                                 e.Result = "Error";
+                                return;
                             }
                         }
                         else
