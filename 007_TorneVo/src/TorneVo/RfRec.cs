@@ -48,7 +48,7 @@ namespace TorneVo
 					}
 				}
 				bufRf[ByteCount++] = b;
-				if (ByteCount >= 1280) ByteCount = 0;
+				if (ByteCount >= bufRf.Length) ByteCount = 0;
                 if (ByteCount == 9 && ReceiveActive == 0)
                 {
                     if (TextConverter.BytesEqual(bufRf, buf_r, 9)) ReceiveActive = 1;
