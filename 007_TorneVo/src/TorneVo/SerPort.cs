@@ -123,8 +123,8 @@ namespace TorneVo
             else
             {
                 if (kk > 1000) rcnt1 = 1000; else rcnt1 = kk;
-                try { serPort.Read(rbuf1, 0, rcnt1); }
-                catch { }
+                try { rcnt1 = serPort.Read(rbuf1, 0, rcnt1); }
+                catch { rcnt1 = 0; }
                 
                 for (i = 0; i < rcnt1; i++)
                 {
@@ -200,7 +200,7 @@ namespace TorneVo
             string s = "";
             if (serPort.IsOpen)
                 return;
-            if (parity != 0) serPort.Parity = Parity.Even;
+            if (parity != 0) serPort.Parity = Parity.Even; else serPort.Parity = Parity.None;
             opened = false;
             if (baud != 0)
             {
@@ -239,6 +239,7 @@ namespace TorneVo
             }
             else
             {
+                classSet.BaudOfPort = classSet.RestoreBaud;
                 serPort.BaudRate = classSet.BaudOfPort;
             }
         }
@@ -401,7 +402,9 @@ namespace TorneVo
             Connection.str_id = "";
             try // под Mono WMI не реализован (NotImplementedException)
             {
-            foreach (ManagementObject usb in searcher.Get())
+            using (ManagementObjectCollection coll = searcher.Get())
+            foreach (ManagementObject usb in coll)
+            using (usb)
             {
                 s = usb["Name"].ToString();
                 PortLog.PrgLog("\r\n" + s, 0, 1);
@@ -416,6 +419,7 @@ namespace TorneVo
             }
             }
             catch { }
+            searcher.Dispose();
             
             if (n == 1)
             {
@@ -463,10 +467,12 @@ namespace TorneVo
             string query = "SELECT DeviceID FROM Win32_SerialPort";
             bool result = false;
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
             try
             {
-                foreach (ManagementObject usb in searcher.Get())
+                using (ManagementObjectCollection coll = searcher.Get())
+                foreach (ManagementObject usb in coll)
+                using (usb)
                 {
                     if (usb["DeviceID"].ToString() == classSet.portName)
                     {
@@ -484,10 +490,12 @@ namespace TorneVo
             string query = "SELECT DeviceID FROM Win32_SerialPort";
             bool result = false;
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
             try
             {
-                foreach (ManagementObject usb in searcher.Get())
+                using (ManagementObjectCollection coll = searcher.Get())
+                foreach (ManagementObject usb in coll)
+                using (usb)
                 {
                     if (usb["DeviceID"].ToString() == classSet.portName)
                     {
@@ -505,10 +513,12 @@ namespace TorneVo
             string query = "SELECT DeviceID FROM Win32_SerialPort";
             bool result = false;
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
             try
             {
-                foreach (ManagementObject usb in searcher.Get())
+                using (ManagementObjectCollection coll = searcher.Get())
+                foreach (ManagementObject usb in coll)
+                using (usb)
                 {
                     if (usb["DeviceID"].ToString() == classSet.portName)
                     {
@@ -527,10 +537,12 @@ namespace TorneVo
             bool result = false;
             string ss = "";
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
             try
             {
-                foreach (ManagementObject usb in searcher.Get())
+                using (ManagementObjectCollection coll = searcher.Get())
+                foreach (ManagementObject usb in coll)
+                using (usb)
                 {
                     ss = usb["PNPDeviceID"].ToString();
                     if (string.Compare(ss, 0, nvVendor, 0, nvVendor.Length) == 0)
