@@ -92,7 +92,7 @@ namespace TorneVo
         }
         public static void CloseImageFile()
         {
-            fs_img.Close();
+            if (fs_img != null) fs_img.Close();
             ImageFileOpened = false;
         }
         public static void ImageToFile(byte[] cc, int len, int start)

@@ -92,15 +92,21 @@ namespace TorneVo
                 }
                 else
                 {
-                    fs_dump = new FileStream(classSet.PathLog + "\\dump.bin", System.IO.FileMode.Append, System.IO.FileAccess.Write);
+                    fs_dump = new FileStream(classSet.PathLog + "\\dump.bin", System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
                 }
                 res2 = 1;
             }
             catch (Exception) { ;}
             if (res2 == 0) return;
-            fs_dump.Position = ind * 128;
-            for (i = 0; i < len; i++) fs_dump.WriteByte(b[i]);
-            fs_dump.Close();
+            try
+            {
+                fs_dump.Position = ind * 128;
+                for (i = 0; i < len; i++) fs_dump.WriteByte(b[i]);
+            }
+            finally
+            {
+                fs_dump.Close();
+            }
         }
 
         public static void SaveRead(byte[] b, int len, int start, int end)
@@ -265,7 +271,7 @@ namespace TorneVo
         //
         public static void CloseImageFile()
         {
-            fs_img.Close();
+            if (fs_img != null) fs_img.Close();
             ImageFileOpened = false;
         }
         //
