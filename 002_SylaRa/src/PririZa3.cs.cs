@@ -544,9 +544,11 @@ static class Str
         if (buf[offset] == (byte)' ')
         {
             offset++;
+            len--;
             if (buf[offset] == (byte)' ')
             {
                 offset++;
+                len--;
             }
         }
         for (int i = 0; i < len; i++)

@@ -361,8 +361,10 @@ static class Str {
 
         if(buf[offset] == 0x20) {
             offset++;
+            len--;
             if(buf[offset] == 0x20) {
                 offset++;
+                len--;
             }
         }
         for(int j = 0; j < len; j++) {
