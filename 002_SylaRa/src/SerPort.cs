@@ -213,7 +213,7 @@ namespace SylaRa
             // ------
             try
             {
-                serPort.Read(rbuf1, 0, rcnt1);
+                rcnt1 = serPort.Read(rbuf1, 0, rcnt1);
             }
             catch
             {

@@ -31,7 +31,8 @@ namespace SylaRa
             PortLog.PrgLog("Get ports info: ",0,1);
             try
             {
-                foreach (ManagementObject mo1 in query.Get())
+                using (ManagementObjectCollection res = query.Get())
+                foreach (ManagementObject mo1 in res)
                 {
                     s2 = mo1["Name"].ToString();
                     PortLog.PrgLog(s2,0,1);
@@ -50,6 +51,7 @@ namespace SylaRa
                 PortLog.PrgLog("Get ports info error: " + ex.Message,0,1);
                 
             }
+            query.Dispose();
             if (nvport == 1)
             {   
                 s2 = nam;   // Zenvofen
@@ -99,7 +101,8 @@ namespace SylaRa
             NvPort = "";
             try
             {
-                foreach (ManagementObject mo3 in query.Get())
+                using (ManagementObjectCollection res = query.Get())
+                foreach (ManagementObject mo3 in res)
                 {
                     s2 = mo3["PNPDeviceID"].ToString();
                     if (String.Compare(s2,0,nvVendor,0,nvVendor.Length)==0)
@@ -114,6 +117,7 @@ namespace SylaRa
             {
 
             }
+            query.Dispose();
             if (stt)
             {
                 ix = s2.IndexOf(sbo);
