@@ -131,7 +131,7 @@ namespace Zenvofen.SelvaTec
             int off_dst;
             for (i = 0; i < numBlockShort; i++)
                 blockExist[i] = -1;
-            for (blockCnt = 0; blockCnt < numBlockShort; blockCnt++)
+            for (blockCnt = 0; off_src < len_src; blockCnt++)
             {
                 //Не хватает на полный блок - выходим
                 if (len_src - off_src < this.sizeReadOne)

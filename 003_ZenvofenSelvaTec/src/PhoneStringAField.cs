@@ -399,8 +399,9 @@ namespace Zenvofen.SelvaTec {
         LogManager.LogError("Неверный тип значения");
         return false;
       }
-      if (s0.Length > strLen) {
-        LogManager.LogError("Количество символов не должно превышать {0}", strLen);
+      int limit = eol ? strLen - 1 : strLen;
+      if (s0.Length > limit) {
+        LogManager.LogError("Количество символов не должно превышать {0}", limit);
         return false;
       }
       if (s0.Length < strLenMin) {
@@ -531,8 +532,9 @@ namespace Zenvofen.SelvaTec {
       if (s0 == null) {
         s0 = "0000";
       }
-      if (s0.Length > strLen) {
-        LogManager.LogError("Количество символов не должно превышать {0}", strLen);
+      int limit = eol ? strLen - 1 : strLen;
+      if (s0.Length > limit) {
+        LogManager.LogError("Количество символов не должно превышать {0}", limit);
         return false;
       }
       if (s0.Length < strLenMin) {
@@ -943,8 +945,9 @@ namespace Zenvofen.SelvaTec {
     protected override bool CheckValue(object value) {
       string s0 = value as string;
       if(s0 == null) { LogManager.LogError("Неверный тип значения"); return false; }
-      if(s0.Length > strLen) {
-        LogManager.LogError("Количество символов не должно превышать {0}", strLen);
+      int limit = eol ? strLen - 1 : strLen;
+      if(s0.Length > limit) {
+        LogManager.LogError("Количество символов не должно превышать {0}", limit);
         return false;
       }
       if(s0.Length < strLenMin) {
