@@ -274,7 +274,11 @@ namespace Zenvofen.SelvaTec
                                 fi.Delete();
                                 fileNvpExist = false;
                             }
-                            catch { }
+                            catch (Exception ex)
+                            {
+                                LogManager.LogError("Не удалось удалить файл {0}: {1}", fileName, ex.Message);
+                                return 1;
+                            }
                         }
                         return 0;
                     }

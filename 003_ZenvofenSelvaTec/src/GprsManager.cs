@@ -718,9 +718,10 @@ namespace Zenvofen.SelvaTec
             {
                 try
                 {
-                    System.IO.StreamWriter sw = new System.IO.StreamWriter("sb.log");
-                    sw.Write(sb2.ToString());
-                    sw.Close();
+                    using (System.IO.StreamWriter sw = new System.IO.StreamWriter("sb.log"))
+                    {
+                        sw.Write(sb2.ToString());
+                    }
                 }
                 catch { }
             }
@@ -729,9 +730,11 @@ namespace Zenvofen.SelvaTec
         {
             try
             {
-                System.IO.StreamWriter sw = new System.IO.StreamWriter("rec.log");
-                sw.Write(rec.ToString());
-                sw.Close(); rec.Length = 0;
+                using (System.IO.StreamWriter sw = new System.IO.StreamWriter("rec.log"))
+                {
+                    sw.Write(rec.ToString());
+                }
+                rec.Length = 0;
             }
             catch { }
         }
@@ -739,9 +742,10 @@ namespace Zenvofen.SelvaTec
         {
             try
             {
-                System.IO.FileStream sw = new System.IO.FileStream(fileDump,System.IO.FileMode.Create,System.IO.FileAccess.Write,System.IO.FileShare.Read);
-                for (int i = 0; i < maxblock * sizeblock; i++) sw.WriteByte(bufgDump[i]);
-                sw.Close();
+                using (System.IO.FileStream sw = new System.IO.FileStream(fileDump,System.IO.FileMode.Create,System.IO.FileAccess.Write,System.IO.FileShare.Read))
+                {
+                    for (int i = 0; i < maxblock * sizeblock; i++) sw.WriteByte(bufgDump[i]);
+                }
             }
             catch { }
         }
@@ -749,9 +753,10 @@ namespace Zenvofen.SelvaTec
         {
             try
             {
-                System.IO.FileStream sw = new System.IO.FileStream(fileFull, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read);
-                for (int i = 0; i < rcnt2; i++) sw.WriteByte(rbuf2[i]);
-                sw.Close();
+                using (System.IO.FileStream sw = new System.IO.FileStream(fileFull, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read))
+                {
+                    for (int i = 0; i < rcnt2; i++) sw.WriteByte(rbuf2[i]);
+                }
             }
             catch { }
         }
@@ -759,9 +764,10 @@ namespace Zenvofen.SelvaTec
         {
             try
             {
-                System.IO.FileStream sw = new System.IO.FileStream(fileDumpEv, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read);
-                for (int i = 0; i < maxblock * sizeblock; i++) sw.WriteByte(dumpEv[i]);
-                sw.Close();
+                using (System.IO.FileStream sw = new System.IO.FileStream(fileDumpEv, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read))
+                {
+                    for (int i = 0; i < maxblock * sizeblock; i++) sw.WriteByte(dumpEv[i]);
+                }
             }
             catch { }
         }

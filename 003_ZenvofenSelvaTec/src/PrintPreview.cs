@@ -259,6 +259,7 @@ namespace Zenvofen.SelvaTec {
         if(dialog.ShowDialog()==DialogResult.OK) {
             printDump.Print();
         }
+        dialog.Dispose();
     }
 
     static void ExtractTables(BaseField field) {

@@ -264,13 +264,14 @@ internal static class Csv {
     {
         try
         {
-            FileStream stream = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.Read);
-            for (int i = 0; i < len; i++)
+            using (FileStream stream = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.Read))
             {
-                stream.WriteByte(buf[i]);
+                for (int i = 0; i < len; i++)
+                {
+                    stream.WriteByte(buf[i]);
             
+                }
             }
-            stream.Close();
         }
         catch { }
 
@@ -294,13 +295,14 @@ internal static class Csv {
 
         try
         {
-            FileStream stream = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.Read);
-            for (int i = 0; i < len; i++)
+            using (FileStream stream = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.Read))
             {
-                stream.WriteByte(buf[i]);
+                for (int i = 0; i < len; i++)
+                {
+                    stream.WriteByte(buf[i]);
 
+                }
             }
-            stream.Close();
         }
         catch { }
         return;
