@@ -676,7 +676,7 @@ static class Str
     public static int strhex2byte(ref byte[] dst,int offset_dst, string s, int len_src)
     {
         int len = s.Length;
-        byte[] src= new byte[len_src];
+        byte[] src= new byte[Math.Max(len_src, Encoding.Default.GetByteCount(s))];
         byte b;
         
         int err = 0;
