@@ -106,9 +106,9 @@ namespace Zenvofen.SelvaTec
                 if (TemplateController.Names.ContainsKey(expressionName))
                 {
                     BaseField f = TemplateController.Names[expressionName];
-                    if ((object)f is ExpressionField)
+                    if (f is ExpressionField)
                     {
-                        expression = (object)f as ExpressionField;
+                        expression = f as ExpressionField;
                     }
                     else
                     {

@@ -427,7 +427,7 @@ namespace Zenvofen.SelvaTec
         // Загрузить текущий шаблон
         internal static void LoadCurrentTemplate(bool fileNew)
         {
-            if (CurrentTemplateInfo!=null && (object)CurrentTemplateInfo != (object)loadedTemplateInfo)
+            if (CurrentTemplateInfo!=null && CurrentTemplateInfo != loadedTemplateInfo)
             {
                 if (LoadTemplate(CurrentTemplateInfo, fileNew))
                     loadedTemplateInfo = CurrentTemplateInfo;
