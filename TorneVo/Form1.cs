@@ -302,11 +302,7 @@ namespace TorneVo
             }
             if (start == 2)
             {
-                if (ImageFileOpened)
-                {
-                    fs_img.Close();
-                }
-                ImageFileOpened = false;
+                CloseImageFile();
             }
             
         } // ImageToFile()

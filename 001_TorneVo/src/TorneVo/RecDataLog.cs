@@ -115,8 +115,7 @@ namespace TorneVo
             }
             if (start == 2) // закрыть последнюю удачную картинку
             {
-                if (fs_img != null) fs_img.Close();
-                ImageFileOpened = false;
+                CloseImageFile();
             }
         }
     }
