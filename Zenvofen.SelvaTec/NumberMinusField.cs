@@ -34,11 +34,8 @@ namespace Zenvofen.SelvaTec
 			decimal dv = (decimal)value / (decimal)valueFactor;
 			if (zeros)
 			{
-				if (dv < 0)
-				{
-					return "-" + (-dv).ToString().PadLeft(places + decimalPlaces + (decimalPlaces > 0 ? 1 : 0) - 1, '0');
-				}
-				return dv.ToString().PadLeft(places + decimalPlaces + (decimalPlaces > 0 ? 1 : 0), '0');
+				int width = places + decimalPlaces + (decimalPlaces > 0 ? 1 : 0);
+				return dv < 0 ? "-" + (-dv).ToString().PadLeft(width - 1, '0') : dv.ToString().PadLeft(width, '0');
 			}
 			else
 			{
