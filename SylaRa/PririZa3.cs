@@ -103,7 +103,7 @@ static class Str
     public static Byte[] StrToByte0(string src,int len)
     {
         byte[] res = new byte[len];
-        int n = src.Length;
+        int n = Encoding.UTF8.GetByteCount(src);
         if (n > len)
         {
             n = len;
@@ -123,7 +123,7 @@ static class Str
     public static String ByteToStrD(byte[] b, int len_src )
     {
         int ind = 0;
-        byte[] b1 = new byte[4096];
+        byte[] b1 = new byte[len_src * 4];
 
         ind += hex2d(ref b1, ind, b, 0, len_src);
 
@@ -133,7 +133,7 @@ static class Str
 	public static String ByteToStrHex(byte[] b, int len_src )
 	{
 		int ind = 0;
-		byte[] b1 =  new byte[4096];
+		byte[] b1 =  new byte[len_src * 6];
 		
         ind += Str.hex2hexd(ref b1,ind,b,0,len_src);
 		
@@ -460,7 +460,7 @@ static class Str
     public static String ByteToStrHex1(byte[] b, int len_src)
     {
         int ind = 0;
-        byte[] b1 = new byte[4096];
+        byte[] b1 = new byte[len_src * 3];
 
         ind += hex2hexdd(ref b1, ind, b, 0, len_src);
 
@@ -703,6 +703,7 @@ static class Str
     {
         byte b;
         byte[] str = Str.StrToByte(src);
+        if (str.Length < 4) return false;
         for (int i = 0; i < 4; i++)
         {
             b = str[i];
@@ -822,7 +823,7 @@ static class Str
         if (s[0] == '\r')
         {
             string s1 = DateTime.Now.ToString("HH:mm:ss.fff");
-            res = "\r\n" + s1 + " " + s.Substring(2);
+            res = "\r\n" + s1 + " " + s.Substring(s.StartsWith("\r\n") ? 2 : 1);
         }
         else res = s;
         return res;
@@ -1027,6 +1028,9 @@ namespace SylaRa
             }
             string s = DateTime.Now.ToString("HH:mm:ss.fff");
             string s1 = "\r\n" + s + " " + src;
+            try
+            {
+            Array.Resize(ref bytes, Encoding.UTF8.GetByteCount(s1));
             int n = Str.StrToByte(ref bytes, s1);
             for (int ii = 0; ii < n; ii++)
             {
@@ -1037,7 +1041,11 @@ namespace SylaRa
                 fs_log.Close();
                 filePortLogOpen = false;
             }
-            busy = false;
+            }
+            finally
+            {
+                busy = false;
+            }
         }
     }
 }

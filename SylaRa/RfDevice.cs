@@ -540,7 +540,7 @@ namespace SylaRa
                 Trbl = true;
                 ErrRecogChan = true;
             }
-            if ((b2 & (4)) != 0)
+            if ((b2 & (1)) != 0)
                 Bat3 = true;
 
             if ((b3 & (128)) != 0)

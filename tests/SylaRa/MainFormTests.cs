@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
@@ -121,6 +122,9 @@ namespace Tests.SylaRa
             Assert.True(MainForm.logFormVisible);
             RiLog.Info("проверка журнала");
             Assert.True(Ui.Wait(() => Ui.Text(logs[0]).Contains("проверка журнала")));
+            RiLog0.WriteLog("\r");                         // строка из одного CR и CR без LF: время, текст целиком
+            RiLog0.WriteLog("\rпосле CR");
+            Assert.True(Ui.Wait(() => Ui.Text(logs[0]).Contains(" после CR")));
             logs[0].Close();
             Assert.False(MainForm.logFormVisible);
             Call(f, "toolStripStatusLabel1_DoubleClick");
@@ -153,6 +157,44 @@ namespace Tests.SylaRa
             Call(f, "toolStripButton2_Click_2");
             Assert.Contains("БРШС-1 версия 01.05", log);
         }
+        // Журнал порта port.log: строка длиннее 512 байт пишется целиком, и запись идет дальше.
+        [Fact]
+        public void PortLog_LongLineWrittenAndLoggingGoesOn()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "sylara_log_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string pathLog = Setts.PathLog;
+            Setts.PathLog = dir;
+            Setts.LogPorts = true;
+            try
+            {
+                string line = new string('Ж', 400);
+                PortLog.PrgLog(line, 1, 1);
+                PortLog.PrgLog("после длинной строки", 0, 1);
+                string log = File.ReadAllText(Path.Combine(dir, "port.log"));
+                Assert.Contains(line, log);
+                Assert.Contains("после длинной строки", log);
+            }
+            finally
+            {
+                Setts.LogPorts = false;
+                Setts.PathLog = pathLog;
+                Directory.Delete(dir, true);
+            }
+        }
+
+        // Второй байт состояния датчика: 4 - неисправность обнаружительного канала, 1 - доп. питания.
+        [Fact]
+        public void DeviceStatus_ChannelFaultIsNotExtraPowerFault()
+        {
+            var d = new RfDevice();
+            d.DeviceUpdStat(0, 4, 0);
+            Assert.Contains("Неисправность обнаружительного канала", d.StatEx);
+            Assert.DoesNotContain("доп.питания", d.StatEx);
+            d.DeviceUpdStat(0, 1, 0);
+            Assert.Contains("Неиспр.доп.питания", d.StatEx);
+        }
+
         // Новое связывание сбрасывает итог прошлого: без этого окно сразу сообщило бы "добавлен".
         [Fact]
         public void Pairing_NewCommandClearsLastResult()

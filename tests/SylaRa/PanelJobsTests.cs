@@ -375,6 +375,7 @@ namespace Tests.SylaRa
                 Category(w, 0, -1);
                 Assert.Equal("1234", Get<TextBox>(Get<object>(w, "commanPanel"), "tbNumObj").Text);
                 Get<TextBox>(Get<object>(w, "commanPanel"), "tbNumObj").Text = "5678";
+                Get<TextBox[]>(Get<object>(w, "commanPanel"), "tbApn")[0].Text = "Дача";     // кириллица: два байта на букву
                 Category(w, 1, 5);
                 Get<CheckBox>(Get<object>(w, "zonePanel"), "cbAct").Checked = true;
                 Get<ComboBox>(Get<object>(w, "zonePanel"), "cboxType").SelectedIndex = 2;
@@ -390,6 +391,7 @@ namespace Tests.SylaRa
                 Nvset.dump2[0x16] = 0;
                 Assert.Equal("Настройки прочитаны", Work(w, "btnRead_Click"));
                 Assert.Equal("5678", Nvset.GetNumObj());
+                Assert.Equal("Дача", Nvset.GetWfApn(0).TrimEnd('\0'));
                 Category(w, 1, 5);
                 Assert.True(Get<CheckBox>(Get<object>(w, "zonePanel"), "cbAct").Checked);
                 Assert.Equal(2, Get<ComboBox>(Get<object>(w, "zonePanel"), "cboxType").SelectedIndex);
