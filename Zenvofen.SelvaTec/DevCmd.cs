@@ -277,7 +277,7 @@ namespace Zenvofen.SelvaTec
             String id = DataManager.GetSrvCode();
 
             res = 5;
-            res += System.Text.Encoding.Default.GetByteCount(dblock);
+            res += System.Text.Encoding.Default.GetByteCount(Sha.sha8(id));
 
             envelope.Append("26NV");
             envelope.Append(nobj);
@@ -336,8 +336,7 @@ namespace Zenvofen.SelvaTec
         /// </summary>
         public static int ReadProC1(string nobj, int block, int size, ref byte[] dst)
         {
-            string dblock = block.ToString();
-            int res = 5 + System.Text.Encoding.Default.GetByteCount(dblock);
+            int res = 6 + System.Text.Encoding.Default.GetByteCount(Sha.sha8(DataManager.GetSrvCode()) + size.ToString());
             byte[] net = System.Text.Encoding.Default.GetBytes("26NV" + nobj + ":" + res.ToString() + ",u4r=" + Sha.sha8(DataManager.GetSrvCode()) + "," + size.ToString() + ",");
             byte[] head = System.Text.Encoding.Default.GetBytes(procmd + Sha.GetH() + "," + nobj + "," + net.Length.ToString() + ",");
             Array.Copy(head, 0, dst, 0, head.Length);

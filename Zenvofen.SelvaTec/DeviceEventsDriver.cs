@@ -559,6 +559,7 @@ namespace Zenvofen.SelvaTec
                     System.Threading.Thread.Sleep(100);
                     str_n0 = SerialPortManager.ReadExisting(1000);
                     LogManager.LogInfo("Answer: {0}", str_n0); //полный ответ
+                    res = !string.IsNullOrEmpty(str_n0);
                 }
 
             }

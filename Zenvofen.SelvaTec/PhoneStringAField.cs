@@ -57,12 +57,12 @@ namespace Zenvofen.SelvaTec {
     }
     /// <summary>
     /// Reverses PreDump: the text is cut at the first B, then A and C turn back into '+' and '*'.
-    /// When no B is present the result is the empty string.
+    /// With no B the field holds a full-length number, or the empty string when all its digits are 0.
     /// </summary>
     override protected string PostUndump(string v) {
       int ib = v.IndexOf('B');
       if (ib >= 0) v = v.Substring(0, ib);
-      else v = "";
+      else if (v.Trim('0') == "") v = "";
       return v.Replace('A', '+').Replace('C', '*');
     }
 
@@ -244,7 +244,7 @@ namespace Zenvofen.SelvaTec {
       j = Math.Min(Math.Min(maxLen, bytes.Length), dump.Length - startByte);
 
       // проверяем, не является ли кодовое слово пустым - тогда начальные символы тоже пустые
-      for (int i = 0; i < 4; i++)
+      for (int i = 0; i < 4 && i < bytes.Length; i++)
         if (bytes[i] != 0 && bytes[i] != 48)
           break;	// где-то в кодовом слове обнаружен непустой символ
 
@@ -900,8 +900,8 @@ namespace Zenvofen.SelvaTec {
       TextBox tb = new TextBox();
       tb.Font = TemplateController.FontText;
       tb.Margin = TemplateController.PaddingAll;
-      // eol keeps one place free for the terminator, as in the other text fields.
-      tb.MaxLength = eol ? strLen - 1 : strLen;
+      // Two bytes a character; eol keeps one place free for the terminator, as in the other text fields.
+      tb.MaxLength = (eol ? strLen - 2 : strLen) / 2;
       tb.Multiline = multiline > 0;
       if (tb.Multiline) {
         tb.Dock = DockStyle.Fill;
@@ -945,7 +945,7 @@ namespace Zenvofen.SelvaTec {
     protected override bool CheckValue(object value) {
       string s0 = value as string;
       if(s0 == null) { LogManager.LogError("Неверный тип значения"); return false; }
-      int limit = eol ? strLen - 1 : strLen;
+      int limit = (eol ? strLen - 2 : strLen) / 2;
       if(s0.Length > limit) {
         LogManager.LogError("Количество символов не должно превышать {0}", limit);
         return false;

@@ -42,7 +42,7 @@ static class Str {
 
     public static string ByteToStrD(byte[] b, int len_src) {
         int len = 0;
-        byte[] dst = new byte[1024 * 4];
+        byte[] dst = new byte[len_src * 4];
         len += hex2d(ref dst, len, b, 0, len_src);
         return Encoding.Default.GetString(dst, 0, len);
     }

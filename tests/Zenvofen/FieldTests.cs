@@ -60,6 +60,11 @@ namespace Tests.Zenvofen
                 Assert.True(tc.BuildFieldsFromDump(o, null));
                 foreach (var kv in before)
                     Assert.True(kv.Value == kv.Key.ValueToString(), kv.Key.GetFullLabelPath() + ": " + kv.Value + " / " + kv.Key.ValueToString());
+
+                // номер во всю длину поля пишется без B и читается обратно
+                Type("phone2", "+791234567890123");
+                Assert.True(tc.BuildFieldsFromDump(Dump(), null));
+                Assert.Equal("+791234567890123", F("phone2").Value);
             }, null);
         }
     
@@ -85,6 +90,9 @@ namespace Tests.Zenvofen
                 Assert.Contains("Допустимые символы: 0-9 и A-F", Status(f));
                 Type("gprsPass", "123456789");                          // длиннее len
                 Assert.Equal("", F("gprsPass").Value);
+                Assert.Contains("не должно превышать 8", Status(f));
+                Type("title16", "Дача у реки");                         // UTF-16: 16 байт - 8 знаков
+                Assert.Equal("", F("title16").Value);
                 Assert.Contains("не должно превышать 8", Status(f));
 
                 // из дампа: число вне min..max не принимается, поле отмечено, пользователь предупрежден

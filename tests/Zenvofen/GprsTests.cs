@@ -451,6 +451,15 @@ namespace Tests.Zenvofen
             n = DevCmd.ReadPro0("1234", 0, ref dst);
             Header(dst, n, 4, out pos);
             Assert.Equal("26NV1234:6,u1r=0,", Encoding.ASCII.GetString(dst, pos, n - pos));
+            string code = DataManager.GetSrvCode();
+            DataManager.SaveSrvCode("4321");                    // длина - у кода сервиса (8 знаков хеша), не у номера блока
+            n = DevCmd.ReadProC("1234", 0, ref dst);
+            Header(dst, n, 4, out pos);
+            Assert.Equal("26NV1234:13,u4r=" + Sha.sha8("4321") + ",", Encoding.ASCII.GetString(dst, pos, n - pos));
+            n = DevCmd.ReadProC1("1234", 0, 512, ref dst);
+            Header(dst, n, 4, out pos);
+            Assert.Equal("26NV1234:17,u4r=" + Sha.sha8("4321") + ",512,", Encoding.ASCII.GetString(dst, pos, n - pos));
+            DataManager.SaveSrvCode(code);
 
             // через сервер v2: заголовок с логином и хешем пароля v2
             Pa3.G2_enabled = true;

@@ -356,6 +356,7 @@ namespace Tests.Zenvofen
                 Assert.True(DataManager.eventsTemplateController.Info.EvCsv);
                 ZenApp.Click(f, "buttonEventsSerialRead_Click");
                 ZenApp.Click(f, "buttonEventsClear_Click");
+                Assert.True(new DeviceEventsDriver().Clear2025(DataManager.templateController));  // прибор ответил: очищено
             });
             string text = File.ReadAllText(csv);
             Assert.Contains("time;user;method;out", text);
