@@ -67,6 +67,9 @@ namespace TorneVo
                 return;
             }
             // иначе добавляем строку
+            try
+            {
+            Array.Resize(ref bb, System.Text.Encoding.UTF8.GetByteCount(s));
             int len = TextConverter.StrToByte(ref bb, s);
             for (int i = 0; i < len; i++)
             {
@@ -77,7 +80,11 @@ namespace TorneVo
                 fs_log.Close();
                 LogOpen = 0;
             }
-            busy = 0;
+            }
+            finally
+            {
+                busy = 0;
+            }
         }
 
         public static void SaveDump(byte[] b, int len, int ind)
@@ -297,7 +304,7 @@ namespace TorneVo
                 if (fs_img.Position >= 200000)
                 {
                     fs_img.Close();
-                    ImageFileOpened = false;
+                    ImageFileOpened = OpenImageFile();
                 }
             }
             if (start == 2)

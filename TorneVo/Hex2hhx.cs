@@ -205,6 +205,7 @@ namespace TorneVo
                 if (flag == 0) { break; }
                 
                 for (i = 3; i < flag * 2 + 11; i++) { buf_in[i] = (byte)(fs_src.ReadByte()); }
+                if (fs_src.ReadByte() == '\n') i_in--; // строка кончается одним LF, а не CR LF
                 if (buf_in[8] == 0x31) { break; }
                 else if (buf_in[8] == 0x34)
                 {
@@ -636,6 +637,7 @@ namespace TorneVo
                 if (flag == 0) { break; }
 
                 for (i = 3; i < flag * 2 + 11; i++) { buf_in[i] = (byte)(fs_src.ReadByte()); }
+                if (fs_src.ReadByte() == '\n') i_in--; // строка кончается одним LF, а не CR LF
                 if (buf_in[8] == 0x31) { break; }
                 else if (buf_in[8] == 0x34)
                 {
@@ -764,6 +766,7 @@ namespace TorneVo
                 if (flag == 0) { break; }
 
                 for (i = 3; i < flag * 2 + 11; i++) { buf_in[i] = (byte)(fs_src.ReadByte()); }
+                if (fs_src.ReadByte() == '\n') i_in--; // строка кончается одним LF, а не CR LF
                 if (buf_in[8] == 0x31) { break; }
                 else if (buf_in[8] == 0x34)
                 {

@@ -37,6 +37,9 @@ namespace TorneVo
             }
             if (LogOpen == 0) { busy = 0; return; }
 
+            try
+            {
+            Array.Resize(ref send_bytes, System.Text.Encoding.UTF8.GetByteCount(s));
             int j = str.StrToByte(ref send_bytes, s);
             for (int i = 0; i < j; i++)
             {
@@ -47,7 +50,11 @@ namespace TorneVo
                 fs_log.Close();
                 LogOpen = 0;
             }
-            busy = 0;
+            }
+            finally
+            {
+                busy = 0;
+            }
         }
 
         public static void SaveDump(byte[] b, int len, int ind)

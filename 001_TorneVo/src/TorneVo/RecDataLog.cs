@@ -110,7 +110,7 @@ namespace TorneVo
                 if (fs_img.Position >= 0x30D40) //0x30D40 = 200000 байт
                 {
                     fs_img.Close();
-                    ImageFileOpened = false;
+                    ImageFileOpened = OpenImageFile();
                 }
             }
             if (start == 2) // закрыть последнюю удачную картинку

@@ -300,6 +300,7 @@ namespace nsHex2hhx
 
 				for (j = 3; j < s * 2 + 11; j++)
 					buf_in[j] = (byte)fs_src.ReadByte();
+				if (fs_src.ReadByte() == '\n') data_start--; // строка кончается одним LF, а не CR LF
 
 				bool ck=false;
 				if (buf_in[8]=='1')
