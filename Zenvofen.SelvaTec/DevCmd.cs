@@ -273,7 +273,6 @@ namespace Zenvofen.SelvaTec
             Int32 pos = 0;
             Int32 res,i;
 
-            string dblock = block.ToString();
             String id = DataManager.GetSrvCode();
 
             res = 5;
@@ -336,8 +335,9 @@ namespace Zenvofen.SelvaTec
         /// </summary>
         public static int ReadProC1(string nobj, int block, int size, ref byte[] dst)
         {
-            int res = 6 + System.Text.Encoding.Default.GetByteCount(Sha.sha8(DataManager.GetSrvCode()) + size.ToString());
-            byte[] net = System.Text.Encoding.Default.GetBytes("26NV" + nobj + ":" + res.ToString() + ",u4r=" + Sha.sha8(DataManager.GetSrvCode()) + "," + size.ToString() + ",");
+            string code = Sha.sha8(DataManager.GetSrvCode());
+            int res = 6 + System.Text.Encoding.Default.GetByteCount(code + size.ToString());
+            byte[] net = System.Text.Encoding.Default.GetBytes("26NV" + nobj + ":" + res.ToString() + ",u4r=" + code + "," + size.ToString() + ",");
             byte[] head = System.Text.Encoding.Default.GetBytes(procmd + Sha.GetH() + "," + nobj + "," + net.Length.ToString() + ",");
             Array.Copy(head, 0, dst, 0, head.Length);
             Array.Copy(net, 0, dst, head.Length, net.Length);
